@@ -105,7 +105,7 @@ public class BaseSpriteUpdateTool : CollisionTriggerHandler
 
 	public void UpdateToolSpriteByUrl (string url, int index, CallbackType.CallbackI callback = null)
 	{
-		ResManager.Instance.LoadAsset (new ResManager.Asset (url, ResManager.AssetType.SPRITE),
+		ResManager.Instance.LoadAsset (new ResManager.Asset (url, ResManager.AssetType.Sprite),
 			(ResManager.Asset obj) => {
 					if (null != obj.sprite) {
 						// Casts to object so the comparison is by reference, not through an

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// The scene's corner buttons: privacy policy, Facebook, mute, shop and rate us.
+/// </summary>
+public class ButtonManager : MonoBehaviour
+{
+    public RectTransform _btnPrivacyPolicy;
+    public RectTransform _btnFacebook;
+    public RectTransform _btnMute;
+    public RectTransform _btnShop;
+    public RectTransform _btnRateUs;
+}

@@ -1,0 +1,58 @@
+// Stand-in for DOTween's shortcut extensions: each one tweens a value of its receiver, which is the
+// tween's target for DOKill.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+    public static class ShortcutExtensions
+    {
+        static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
+
+        static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
+
+        static float Snap(float value, bool snapping) { return snapping ? (float)Math.Round(value) : value; }
+
+        /// <summary>Kills the target's running tweens without completing them; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
+        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+        {
+            return new TweenerCore<Vector3>(target, () => target.localScale, v => target.localScale = v, endValue, duration, Vector3.LerpUnclamped);
+        }
+
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
+        {
+            return new TweenerCore<Vector3>(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Vector3.LerpUnclamped);
+        }
+
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
+        {
+            return new TweenerCore<Vector2>(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration, Lerp);
+        }
+
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
+        {
+            return new TweenerCore<float>(target, () => target.anchoredPosition.y,
+                y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, Snap(y, snapping)), endValue, duration, Lerp);
+        }
+
+        public static Tweener DOFade(this Image target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.color.a, a =>
+            {
+                Color c = target.color;
+                target.color = new Color(c.r, c.g, c.b, a);
+            }, endValue, duration, Lerp);
+        }
+
+        public static Tweener DOFillAmount(this Image target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.fillAmount, f => target.fillAmount = f, endValue, duration, Lerp);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the DragonBones runtime: two scripts import the namespace and use nothing from it, so
+// it holds one empty type to exist.
+namespace DragonBones
+{
+    public sealed class UnityFactory
+    {
+    }
+}

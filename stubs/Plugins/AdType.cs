@@ -1,0 +1,7 @@
+// Stand-in for the native plug-in's ad kinds.
+public enum AdType
+{
+    Banner,
+    Interstitial,
+    RewardedVideo
+}

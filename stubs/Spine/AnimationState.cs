@@ -1,0 +1,80 @@
+// Stand-in for the Spine runtime's animation state (namespace Spine). Skeleton data is art that is not
+// written, so every animation lasts a nominal 1 s: SetAnimation prints one line and returns an entry
+// whose Complete fires at the end of each pass, on a later frame; an entry that was replaced stops.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Spine
+{
+    public delegate void TrackEntryDelegate(TrackEntry trackEntry);
+
+    public class TrackEntry
+    {
+        internal readonly AnimationState _state;
+        internal readonly int _trackIndex;
+        internal readonly bool _loop;
+        internal float _trackTime;
+        int _passes;
+
+        internal TrackEntry(AnimationState state, int trackIndex, bool loop)
+        {
+            _state = state;
+            _trackIndex = trackIndex;
+            _loop = loop;
+        }
+
+        public event TrackEntryDelegate Complete;
+
+        public float TimeScale { get; set; } = 1f;
+
+        public float AnimationEnd { get { return 1f; } }
+
+        internal void Update(float delta)
+        {
+            _trackTime += delta * TimeScale;
+            while (_state.IsCurrent(this) && _trackTime >= (_passes + 1) * AnimationEnd && (_loop || _passes == 0))
+            {
+                _passes++;
+                try
+                {
+                    if (Complete != null) Complete(this);
+                }
+                catch (Exception e)
+                {
+                    Engine.LogException(e);
+                }
+            }
+        }
+    }
+
+    public class AnimationState
+    {
+        readonly UnityEngine.Object _owner;
+        readonly Dictionary<int, TrackEntry> _tracks = new Dictionary<int, TrackEntry>();
+
+        internal AnimationState(UnityEngine.Object owner)
+        {
+            _owner = owner;
+        }
+
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        {
+            Engine.Print(string.Format("[spine] {0}: {1}{2}", _owner.name, animationName, loop ? " (loop)" : ""));
+            var entry = new TrackEntry(this, trackIndex, loop);
+            _tracks[trackIndex] = entry;
+            return entry;
+        }
+
+        internal bool IsCurrent(TrackEntry entry)
+        {
+            TrackEntry current;
+            return _tracks.TryGetValue(entry._trackIndex, out current) && current == entry;
+        }
+
+        internal void Update(float delta)
+        {
+            foreach (TrackEntry entry in new List<TrackEntry>(_tracks.Values)) entry.Update(delta);
+        }
+    }
+}

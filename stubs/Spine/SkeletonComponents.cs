@@ -1,0 +1,29 @@
+// Stand-ins for the Spine renderer components (namespace Spine.Unity): they hold a skeleton and an
+// animation state, advanced by scaled time times timeScale, and draw nothing.
+using System;
+using UnityEngine;
+
+namespace Spine.Unity
+{
+    public class SkeletonAnimation : MonoBehaviour
+    {
+        [NonSerialized] AnimationState _state;
+        [NonSerialized] Skeleton _skeleton;
+
+        public AnimationState AnimationState { get { return _state ?? (_state = new AnimationState(this)); } }
+
+        public Skeleton Skeleton { get { return _skeleton ?? (_skeleton = new Skeleton()); } }
+
+        void Update()
+        {
+            if (_state != null) _state.Update(Time.deltaTime);
+        }
+    }
+
+    public class SkeletonGraphic : MonoBehaviour
+    {
+        [NonSerialized] Skeleton _skeleton;
+
+        public Skeleton Skeleton { get { return _skeleton ?? (_skeleton = new Skeleton()); } }
+    }
+}

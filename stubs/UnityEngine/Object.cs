@@ -1,0 +1,89 @@
+// Stand-in for Unity's UnityEngine.Object: names, fake null after Destroy, Instantiate, Destroy and
+// DontDestroyOnLoad. Part of the engine stand-in; nothing here renders.
+using System;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        [NonSerialized] internal bool _destroyed;
+        [NonSerialized] private string _name = "";
+
+        public string name
+        {
+            get { return GetName(); }
+            set { SetName(value); }
+        }
+
+        internal virtual string GetName() { return _name; }
+        internal virtual void SetName(string value) { _name = value; }
+
+        static bool IsNull(Object obj)
+        {
+            return ReferenceEquals(obj, null) || obj._destroyed;
+        }
+
+        public static implicit operator bool(Object obj)
+        {
+            return !IsNull(obj);
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object other)
+        {
+            return ReferenceEquals(this, other);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+
+        internal Object CloneAsset()
+        {
+            return (Object)MemberwiseClone();
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Serialization.Clone(original);
+        }
+
+        public static void Destroy(Object obj)
+        {
+            Engine.DestroyAtEndOfFrame(obj);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject._dontDestroyOnLoad = true;
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameManagerTests : GameTest
+{
+    [Fact]
+    public void LevelIndexesOnlyMoveForward()
+    {
+        GameManager game = GameManager.Instance;
+        game.CurrentLevelIndex = 3;
+        game.CurrentLevelIndex = 2;
+        game.PassLevelIndex = 2;
+        game.PassLevelIndex = 1;
+        Assert.Equal(3, game.CurrentLevelIndex);
+        Assert.Equal(2, game.PassLevelIndex);
+        Assert.Equal(3, PlayerPrefs.GetInt(GameManager.KEY_CURRENT_LEVEL_INDEX));
+
+        GameManager.AllLevelPass = true;
+        Assert.Equal(100, game.CurrentLevelIndex);
+    }
+
+    [Fact]
+    public void HairPacksLengthAndColourAndIsSavedOnlyOnRequest()
+    {
+        GameManager game = GameManager.Instance;
+        Assert.Equal(GameManager.HAIR_LENGTH.LONG, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
+        Assert.Equal(0, game.GetHairColor(GameManager.HAIR_TYPE.BACK));
+
+        game.SetHair(GameManager.HAIR_TYPE.LEFT, GameManager.HAIR_LENGTH.MIDDLE, 7);
+        game.SetHair(GameManager.HAIR_TYPE.RIGHT, GameManager.HAIR_LENGTH.SHORT, 5);
+        Assert.Equal(GameManager.HAIR_LENGTH.MIDDLE, game.GetHairLength(GameManager.HAIR_TYPE.LEFT));
+        Assert.Equal(7, game.GetHairColor(GameManager.HAIR_TYPE.LEFT));
+        Assert.Equal(GameManager.HAIR_LENGTH.SHORT, game.GetHairLength(GameManager.HAIR_TYPE.RIGHT));
+        Assert.Equal(100, PlayerPrefs.GetInt("KEY_HAIR_LEFT", 100));
+
+        game.SaveHairData();
+        Assert.Equal(207, PlayerPrefs.GetInt("KEY_HAIR_LEFT"));
+        Assert.Equal(305, PlayerPrefs.GetInt("KEY_HAIR_RIGHT"));
+    }
+
+    [Fact]
+    public void ResetRestoresDefaultsAndSavesTheIndexesAtOnce()
+    {
+        GameManager game = GameManager.Instance;
+        game.CurrentLevelIndex = 5;
+        game.PassLevelIndex = 4;
+        game.MapPlayerIndex = 7;
+        game.ClothIndex = 3;
+        game.HairStyleIndex = 2;
+        game.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 1);
+        game.SaveHairData();
+        game._firstInMap = false;
+
+        game.Reset();
+        Assert.Equal(1, game.CurrentLevelIndex);
+        Assert.Equal(0, game.PassLevelIndex);
+        Assert.Equal(0, game.MapPlayerIndex);
+        Assert.Equal(0, game.ClothIndex);
+        Assert.Equal(0, game.HairStyleIndex);
+        Assert.Equal(GameManager.HAIR_LENGTH.LONG, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
+        Assert.True(game._firstInMap);
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_CURRENT_LEVEL_INDEX));
+        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_PASS_LEVEL_INDEX));
+        // Hair goes back in memory only, until SaveHairData.
+        Assert.Equal(301, PlayerPrefs.GetInt("KEY_HAIR_BACK"));
+    }
+
+    [Fact]
+    public void SidebarSoundSoundsOnceInThreeCallsWithoutRepeats()
+    {
+        GameManager game = GameManager.Instance;
+        for (int call = 1; call <= 18; call++)
+        {
+            game.PlayRandomSidebarSoundEffect();
+            Assert.Equal((call + 2) / 3, SidebarSounds().Length);
+        }
+        Assert.Equal(6, SidebarSounds().Distinct().Count());
+
+        game.PlayRandomSidebarSoundEffect();
+        game.PlayRandomSidebarSoundEffect(2);
+        Assert.Equal("[sound] SidebarSoundEffect/2", SidebarSounds().Last());
+    }
+
+    string[] SidebarSounds()
+    {
+        return Lines.Where(l => l.StartsWith("[sound] SidebarSoundEffect/")).ToArray();
+    }
+
+    [Fact]
+    public void SavedValuesAreReadBackByANewInstance()
+    {
+        GameManager game = GameManager.Instance;
+        game.CurrentLevelIndex = 4;
+        game.PassLevelIndex = 3;
+        game.MapPlayerIndex = 5;
+        game.ClothIndex = 2;
+        game.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 3);
+        game.SaveHairData();
+
+        EngineRunner.Reset();
+        NewGameManager();
+        game = GameManager.Instance;
+        Assert.Equal(4, game.CurrentLevelIndex);
+        Assert.Equal(3, game.PassLevelIndex);
+        Assert.Equal(5, game.MapPlayerIndex);
+        Assert.Equal(2, game.ClothIndex);
+        Assert.Equal(GameManager.HAIR_LENGTH.SHORT, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
+        Assert.Equal(3, game.GetHairColor(GameManager.HAIR_TYPE.BACK));
+    }
+}
