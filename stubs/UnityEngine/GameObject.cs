@@ -33,11 +33,7 @@ namespace UnityEngine
 
         public Transform transform { get { return _transform; } }
 
-        public GameObject gameObject { get { return this; } }
-
-        public bool activeSelf { get { return _activeSelf; } }
-
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); }
         }

@@ -202,10 +202,7 @@ namespace UnityEngine
     {
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
-
-        public Shader shader { get; private set; }
 
         public Texture mainTexture { get; set; }
     }

@@ -20,12 +20,12 @@ namespace UnityEngine
 
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
         }
 
-        public Vector3 position
+        internal Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
             set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
@@ -42,7 +42,7 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get { return _parent == null ? this : _parent.root; }
         }
@@ -51,13 +51,13 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return _children[index]; }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = _parent == null ? point : _parent.InverseTransformPoint(point);
             p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
@@ -122,11 +122,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? Engine.Roots.IndexOf(_gameObject) : _parent._children.IndexOf(this);
         }
 
         // Unity swaps the Transform for a RectTransform when one is added; links and values move over.
