@@ -50,11 +50,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         internal Object CloneAsset()
         {
             return (Object)MemberwiseClone();
