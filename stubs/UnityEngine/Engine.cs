@@ -135,18 +135,14 @@ namespace UnityEngine
         static List<MonoBehaviour> LiveBehaviours()
         {
             var list = new List<MonoBehaviour>();
-            foreach (GameObject root in Roots.ToArray()) CollectLive(root, list);
-            return list;
-        }
-
-        static void CollectLive(GameObject go, List<MonoBehaviour> list)
-        {
-            if (go._destroyed || !go._activeSelf) return;
-            foreach (Component c in go._components)
+            foreach (GameObject root in Roots.ToArray())
             {
-                if (c is MonoBehaviour mb && mb.enabled && !mb._destroyed) list.Add(mb);
+                foreach (Component c in LiveComponents(root))
+                {
+                    if (c is MonoBehaviour mb && mb.enabled && !mb._destroyed) list.Add(mb);
+                }
             }
-            foreach (Transform child in go._transform._children) CollectLive(child._gameObject, list);
+            return list;
         }
 
         // Every component of the live part of the subtree, in hierarchy order.
