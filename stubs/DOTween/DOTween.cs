@@ -24,6 +24,19 @@ namespace DG.Tweening
         Yoyo
     }
 
+    public enum RotateMode
+    {
+        Fast,
+        FastBeyond360,
+        WorldAxisAdd,
+        LocalAxisAdd
+    }
+
+    public enum ScrambleMode
+    {
+        None
+    }
+
     public delegate void TweenCallback();
 
     public static class DOTween
@@ -56,7 +69,7 @@ namespace DG.Tweening
             {
                 if (tween.killed || tween.nested) continue;
                 tween.elapsed += deltaTime;
-                if (tween.Goto(tween.elapsed)) tween.killed = true;
+                if (tween.Goto(tween.elapsed - tween.delay)) tween.killed = true;
             }
             Active.RemoveAll(t => t.killed || t.nested);
         }
@@ -106,6 +119,8 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal TweenCallback onComplete;
+        internal TweenCallback onStart;
+        internal float delay;
         internal bool killed;
         internal bool nested;
         internal bool started;
@@ -130,10 +145,12 @@ namespace DG.Tweening
                 killed = true;
                 return true;
             }
+            if (time < 0f) return false;
             if (!started)
             {
                 started = true;
                 Startup();
+                DOTween.Call(onStart);
             }
             if (loops >= 0 && time >= FullDuration)
             {
@@ -159,7 +176,12 @@ namespace DG.Tweening
         internal abstract void Rewind();
     }
 
-    public abstract class Tweener : Tween { }
+    public abstract class Tweener : Tween
+    {
+        internal bool isRelative;
+
+        internal abstract void SetFrom();
+    }
 
     public sealed class TweenerCore<T> : Tweener
     {
@@ -183,6 +205,23 @@ namespace DG.Tweening
         internal override void Startup()
         {
             startValue = _getter();
+            if (isRelative) endValue = Add(startValue, endValue);
+        }
+
+        /// <summary>The target takes the end value now and tweens back to the value it had.</summary>
+        internal override void SetFrom()
+        {
+            T current = _getter();
+            _setter(endValue);
+            endValue = current;
+        }
+
+        static T Add(T a, T b)
+        {
+            object x = a, y = b;
+            if (x is float f) return (T)(object)(f + (float)y);
+            if (x is Vector2 v2) return (T)(object)(v2 + (Vector2)y);
+            return (T)(object)((Vector3)x + (Vector3)y);
         }
 
         internal override void Render(int loop, float position)
@@ -211,6 +250,7 @@ namespace DG.Tweening
 
         readonly List<Entry> _entries = new List<Entry>();
         int _renderedLoop;
+        float _lastInsertTime;
 
         internal Sequence()
         {
@@ -220,14 +260,22 @@ namespace DG.Tweening
         /// <summary>Places the tween at the current end of the sequence.</summary>
         public Sequence Append(Tween tween)
         {
+            _lastInsertTime = duration;
+            return Join(tween);
+        }
+
+        /// <summary>Places the tween at the time of the item placed last.</summary>
+        public Sequence Join(Tween tween)
+        {
             tween.nested = true;
-            _entries.Add(new Entry { tween = tween, time = duration });
-            duration += tween.FullDuration;
+            _entries.Add(new Entry { tween = tween, time = _lastInsertTime });
+            duration = Math.Max(duration, _lastInsertTime + tween.delay + tween.FullDuration);
             return this;
         }
 
         public Sequence AppendInterval(float interval)
         {
+            _lastInsertTime = duration;
             duration += interval;
             return this;
         }
@@ -256,7 +304,7 @@ namespace DG.Tweening
                 if (position < entry.time) continue;
                 if (entry.tween != null)
                 {
-                    entry.tween.Goto(position - entry.time);
+                    entry.tween.Goto(position - entry.time - entry.tween.delay);
                 }
                 else if (!entry.fired)
                 {
@@ -313,9 +361,46 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            t.loops = loops;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
+            return t;
+        }
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onStart = action;
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            t.delay = delay;
+            return t;
+        }
+
+        /// <summary>The end value is added to the value that the target has when the tween starts.</summary>
+        public static T SetRelative<T>(this T t) where T : Tweener
+        {
+            t.isRelative = true;
+            return t;
+        }
+
+        public static T From<T>(this T t) where T : Tweener
+        {
+            t.SetFrom();
+            return t;
+        }
+
+        /// <summary>Tweens start by themselves; this only returns the tween.</summary>
+        public static T Play<T>(this T t) where T : Tween
+        {
             return t;
         }
     }

@@ -54,5 +54,95 @@ namespace DG.Tweening
         {
             return new TweenerCore<float>(target, () => target.fillAmount, f => target.fillAmount = f, endValue, duration, Lerp);
         }
+    
+        public static Tweener DOScale(this Transform target, float endValue, float duration)
+        {
+            return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
+        }
+
+        public static Tweener DOScaleX(this Transform target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.localScale.x,
+                x => target.localScale = new Vector3(x, target.localScale.y, target.localScale.z), endValue, duration, Lerp);
+        }
+
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping)
+        {
+            return new TweenerCore<Vector3>(target, () => target.localPosition, v => target.localPosition = snapping
+                ? new Vector3(Snap(v.x, true), Snap(v.y, true), Snap(v.z, true)) : v, endValue, duration, Vector3.LerpUnclamped);
+        }
+
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.localPosition.x,
+                x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration, Lerp);
+        }
+
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.localPosition.y,
+                y => target.localPosition = new Vector3(target.localPosition.x, y, target.localPosition.z), endValue, duration, Lerp);
+        }
+
+        /// <summary>
+        /// Fast turns the shortest way, FastBeyond360 goes to the angles as they are, LocalAxisAdd adds
+        /// them.
+        /// </summary>
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            Tweener tween = new TweenerCore<Vector3>(target, () => target.localEulerAngles, v => target.localEulerAngles = v,
+                endValue, duration, (a, b, t) => Vector3.LerpUnclamped(a, mode == RotateMode.Fast ? a + WrapAngles(b - a) : b, t));
+            return mode == RotateMode.LocalAxisAdd ? tween.SetRelative() : tween;
+        }
+
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            return new TweenerCore<Vector3>(target, () => target.eulerAngles, v => target.eulerAngles = v,
+                endValue, duration, (a, b, t) => Vector3.LerpUnclamped(a, mode == RotateMode.Fast ? a + WrapAngles(b - a) : b, t));
+        }
+
+        static Vector3 WrapAngles(Vector3 d)
+        {
+            return new Vector3(Mathf.DeltaAngle(0f, d.x), Mathf.DeltaAngle(0f, d.y), Mathf.DeltaAngle(0f, d.z));
+        }
+
+        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
+        {
+            return new TweenerCore<float>(target, () => target.anchoredPosition.x,
+                x => target.anchoredPosition = new Vector2(Snap(x, snapping), target.anchoredPosition.y), endValue, duration, Lerp);
+        }
+
+        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        {
+            return new TweenerCore<Vector2>(target, () => target.sizeDelta, v => target.sizeDelta = snapping
+                ? new Vector2(Snap(v.x, true), Snap(v.y, true)) : v, endValue, duration, Lerp);
+        }
+
+        public static Tweener DOColor(this Image target, Color endValue, float duration)
+        {
+            return new TweenerCore<Color>(target, () => target.color, c => target.color = c, endValue, duration, Color.LerpUnclamped);
+        }
+
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => target.color.a, a =>
+            {
+                Color c = target.color;
+                target.color = new Color(c.r, c.g, c.b, a);
+            }, endValue, duration, Lerp);
+        }
+
+        public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
+        {
+            return new TweenerCore<Color>(target, () => target.color, c => target.color = c, endValue, duration, Color.LerpUnclamped);
+        }
+
+        /// <summary>Types the new text over the duration; it ends as the whole string.</summary>
+        public static Tweener DOText(this Text target, string endValue, float duration, bool richTextEnabled = true,
+            ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
+        {
+            return new TweenerCore<string>(target, () => target.text, text => target.text = text, endValue, duration,
+                (a, b, t) => t >= 1f ? b : b.Substring(0, (int)(b.Length * Mathf.Clamp01(t))));
+        }
     }
 }

@@ -19,6 +19,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
+        /// <summary>On this object or the nearest parent that has one.</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t._parent)
+            {
+                T found = t._gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -46,6 +57,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool _started;
+        [NonSerialized] readonly System.Collections.Generic.List<IEnumerator> _invokes = new System.Collections.Generic.List<IEnumerator>();
 
         /// <summary>
         /// Runs the routine at once up to its first yield; it then resumes from the frame loop.
@@ -60,6 +72,31 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopCoroutines(this, routine);
+        }
+
+        /// <summary>Calls the method by name after the delay, then every rate seconds (scaled time).</summary>
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            IEnumerator routine = Repeat(methodName, time, repeatRate);
+            _invokes.Add(routine);
+            StartCoroutine(routine);
+        }
+
+        IEnumerator Repeat(string methodName, float time, float repeatRate)
+        {
+            System.Reflection.MethodInfo method = Engine.FindMethod(GetType(), methodName, 0);
+            yield return new WaitForSeconds(time);
+            while (true)
+            {
+                Engine.Invoke(this, method, null);
+                yield return new WaitForSeconds(repeatRate);
+            }
+        }
+
+        public void CancelInvoke()
+        {
+            foreach (IEnumerator routine in _invokes) StopCoroutine(routine);
+            _invokes.Clear();
         }
     }
 }

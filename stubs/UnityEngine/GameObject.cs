@@ -8,6 +8,12 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -30,6 +36,8 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return _transform; } }
+
+        public bool activeSelf { get { return _activeSelf; } }
 
         internal bool activeInHierarchy
         {
@@ -127,6 +135,11 @@ namespace UnityEngine
         /// </summary>
         public void SendMessage(string methodName, object value = null)
         {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
             bool received = false;
             foreach (Component c in _components.ToArray())
             {
@@ -139,7 +152,7 @@ namespace UnityEngine
                     : new[] { ConvertArgument(value, method.GetParameters()[0].ParameterType) };
                 Engine.Invoke(c, method, args);
             }
-            if (!received) Debug.LogError(string.Format("SendMessage {0} has no receiver!", methodName));
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError(string.Format("SendMessage {0} has no receiver!", methodName));
         }
 
         static object ConvertArgument(object value, Type type)

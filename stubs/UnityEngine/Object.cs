@@ -60,6 +60,24 @@ namespace UnityEngine
             return (T)Serialization.Clone(original);
         }
 
+        /// <summary>The live components of the type in the scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new System.Collections.Generic.List<T>();
+            foreach (GameObject root in Engine.Roots.ToArray()) found.AddRange(root.GetComponentsInChildren<T>());
+            return found.ToArray();
+        }
+
+        /// <summary>A copy placed at the world position and rotation.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T copy = Instantiate(original);
+            Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
+            t.position = position;
+            t.rotation = rotation;
+            return copy;
+        }
+
         public static void Destroy(Object obj)
         {
             Engine.DestroyAtEndOfFrame(obj);
@@ -81,4 +99,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject._dontDestroyOnLoad = true;
         }
     }
+
+    /// <summary>A data asset.</summary>
+    public class ScriptableObject : Object { }
 }

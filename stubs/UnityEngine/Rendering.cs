@@ -170,6 +170,12 @@ namespace UnityEngine
         }
     }
 
+    public enum SpriteMeshType
+    {
+        FullRect,
+        Tight
+    }
+
     public class Sprite : Object
     {
         Texture2D _texture;
@@ -178,7 +184,8 @@ namespace UnityEngine
 
         public Texture2D texture { get { return _texture; } }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f,
+            uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
         {
             return new Sprite { _texture = texture, name = texture.name };
         }
@@ -200,20 +207,37 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+
         public Material(Shader shader)
         {
         }
 
         public Texture mainTexture { get; set; }
+
+        public void SetFloat(string name, float value)
+        {
+            _floats[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            float value;
+            return _floats.TryGetValue(name, out value) ? value : 0f;
+        }
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
+
+        public Material material { get; set; }
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+
+        public Color color { get; set; } = Color.white;
     }
 }

@@ -23,15 +23,28 @@ namespace UnityEngine
         internal Quaternion rotation
         {
             get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        internal Vector3 position
+        public Vector3 localEulerAngles
+        {
+            get { return _localRotation.eulerAngles; }
+            set { _localRotation = Quaternion.Euler(value); }
+        }
+
+        internal Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
             set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
         }
 
-        Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
@@ -51,13 +64,23 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return _children[index]; }
 
-        internal Vector3 TransformPoint(Vector3 point)
+        public int GetSiblingIndex() { return _parent == null ? Engine.Roots.IndexOf(_gameObject) : _parent._children.IndexOf(this); }
+
+        public void SetAsLastSibling()
+        {
+            List<Transform> siblings = _parent == null ? null : _parent._children;
+            if (siblings == null) return;
+            siblings.Remove(this);
+            siblings.Add(this);
+        }
+
+        public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
-        internal Vector3 InverseTransformPoint(Vector3 point)
+        public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = _parent == null ? point : _parent.InverseTransformPoint(point);
             p = Quaternion.Inverse(_localRotation) * (p - _localPosition);

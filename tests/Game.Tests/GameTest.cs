@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // The engine stand-in is static state shared by every test.
@@ -42,6 +43,66 @@ public abstract class GameTest : IDisposable
     protected static void Launch()
     {
         new GameObject("Launch").AddComponent<LaunchManager>()._loadingPrefab = Resources.Load<LaunchLogic>("LaunchLogic").gameObject;
+    }
+
+    /// <summary>The level scene as the map opens it, with the levels bought so that its lock stays shut.</summary>
+    protected static T LoadLevel<T>(int level) where T : Component
+    {
+        BuyLevels();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("SceneLevel" + level);
+        EngineRunner.RunFrames(1);
+        return GameObject.Find("SceneLevel" + level).GetComponent<T>();
+    }
+
+    protected static void BuyLevels()
+    {
+        PlayerPrefs.SetInt("IAP_" + GameManager.Instance.KEY_LEVELS, 1);
+    }
+
+    /// <summary>
+    /// A finger's drag on the object, as the event system hands it on: every drag handler of the object
+    /// gets the begin, one drag a frame through the points, and the end; the mouse follows.
+    /// </summary>
+    protected static void Drag(GameObject target, params Vector2[] points)
+    {
+        var data = new PointerEventData { pressPosition = points[0], position = points[0] };
+        EngineRunner.SetMouse(points[0], true);
+        EngineRunner.RunFrames(1);
+        for (int i = 1; i < points.Length; i++)
+        {
+            data.delta = points[i] - data.position;
+            data.position = points[i];
+            EngineRunner.SetMouse(points[i], true);
+            if (i == 1)
+            {
+                data.dragging = true;
+                foreach (IBeginDragHandler h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            }
+            foreach (IDragHandler h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+            EngineRunner.RunFrames(1);
+        }
+        EngineRunner.SetMouse(data.position, false);
+        foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+        EngineRunner.RunFrames(1);
+    }
+
+    /// <summary>A tap on the object: down, up and click handlers, the mouse pressed on the point.</summary>
+    protected static void Tap(GameObject target, Vector2 point)
+    {
+        var data = new PointerEventData { pressPosition = point, position = point };
+        EngineRunner.SetMouse(point, true);
+        foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        EngineRunner.RunFrames(1);
+        EngineRunner.SetMouse(point, false);
+        foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        EngineRunner.RunFrames(1);
+    }
+
+    /// <summary>Where a world point shows on the screen.</summary>
+    protected static Vector2 Screen(Vector3 world)
+    {
+        return Camera.main.WorldToScreenPoint(world);
     }
 
     /// <summary>Writes a PNG of the given size under a fresh StreamingAssets folder.</summary>
