@@ -99,6 +99,19 @@ public abstract class GameTest : IDisposable
         EngineRunner.RunFrames(1);
     }
 
+    /// <summary>
+    /// Scene content that is not written: a new object named name under parent (at the root when null),
+    /// at the world position, with a RectTransform and the component T, made as the scene holds it.
+    /// </summary>
+    protected static T Make<T>(string name, Transform parent, Vector3 position) where T : Component
+    {
+        var go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        if (parent != null) go.transform.SetParent(parent);
+        go.transform.position = position;
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
     /// <summary>Where a world point shows on the screen.</summary>
     protected static Vector2 Screen(Vector3 world)
     {
