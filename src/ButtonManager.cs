@@ -10,4 +10,11 @@ public class ButtonManager : MonoBehaviour
     public RectTransform _btnMute;
     public RectTransform _btnShop;
     public RectTransform _btnRateUs;
+
+    /// <summary>
+    /// Opens the rate-us popup (the rate button, and the map's prompt).
+    /// </summary>
+    public void RateUsOnClick()
+    {
+    }
 }

@@ -24,6 +24,11 @@ namespace DG.Tweening
         Yoyo
     }
 
+    public enum ScrambleMode
+    {
+        None
+    }
+
     public delegate void TweenCallback();
 
     public static class DOTween
@@ -159,7 +164,11 @@ namespace DG.Tweening
         internal abstract void Rewind();
     }
 
-    public abstract class Tweener : Tween { }
+    public abstract class Tweener : Tween
+    {
+        /// <summary>Swaps the start and end values and jumps to the new start at once.</summary>
+        internal abstract void ChangeToFrom();
+    }
 
     public sealed class TweenerCore<T> : Tweener
     {
@@ -183,6 +192,14 @@ namespace DG.Tweening
         internal override void Startup()
         {
             startValue = _getter();
+        }
+
+        internal override void ChangeToFrom()
+        {
+            started = true;
+            startValue = endValue;
+            endValue = _getter();
+            _setter(startValue);
         }
 
         internal override void Render(int loop, float position)
@@ -211,6 +228,7 @@ namespace DG.Tweening
 
         readonly List<Entry> _entries = new List<Entry>();
         int _renderedLoop;
+        float _lastAppendTime;
 
         internal Sequence()
         {
@@ -220,9 +238,16 @@ namespace DG.Tweening
         /// <summary>Places the tween at the current end of the sequence.</summary>
         public Sequence Append(Tween tween)
         {
+            _lastAppendTime = duration;
+            return Join(tween);
+        }
+
+        /// <summary>Places the tween at the start time of the last appended one.</summary>
+        public Sequence Join(Tween tween)
+        {
             tween.nested = true;
-            _entries.Add(new Entry { tween = tween, time = duration });
-            duration += tween.FullDuration;
+            _entries.Add(new Entry { tween = tween, time = _lastAppendTime });
+            duration = Math.Max(duration, _lastAppendTime + tween.FullDuration);
             return this;
         }
 
@@ -306,10 +331,17 @@ namespace DG.Tweening
         }
 
         /// <summary>-1 loops for ever, and then OnComplete never fires.</summary>
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
         {
             t.loops = loops;
             t.loopType = loopType;
+            return t;
+        }
+
+        /// <summary>The tween runs from the given end value back to the value it found.</summary>
+        public static T From<T>(this T t) where T : Tweener
+        {
+            t.ChangeToFrom();
             return t;
         }
 

@@ -9,6 +9,29 @@ namespace Spine
 {
     public delegate void TrackEntryDelegate(TrackEntry trackEntry);
 
+    public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
+
+    public class EventData
+    {
+        public EventData(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; internal set; }
+    }
+
+    /// <summary>An event keyed in an animation; the skeleton data raises them, so this stand-in never does.</summary>
+    public class Event
+    {
+        public Event(float time, EventData data)
+        {
+            Data = data;
+        }
+
+        public EventData Data { get; internal set; }
+    }
+
     public class TrackEntry
     {
         internal readonly AnimationState _state;
@@ -29,6 +52,12 @@ namespace Spine
         public float TimeScale { get; set; } = 1f;
 
         public float AnimationEnd { get { return 1f; } }
+
+        public float TrackTime
+        {
+            get { return _trackTime; }
+            set { _trackTime = value; }
+        }
 
         internal void Update(float delta)
         {
@@ -58,12 +87,20 @@ namespace Spine
             _owner = owner;
         }
 
+        public event TrackEntryEventDelegate Event;
+
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             Engine.Print(string.Format("[spine] {0}: {1}{2}", _owner.name, animationName, loop ? " (loop)" : ""));
             var entry = new TrackEntry(this, trackIndex, loop);
             _tracks[trackIndex] = entry;
             return entry;
+        }
+
+        public TrackEntry SetEmptyAnimation(int trackIndex, float mixDuration)
+        {
+            _tracks.Remove(trackIndex);
+            return new TrackEntry(this, trackIndex, false);
         }
 
         internal bool IsCurrent(TrackEntry entry)

@@ -39,6 +39,13 @@ namespace UnityEngine
             Engine.Frame();
         }
 
+        /// <summary>Moves the mouse to the screen point and holds button 0 down or lets it go.</summary>
+        public static void SetMouse(Vector2 position, bool held)
+        {
+            Input.mousePosition = position;
+            Input.MouseHeld = held;
+        }
+
         /// <summary>
         /// Removes every object, coroutine and loaded resource, resets time, and reads PlayerPrefs
         /// again from Application.persistentDataPath.
@@ -75,6 +82,7 @@ namespace UnityEngine
             _pendingScene = null;
             QuitRequested = false;
             Input.KeysDown.Clear();
+            Input.MouseHeld = Input.MouseHeldLastFrame = false;
         }
 
         internal static void Print(string line)
@@ -106,6 +114,7 @@ namespace UnityEngine
             }
             RunCoroutines(true);
             Input.KeysDown.Clear();
+            Input.MouseHeldLastFrame = Input.MouseHeld;
             foreach (Object obj in PendingDestroy.ToArray()) DestroyNow(obj);
             PendingDestroy.Clear();
             if (_pendingScene != null) LoadScene();
@@ -124,6 +133,15 @@ namespace UnityEngine
                     behaviour._started = true;
                     SendIfLive(behaviour, "Start");
                 }
+            }
+        }
+
+        internal static void StartNow(Component c)
+        {
+            if (c is MonoBehaviour behaviour && behaviour._awoken && !behaviour._started)
+            {
+                behaviour._started = true;
+                SendIfLive(behaviour, "Start");
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for Unity's GameObject: components, active state, Find and SendMessage. A placeholder (an
 // object the stand-in made for a serialized field or a Resources path, and its copies) answers
 // GetComponent for a concrete component it lacks with a new blank one: the scene content that is not
-// written.
+// written. That content has been in the scene since it loaded, so the new component has started.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -90,6 +90,7 @@ namespace UnityEngine
                 && !typeof(T).IsAbstract)
             {
                 found = Serialization.AddBlankComponent(this, typeof(T));
+                Engine.StartNow(found);
             }
             return found == null ? default(T) : (T)(object)found;
         }

@@ -113,6 +113,24 @@ namespace UnityEngine
         }
     }
 
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+    }
+
     public struct Rect
     {
         public float x;
@@ -131,6 +149,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public static float Abs(float f) { return Math.Abs(f); }
+
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
