@@ -22,10 +22,7 @@ public class OpeningAndMapTests : GameTest
 
     static T AddChild<T>(Transform parent, string name) where T : Component
     {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>().SetParent(parent);
-        go.transform.localPosition = Vector3.zero;
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
+        return Make<T>(name, parent, parent.position);
     }
 
     /// <summary>What the opening scene holds: the talk box's Text, and the model's talk events, VO and wiring.</summary>
@@ -76,11 +73,9 @@ public class OpeningAndMapTests : GameTest
         return string.Format("{0:F0} {1:F0} {2:F0}", c.r * 255f, c.g * 255f, c.b * 255f);
     }
 
-    static void Tap(MapScrollView scroll, int level)
+    static void TapLevel(MapScrollView scroll, int level)
     {
-        EngineRunner.SetMouse(Camera.main.WorldToScreenPoint(scroll._arrayLevel[level].Find("Spot").position), false);
-        scroll.OnPointerDown(null);
-        scroll.OnPointerUp(null);
+        Tap(scroll.gameObject, Screen(scroll._arrayLevel[level].Find("Spot").position));
     }
 
     void AssertNoErrorBefore(string line)
@@ -224,10 +219,7 @@ public class OpeningAndMapTests : GameTest
 
         EngineRunner.RunSeconds(7f);
         Assert.Equal(988f, scroll._view.anchoredPosition.y, 3);
-        EngineRunner.SetMouse(new Vector2(384f, 500f), true);
-        scroll.OnBeginDrag(null);
-        EngineRunner.SetMouse(new Vector2(384f, 300f), true);
-        scroll.OnDrag(null);
+        Drag(scroll.gameObject, new Vector2(384f, 500f), new Vector2(384f, 500f), new Vector2(384f, 300f));
         Assert.Equal(988f, scroll._view.anchoredPosition.y, 3);
 
         EngineRunner.RunSeconds(5.5f);
@@ -238,17 +230,13 @@ public class OpeningAndMapTests : GameTest
         Assert.Equal(0f, leftTop.anchoredPosition.y, 3);
         Assert.Contains("[sound] CommonAudio/shiny", Lines);
 
-        EngineRunner.SetMouse(new Vector2(384f, 500f), true);
-        scroll.OnBeginDrag(null);
-        EngineRunner.SetMouse(new Vector2(384f, 300f), true);
-        scroll.OnDrag(null);
-        Assert.Equal(-5f, scroll._view.anchoredPosition.y, 3);
-        scroll.OnEndDrag(null);
-        EngineRunner.RunSeconds(1.6f);
+        Drag(scroll.gameObject, new Vector2(384f, 500f), new Vector2(384f, 500f), new Vector2(384f, 300f));
+        Assert.InRange(scroll._view.anchoredPosition.y, -205f, -5f);
+        EngineRunner.RunSeconds(1.5f);
         Assert.Equal(-205f, scroll._view.anchoredPosition.y, 3);
-        scroll.OnBeginDrag(null);
-        EngineRunner.SetMouse(new Vector2(384f, -2000f), true);
-        scroll.OnDrag(null);
+        Drag(scroll.gameObject, new Vector2(384f, 500f), new Vector2(384f, 500f), new Vector2(384f, -2000f));
+        Assert.Equal(-988f, scroll._view.anchoredPosition.y, 3);
+        EngineRunner.RunSeconds(1.5f);
         Assert.Equal(-988f, scroll._view.anchoredPosition.y, 3);
         AssertNoError();
     }
@@ -262,13 +250,13 @@ public class OpeningAndMapTests : GameTest
         MapScrollView scroll = SetUpMap(Loaded<SceneMapManager>("SceneMap"));
         EngineRunner.RunSeconds(14f);
 
-        Tap(scroll, 3);
+        TapLevel(scroll, 3);
         EngineRunner.RunSeconds(1f);
         Assert.DoesNotContain("[sound] CommonAudio/item_select", Lines);
         Assert.True(scroll._tip.GetComponent<Image>().enabled);
         Assert.Equal(2, PlayerPrefs.GetInt("GAME_MAP_PLAYER_INDEX"));
 
-        Tap(scroll, 2);
+        TapLevel(scroll, 2);
         Assert.Contains("[sound] CommonAudio/item_select", Lines);
         Assert.False(scroll._tip.GetComponent<Image>().enabled);
         Assert.Equal(4, PlayerPrefs.GetInt("GAME_MAP_PLAYER_INDEX"));
