@@ -81,4 +81,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject._dontDestroyOnLoad = true;
         }
     }
+
+    /// <summary>A data asset.</summary>
+    public class ScriptableObject : Object { }
 }

@@ -200,11 +200,18 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+
         public Material(Shader shader)
         {
         }
 
         public Texture mainTexture { get; set; }
+
+        public void SetFloat(string name, float value)
+        {
+            _floats[name] = value;
+        }
     }
 
     public class Renderer : Component
