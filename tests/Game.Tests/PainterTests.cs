@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class PainterTests : GameTest
+{
+    static float Alpha(RenderTexturePainter painter, Vector2 world)
+    {
+        RenderTexture.active = painter.renderTexture;
+        var pixel = new Texture2D(1, 1);
+        pixel.ReadPixels(new Rect(painter.canvasWidth / 2 + world.x * 100f, painter.canvasHeight / 2 + world.y * 100f, 1, 1), 0, 0);
+        return pixel.GetPixels()[0].a;
+    }
+
+    [Fact]
+    public void AScribbleStrokeCoversTheCheckPointsItPassesAndFinishesPastTheTarget()
+    {
+        PaintCompleteChecker checker = Make<PaintCompleteChecker>("Checker", null, Vector3.zero);
+        checker.checkData = new ScribbleCheckData { gridSize = new Vector2(20f, 20f) };
+        for (int i = 0; i < 10; i++)
+        {
+            checker.checkData.checkPoints.Add(new Vector2(-0.9f + 0.2f * i, 0f));
+        }
+        UGUIDrag drag = Make<UGUIDrag>("Brush", null, new Vector3(-1f, -0.05f, 0f));
+        var tool = drag.gameObject.AddComponent<ScribbleTool>();
+        tool._scribbleMode = ScribbleTool.ScribbleMode.DragTool;
+        tool._arrayPainter = new[] { Make<RenderTexturePainter>("Main", null, Vector3.zero), Make<RenderTexturePainter>("Temp", null, Vector3.zero) };
+        tool._painterChecker = checker;
+        tool._checkerTargetPercentage = 0.5f;
+        var reported = new List<float>();
+        var finished = new List<float>();
+        tool.OnPainterPercentageCallback.AddListener(reported.Add);
+        tool.OnPainterFinishCallback.AddListener(finished.Add);
+        EngineRunner.RunFrames(1);
+
+        // Up onto the row, halfway along it, then past its middle: six of the ten points lie within a cell.
+        Drag(drag.gameObject, Screen(new Vector2(-1f, -0.05f)), Screen(new Vector2(-1f, 0f)), Screen(new Vector2(-0.5f, 0f)), Screen(new Vector2(0f, 0f)));
+
+        Assert.Equal(new[] { 0f, 0.2f, 0.6f, 1.2f }, reported.ToArray(), new FloatComparer());
+        Assert.Equal(new[] { 0.6f }, finished.ToArray(), new FloatComparer());
+        Assert.True(Alpha(tool._arrayPainter[0], new Vector2(-0.5f, -0.05f)) > 0.9f);
+        Assert.Equal(0f, Alpha(tool._arrayPainter[0], new Vector2(0.5f, -0.05f)));
+
+        tool.ResetPainterChecker();
+        Assert.Equal(0f, checker.Progress);
+        AssertNoError();
+    }
+
+    class FloatComparer : IEqualityComparer<float>
+    {
+        public bool Equals(float a, float b) { return System.Math.Abs(a - b) < 1e-4f; }
+
+        public int GetHashCode(float f) { return 0; }
+    }
+}
