@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CallbackType;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,6 +12,8 @@ public class LockItemHandler : MonoBehaviour
     public delegate void UnlockItemsCallback(GameObject[] arrayLockItem);
 
     public delegate void UnlockItemCallback(GameObject lockItem);
+
+    public float _unlockFadeTime = 0.5f;
 
     RectTransform _sceneLock;
 
@@ -60,13 +63,16 @@ public class LockItemHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Hands the scene lock to the callback, once the scene has been unlocked.
+    /// Once the scene has been unlocked, its lock fades away and is then handed to the callback.
     /// </summary>
     public void VideoUnlockScene(UnlockItemCallback callback)
     {
         if (null != _sceneLock)
         {
-            callback(_sceneLock.gameObject);
+            _sceneLock.Find("ItemLockImage").GetComponent<Image>().DOFade(0f, _unlockFadeTime).OnComplete(() =>
+            {
+                callback(_sceneLock.gameObject);
+            });
         }
     }
 }

@@ -49,7 +49,7 @@ public class LockManager
         return string.Format("LOCK_SCENE_{0}", sceneType);
     }
 
-    string ProductId(IAP_TYPE iapType)
+    public string ProductId(IAP_TYPE iapType)
     {
         switch (iapType)
         {
@@ -64,6 +64,18 @@ public class LockManager
     public bool IsIapUnlocked(IAP_TYPE iapType)
     {
         return PlayerPrefs.GetInt(string.Format("IAP_{0}", ProductId(iapType)), 0) == 1;
+    }
+
+    public void SetIapUnlocked(IAP_TYPE iapType)
+    {
+        PlayerPrefs.SetInt(string.Format("IAP_{0}", ProductId(iapType)), 1);
+        PlayerPrefs.Save();
+    }
+
+    public void SetVideoUnlocked(string key)
+    {
+        PlayerPrefs.SetInt(string.Format("VIDEO_{0}", key), 1);
+        PlayerPrefs.Save();
     }
 
     public bool IsFullUnlocked()
@@ -81,7 +93,16 @@ public class LockManager
     /// </summary>
     public bool IsLevelsItemUnlocked(string key)
     {
-        return IsIapUnlocked(IAP_TYPE.LEVELS) || IsFullUnlocked()
+        return IsItemUnlocked(IAP_TYPE.LEVELS, key);
+    }
+
+    /// <summary>
+    /// An item sold in a product (levels or decorations) opens with that product or the full one, or
+    /// alone through a rewarded video.
+    /// </summary>
+    public bool IsItemUnlocked(IAP_TYPE iapType, string key)
+    {
+        return IsIapUnlocked(iapType) || IsFullUnlocked()
             || PlayerPrefs.GetInt(string.Format("VIDEO_{0}", key), 0) == 1;
     }
 }

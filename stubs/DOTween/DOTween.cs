@@ -159,7 +159,11 @@ namespace DG.Tweening
         internal abstract void Rewind();
     }
 
-    public abstract class Tweener : Tween { }
+    public abstract class Tweener : Tween
+    {
+        /// <summary>Turns the tween round: the value jumps to the end value and goes back from there.</summary>
+        internal abstract void TurnFrom();
+    }
 
     public sealed class TweenerCore<T> : Tweener
     {
@@ -183,6 +187,13 @@ namespace DG.Tweening
         internal override void Startup()
         {
             startValue = _getter();
+        }
+
+        internal override void TurnFrom()
+        {
+            T from = endValue;
+            endValue = _getter();
+            _setter(from);
         }
 
         internal override void Render(int loop, float position)
@@ -310,6 +321,13 @@ namespace DG.Tweening
         {
             t.loops = loops;
             t.loopType = loopType;
+            return t;
+        }
+
+        /// <summary>The tween runs from its end value back to the value that its target has now.</summary>
+        public static T From<T>(this T t) where T : Tweener
+        {
+            t.TurnFrom();
             return t;
         }
 

@@ -31,7 +31,9 @@ namespace UnityEngine
 
         public Transform transform { get { return _transform; } }
 
-        internal bool activeInHierarchy
+        public bool activeSelf { get { return _activeSelf; } }
+
+        public bool activeInHierarchy
         {
             get { return _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); }
         }

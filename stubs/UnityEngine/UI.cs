@@ -6,6 +6,9 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color { get; set; } = Color.white;
+
+        /// <summary>Whether a touch can hit it; nothing casts touches here, so it is only kept.</summary>
+        public bool raycastTarget { get; set; } = true;
     }
 
     public class Image : Graphic

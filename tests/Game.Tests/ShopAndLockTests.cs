@@ -1,0 +1,214 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// A locked level as GameSceneManager runs it: its scene lock covers the canvas.
+public class SceneLockedLevelManager : GameSceneManager
+{
+    public RectTransform _canvas;
+
+    protected override void Init() { }
+
+    protected override void OnLoadingRemoved()
+    {
+        ShowIntroStory();
+    }
+
+    protected override void StartIntroStory()
+    {
+        CheckSceneLock(_canvas);
+    }
+
+    protected override void StartGame()
+    {
+        base.StartGame();
+        StartCoroutine(PlayOnEnterEffectByDelay(0.1f));
+    }
+}
+
+public class ShopAndLockTests : GameTest
+{
+    static T Load<T>(string scene) where T : Component
+    {
+        SceneManager.LoadScene(scene);
+        EngineRunner.RunSeconds(1f);
+        return GameObject.Find(scene).GetComponent<T>();
+    }
+
+    static T Popup<T>(string name) where T : Component
+    {
+        GameObject popup = GameObject.Find(name + "(Clone)");
+        return popup == null ? null : popup.GetComponent<T>();
+    }
+
+    [Fact]
+    public void RateUsOpensThePopupWhySwapsTheFramesAndRateUsAsksTheStore()
+    {
+        Load<ButtonManager>("SceneHome").RateUsOnClick();
+        EngineRunner.RunSeconds(0.5f);
+        RateUsController rateUs = Popup<RateUsController>("RateUsCanvas");
+        Assert.Equal(Vector3.one, rateUs._popup.localScale);
+
+        rateUs.OnClickWhy();
+        Assert.False(rateUs._frame1.activeSelf);
+        Assert.True(rateUs._frame2.activeSelf);
+        Assert.False(rateUs._btnWhy.activeSelf);
+        Assert.True(rateUs._btnNotNow.activeSelf);
+        rateUs.OnClickRateUs();
+        Assert.Contains("[url] store rating page", Lines);
+
+        rateUs.OnClickClose();
+        EngineRunner.RunSeconds(0.5f);
+        Assert.Null(Popup<RateUsController>("RateUsCanvas"));
+        AssertNoError();
+    }
+
+    [Fact]
+    public void MuteSilencesSoundsUntilToggledBackAndTheLinksOpenTheGamesAddresses()
+    {
+        ButtonManager buttons = Load<ButtonManager>("SceneHome");
+        buttons.MuteOnClick();
+        AudioManager.Instance.PlaySoundEffect("Muted");
+        buttons.MuteOnClick();
+        AudioManager.Instance.PlaySoundEffect("Heard");
+        Assert.DoesNotContain("[sound] Muted", Lines);
+        Assert.Contains("[sound] Heard", Lines);
+
+        buttons.PrivacyPolicyOnClick();
+        buttons.FacebookOnClick();
+        Assert.Contains("[url] " + GameManager.Instance.URL_PRIVACYPOLICY, Lines);
+        Assert.Contains("[url] " + GameManager.Instance.URL_FACEBOOK, Lines);
+    }
+
+    [Fact]
+    public void AnUnpaidPurchaseChangesNothingAndAPaidFullPurchaseHidesTheShopButton()
+    {
+        ButtonManager buttons = Load<ButtonManager>("SceneHome");
+        buttons.ShopOnClick();
+        Popup<ShopController>("ShopFull").OnClickBuyFull();
+        EngineRunner.RunFrames(1);
+        Assert.NotNull(Popup<ShopController>("ShopFull"));
+        Assert.False(LockManager.Instance.IsFullUnlocked());
+
+        PluginManager.GrantNextRequest();
+        Popup<ShopController>("ShopFull").OnClickBuyFull();
+        EngineRunner.RunSeconds(1f);
+        Assert.Null(Popup<ShopController>("ShopFull"));
+        Assert.True(LockManager.Instance.IsFullUnlocked());
+        Assert.False(buttons._btnShop.gameObject.activeSelf);
+        Assert.Equal(-110f, buttons._btnRateUs.anchoredPosition.y, 3);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void ClosingALockedLevelsShopGoesBackToTheMap()
+    {
+        LockItemHandler locks = Load<LockItemHandler>("SceneLockedLevel");
+        Assert.True(locks.GetSceneLock().gameObject.activeInHierarchy);
+        Assert.Null(Popup<ShopController>("ShopMini"));
+        EngineRunner.RunSeconds(0.5f);
+
+        ShopController shop = Popup<ShopController>("ShopMini");
+        Assert.Equal(LockManager.IAP_TYPE.LEVELS, shop.MiniShopType);
+        shop.OnClickWatchVideo();
+        shop.OnClickClose();
+        EngineRunner.RunSeconds(2f);
+        Assert.Contains("[scene] SceneMap loaded", Lines);
+        Assert.DoesNotContain("[sound] _onEnterEffect", Lines);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ALevelsPurchaseOrAWatchedVideoLiftsTheSceneLockAndStartsTheLevelOnce(bool byVideo)
+    {
+        LockItemHandler locks = Load<LockItemHandler>("SceneLockedLevel");
+        EngineRunner.RunSeconds(0.5f);
+        PluginManager.GrantNextRequest();
+        if (byVideo)
+        {
+            Popup<ShopController>("ShopMini").OnClickWatchVideo();
+        }
+        else
+        {
+            Popup<ShopController>("ShopMini").OnClickBuyMini();
+        }
+        EngineRunner.RunSeconds(1f);
+        Assert.False(locks.GetSceneLock().gameObject.activeSelf);
+        Assert.Single(Lines, "[sound] _onEnterEffect");
+        Assert.Equal(!byVideo, LockManager.Instance.IsIapUnlocked(LockManager.IAP_TYPE.LEVELS));
+        Assert.Null(Popup<ShopController>("ShopMini"));
+        AssertNoError();
+    }
+
+    [Fact]
+    public void BackToTheMapAsksFirstAndYesLoadsTheMap()
+    {
+        Load<ButtonManager>("SceneLockedLevel").BackToMapOnClick();
+        EngineRunner.RunSeconds(0.5f);
+        Popup<TipToMapController>("TipToMapCanvas").OnClickClose();
+        EngineRunner.RunSeconds(0.5f);
+        Assert.Null(Popup<TipToMapController>("TipToMapCanvas"));
+        GameObject.Find("SceneLockedLevel").GetComponent<ButtonManager>().BackToMapOnClick();
+        EngineRunner.RunSeconds(0.5f);
+
+        Popup<TipToMapController>("TipToMapCanvas").OnClickYes();
+        EngineRunner.RunSeconds(2f);
+        Assert.Null(Popup<TipToMapController>("TipToMapCanvas"));
+        Assert.Contains("[scene] SceneMap loaded", Lines);
+    }
+
+    [Fact]
+    public void EachPurchaseOpensItsOwnLocksAndIsKeptForANewInstance()
+    {
+        LockManager locks = LockManager.Instance;
+        locks.SetIapUnlocked(LockManager.IAP_TYPE.NOADS);
+        locks.SetVideoUnlocked("a");
+        Assert.True(locks.IsNoAdsUnlocked());
+        Assert.False(locks.IsFullUnlocked());
+        Assert.True(locks.IsLevelsItemUnlocked("a"));
+        Assert.False(locks.IsLevelsItemUnlocked("b"));
+
+        locks.SetIapUnlocked(LockManager.IAP_TYPE.LEVELS);
+        Assert.True(locks.IsLevelsItemUnlocked("b"));
+        Assert.False(locks.IsItemUnlocked(LockManager.IAP_TYPE.DECORATIONS, "b"));
+
+        locks.SetIapUnlocked(LockManager.IAP_TYPE.FULL);
+        EngineRunner.Reset();
+        typeof(LockManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Assert.NotSame(locks, LockManager.Instance);
+        Assert.True(LockManager.Instance.IsFullUnlocked());
+        Assert.True(LockManager.Instance.IsItemUnlocked(LockManager.IAP_TYPE.DECORATIONS, "b"));
+    }
+
+    [Fact]
+    public void AToolsPurchaseLockOpensTheMiniShopAndItsMissionLockOnlyStopsTouch()
+    {
+        GameObject tool = new GameObject("Tool");
+        tool.AddComponent<Image>();
+        LockItemKit kit = tool.AddComponent<LockItemKit>();
+        kit._iapType = LockManager.IAP_TYPE.DECORATIONS;
+        kit._lockKey = "ring";
+        LockManager.Instance.SetIapUnlocked(LockManager.IAP_TYPE.LEVELS);
+        Assert.True(kit.IsLock());
+
+        kit.SetToolLock(true);
+        Assert.False(tool.GetComponent<Image>().raycastTarget);
+        Assert.True(kit.IsLock());
+        kit.SetToolLock(false);
+        Assert.True(tool.GetComponent<Image>().raycastTarget);
+
+        kit.Unlock();
+        ShopController shop = Popup<ShopController>("ShopMini");
+        Assert.Equal(LockManager.IAP_TYPE.DECORATIONS, shop.MiniShopType);
+        shop.OnClickWatchVideo();
+        Assert.True(kit.IsLock());
+        PluginManager.GrantNextRequest();
+        shop.OnClickWatchVideo();
+        Assert.False(kit.IsLock());
+        Assert.False(LockManager.Instance.IsItemUnlocked(LockManager.IAP_TYPE.DECORATIONS, "comb"));
+    }
+}
