@@ -5,30 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// A locked level as GameSceneManager runs it: its scene lock covers the canvas.
-public class SceneLockedLevelManager : GameSceneManager
-{
-    public RectTransform _canvas;
-
-    protected override void Init() { }
-
-    protected override void OnLoadingRemoved()
-    {
-        ShowIntroStory();
-    }
-
-    protected override void StartIntroStory()
-    {
-        CheckSceneLock(_canvas);
-    }
-
-    protected override void StartGame()
-    {
-        base.StartGame();
-        StartCoroutine(PlayOnEnterEffectByDelay(0.1f));
-    }
-}
-
 public class ShopAndLockTests : GameTest
 {
     static T Load<T>(string scene) where T : Component
@@ -106,8 +82,8 @@ public class ShopAndLockTests : GameTest
     [Fact]
     public void ClosingALockedLevelsShopGoesBackToTheMap()
     {
-        LockItemHandler locks = Load<LockItemHandler>("SceneLockedLevel");
-        Assert.True(locks.GetSceneLock().gameObject.activeInHierarchy);
+        LockItemHandler locks = Load<LockItemHandler>("SceneLevel2");
+        Assert.True(locks.GetSceneLock().gameObject.activeSelf);
         Assert.Null(Popup<ShopController>("ShopMini"));
         EngineRunner.RunSeconds(0.5f);
 
@@ -125,7 +101,7 @@ public class ShopAndLockTests : GameTest
     [InlineData(true)]
     public void ALevelsPurchaseOrAWatchedVideoLiftsTheSceneLockAndStartsTheLevelOnce(bool byVideo)
     {
-        LockItemHandler locks = Load<LockItemHandler>("SceneLockedLevel");
+        LockItemHandler locks = Load<LockItemHandler>("SceneLevel2");
         EngineRunner.RunSeconds(0.5f);
         PluginManager.GrantNextRequest();
         if (byVideo)
@@ -147,12 +123,12 @@ public class ShopAndLockTests : GameTest
     [Fact]
     public void BackToTheMapAsksFirstAndYesLoadsTheMap()
     {
-        Load<ButtonManager>("SceneLockedLevel").BackToMapOnClick();
+        Load<ButtonManager>("SceneLevel2").BackToMapOnClick();
         EngineRunner.RunSeconds(0.5f);
         Popup<TipToMapController>("TipToMapCanvas").OnClickClose();
         EngineRunner.RunSeconds(0.5f);
         Assert.Null(Popup<TipToMapController>("TipToMapCanvas"));
-        GameObject.Find("SceneLockedLevel").GetComponent<ButtonManager>().BackToMapOnClick();
+        GameObject.Find("SceneLevel2").GetComponent<ButtonManager>().BackToMapOnClick();
         EngineRunner.RunSeconds(0.5f);
 
         Popup<TipToMapController>("TipToMapCanvas").OnClickYes();
