@@ -54,9 +54,11 @@ public abstract class GameTest : IDisposable
         return GameObject.Find("SceneLevel" + level).GetComponent<T>();
     }
 
+    /// <summary>The full shop's levels purchase, made paid by the test's own call to the store stand-in.</summary>
     protected static void BuyLevels()
     {
-        PlayerPrefs.SetInt("IAP_" + GameManager.Instance.KEY_LEVELS, 1);
+        PluginManager.GrantNextRequest();
+        UnityEngine.Object.Instantiate(Resources.Load<ShopController>(ShopController._shopFullPrefabName)).OnClickBuyLevels();
     }
 
     /// <summary>
