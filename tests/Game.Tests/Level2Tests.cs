@@ -105,6 +105,15 @@ public class Level2Tests : GameTest
         Assert.NotNull(canvas._benchTool.Find("MissionDoneMark_Sport0"));
         EngineRunner.RunSeconds(1f);
         Assert.Equal(-2000f, canvas._slideBar.GetComponent<RectTransform>().anchoredPosition.x, 3);
+
+        // The next sport pans to the other side, mirrors the edge and parks the last character.
+        canvas.OnClickLeg();
+        EngineRunner.RunSeconds(2.3f);
+        Assert.Equal(-7.68f, canvas._view.localPosition.x, 3);
+        Assert.Equal(-1f, canvas._viewEdge.localScale.x);
+        Assert.Equal(new Vector3(0, 30, 0), canvas._animStrength.transform.localPosition);
+        Assert.Null(Entry(canvas._animStrength));
+        Assert.Equal(new Vector3(7.68f, -0.88f, 0), canvas._animStretch.transform.localPosition);
         AssertNoError();
     }
 
