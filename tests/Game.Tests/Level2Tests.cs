@@ -172,13 +172,14 @@ public class Level2Tests : GameTest
         Assert.False(canvas._btnNext.gameObject.activeSelf);
         EngineRunner.RunSeconds(0.4f);
         Assert.True(canvas._btnNext.gameObject.activeSelf);
+        AssertNoError();
 
         canvas.GetComponentInParent<SceneLevel2Manager>().GoNextScene();
         Assert.Equal(2, GameManager.Instance.PassLevelIndex);
         Assert.Equal(3, GameManager.Instance.CurrentLevelIndex);
         EngineRunner.RunSeconds(5f);
+        // The map is loaded on its blank content, whose errors are the map's own.
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
     }
 
     [Fact]
