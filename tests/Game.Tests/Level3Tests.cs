@@ -1,0 +1,146 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class Level3Tests : GameTest
+{
+    readonly ITestOutputHelper _out;
+    public Level3Tests(ITestOutputHelper o) { _out = o; }
+    void Dump() { foreach (var l in Lines) _out.WriteLine(l); }
+
+    [Fact]
+    public void TheHairKeptFromLevelOneIsLoadedOnTheModel()
+    {
+        GameManager.Instance.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 2);
+        GameManager.Instance.SaveHairData();
+        NewGameManager();
+        WriteImage("Hair/Back_Short_2.png", 8, 4);
+        var level = LoadLevel<SceneLevel3Manager>(3);
+        HairHandler hair = level._canvasController._hairHandler;
+        var back = Make<ResPreloadKit>("Back", hair.transform, Vector3.zero);
+        back.gameObject.AddComponent<SpriteRenderer>();
+        back._asset = new ResManager.Asset("Hair/{0}_{1}_{2}.png");
+        Make<Transform>("Short", back.transform, new Vector3(0, -1, 0));
+        hair._arrayHairDesignPreloadItem = new[] { back };
+
+        EngineRunner.RunSeconds(1f);
+        Dump();
+        Assert.Equal("Hair/Back_Short_2.png", back._asset.url);
+        Assert.Equal(-1f, back.transform.localPosition.y, 3);
+        Assert.Equal(8, back.GetComponent<SpriteRenderer>().sprite.texture.width);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void EachPimpleTouchedShrinksAwayAndTheForcepsPickOneDirtPieceAtATime()
+    {
+        LoadLevel<SceneLevel3Manager>(3);
+        int pimplesDone = 0, messyDone = 0;
+        var face = new GameObject("Face");
+        face.SetActive(false);
+        var pimples = Make<ToolPimples>("Pimples", face.transform, Vector3.zero);
+        pimples._pimpleParent = Targets("PimpleParent", face.transform, 0f);
+        pimples._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
+        pimples.OnPimplesDoneCallback.AddListener(() => pimplesDone++);
+        var forceps = Make<ToolForceps>("Forceps", face.transform, Vector3.zero);
+        forceps._messyParent = Targets("MessyParent", face.transform, 1f);
+        forceps._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
+        forceps._stateOpen = Make<Image>("Open", forceps.transform, Vector3.zero);
+        forceps._stateClose = Make<Image>("Close", forceps.transform, Vector3.zero);
+        forceps.OnMessyDoneCallback.AddListener(() => messyDone++);
+        face.SetActive(true);
+        var pimpleTool = Tool("PimpleTool", pimples, pimples._pimpleParent);
+        var forcepsTool = Tool("ForcepsTool", forceps, forceps._messyParent);
+        EngineRunner.RunFrames(1);
+
+        DragOver(pimpleTool, pimples._pimpleParent.GetChild(0).position, pimples._pimpleParent.GetChild(1).position);
+        Assert.Equal(0, pimplesDone);
+        EngineRunner.RunSeconds(0.6f);
+        Assert.False(pimples._pimpleParent.GetChild(1).gameObject.activeSelf);
+        Assert.Equal(1, pimplesDone);
+
+        DragOver(forcepsTool, forceps._messyParent.GetChild(0).position, forceps._messyParent.GetChild(1).position);
+        EngineRunner.RunSeconds(1f);
+        Assert.Equal(0, messyDone);
+        DragOver(forcepsTool, forceps._messyParent.GetChild(1).position);
+        EngineRunner.RunSeconds(2.5f);
+        Assert.Equal(1, messyDone);
+        Assert.False(forceps._messyParent.GetChild(1).gameObject.activeSelf);
+        Dump();
+        AssertNoError();
+    }
+
+    [Fact]
+    public void MissionsUnlockTheNextToolPageTheBenchAtFourAndLeadToTheMap()
+    {
+        var level = LoadLevel<SceneLevel3Manager>(3);
+        Level3CanvasController canvas = level._canvasController;
+        canvas._missionController._totalMissionCount = 5;
+        var tools = new GameObject[5];
+        for (int i = 0; i < 5; i++)
+        {
+            tools[i] = Make<RectTransform>("Tool" + i, canvas._benchTool, Vector3.zero).gameObject;
+            Make<Image>("Icon", tools[i].transform, Vector3.zero).sprite = Resources.Load<Sprite>("Level3/tool" + i);
+        }
+        canvas._arrayMissionObj = tools;
+        canvas._btnNext.gameObject.SetActive(false);
+        canvas.OnAllDone.AddListener(level.GoNextScene);
+        EngineRunner.RunSeconds(3f);
+        Assert.Equal(1f, Tint(tools[0]));
+        Assert.Equal(0.5f, Tint(tools[1]));
+
+        for (int i = 0; i < 5; i++)
+        {
+            canvas._missionController.MissionDone(tools[i]);
+            canvas.ShowToolBenchAndCheckDone();
+            EngineRunner.RunSeconds(1f);
+            if (i < 4) Assert.Equal(1f, Tint(tools[i + 1]));
+            if (i < 3) Assert.Equal(0.5f, Tint(tools[i + 2]));
+            if (i == 3) Assert.Equal(-450f, canvas._benchTool.anchoredPosition.x, 3);
+            Assert.Equal(i == 4, canvas._btnNext.gameObject.activeSelf);
+        }
+
+        canvas.OnClickNext();
+        EngineRunner.RunSeconds(6f);
+        Dump();
+        Assert.Equal(3, GameManager.Instance.PassLevelIndex);
+        Assert.Equal(4, GameManager.Instance.CurrentLevelIndex);
+        Assert.Contains("[scene] SceneMap loaded", Lines);
+        AssertNoError();
+    }
+
+    static float Tint(GameObject tool)
+    {
+        return tool.transform.Find("Icon").GetComponent<Image>().color.r;
+    }
+
+    /// <summary>Two targets with colliders side by side, at the height y, under a new parent.</summary>
+    static Transform Targets(string name, Transform face, float y)
+    {
+        var parent = Make<Transform>(name, face, new Vector3(0, y, 0));
+        for (int i = 0; i < 2; i++) Make<BoxCollider2D>(name + i, parent, new Vector3(i - 0.5f, y, 0)).size = new Vector2(0.4f, 0.4f);
+        return parent;
+    }
+
+    /// <summary>A bench tool that turns on the targets' colliders while dragged and hands each hover to the handler.</summary>
+    static CollisionTriggerTool Tool(string name, CollisionTriggerHandler handler, Transform targets)
+    {
+        var tool = Make<UGUIDrag>(name, null, new Vector3(0, -3, 0)).gameObject.AddComponent<CollisionTriggerTool>();
+        tool._arrayCollidersContainer = new[] { targets };
+        tool._isAutoInitColliders = true;
+        tool.OnHonverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
+        return tool;
+    }
+
+    /// <summary>Pulls the tool up from where it rests and drags it over the world points, one a frame.</summary>
+    static void DragOver(BaseTool tool, params Vector3[] points)
+    {
+        Vector2 rest = Screen(tool.transform.position);
+        var screen = new Vector2[points.Length + 2];
+        screen[0] = rest - new Vector2(0, 20);
+        screen[1] = rest;
+        for (int i = 0; i < points.Length; i++) screen[i + 2] = Screen(points[i]);
+        Drag(tool.gameObject, screen);
+    }
+}
