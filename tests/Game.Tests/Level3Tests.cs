@@ -72,6 +72,36 @@ public class Level3Tests : GameTest
     }
 
     [Fact]
+    public void RinsingTheWhiteFaceFoamAwayClearsTheBlackFaceAndTheToolIsDone()
+    {
+        LoadLevel<SceneLevel3Manager>(3);
+        int done = 0;
+        var whiteFace = Make<ToolWhiteFace>("WhiteFace", null, Vector3.zero);
+        whiteFace.OnToolDone = new CallbackType.UnityEventV();
+        whiteFace.OnToolDone.AddListener(() => done++);
+        whiteFace._toolDoneParticle = Make<ParticleSystem>("Shiny", whiteFace.transform, Vector3.zero);
+        whiteFace._blackFace = Make<RenderTexturePainter>("BlackFace", whiteFace.transform, Vector3.zero);
+        var foam = Make<UGUIDrag>("Foam", null, new Vector3(-1, -3, 0)).gameObject.AddComponent<BubbleTool>();
+        foam._checkData = new ScribbleCheckData { gridSize = new Vector2(40, 40) };
+        foam._checkData.checkPoints.AddRange(new[] { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) });
+        foam._bubbleContainer = Make<Transform>("Bubbles", whiteFace.transform, Vector3.zero);
+        foam._bubblePrefab = Resources.Load<Transform>("Level3/Bubble");
+        var sponge = Make<UGUIDrag>("Sponge", null, new Vector3(1, -3, 0)).gameObject.AddComponent<BubbleCleanTool>();
+        sponge.GetComponent<UGUIDrag>().triggerPos = sponge.transform;
+        sponge._bubbleTools = new[] { foam };
+        sponge._painterCanvas = new[] { whiteFace._blackFace };
+        sponge.OnCleanDone.AddListener(whiteFace.OnCleanDoneCallback);
+        EngineRunner.RunFrames(1);
+
+        DragOver(foam, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
+        Assert.Equal(2, foam.DicBubbleCount);
+        DragOver(sponge, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
+        Assert.Equal(0, foam.DicBubbleCount);
+        Assert.Equal(1, done);
+        AssertNoError();
+    }
+
+    [Fact]
     public void MissionsUnlockTheNextToolPageTheBenchAtFourAndLeadToTheMap()
     {
         var level = LoadLevel<SceneLevel3Manager>(3);
