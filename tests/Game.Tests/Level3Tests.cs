@@ -1,14 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 public class Level3Tests : GameTest
 {
-    readonly ITestOutputHelper _out;
-    public Level3Tests(ITestOutputHelper o) { _out = o; }
-    void Dump() { foreach (var l in Lines) _out.WriteLine(l); }
-
     [Fact]
     public void TheHairKeptFromLevelOneIsLoadedOnTheModel()
     {
@@ -25,11 +20,74 @@ public class Level3Tests : GameTest
         hair._arrayHairDesignPreloadItem = new[] { back };
 
         EngineRunner.RunSeconds(1f);
-        Dump();
         Assert.Equal("Hair/Back_Short_2.png", back._asset.url);
         Assert.Equal(-1f, back.transform.localPosition.y, 3);
         Assert.Equal(8, back.GetComponent<SpriteRenderer>().sprite.texture.width);
         AssertNoError();
+    }
+
+    [Fact]
+    public void TheMaskIsPaintedOnUntilFinishedThenTheShowerRinsesItOff()
+    {
+        LoadLevel<SceneLevel3Manager>(3);
+        int done = 0;
+        var painter = Make<RenderTexturePainter>("Mask", null, Vector3.zero);
+        painter.canvasWidth = painter.canvasHeight = 100;
+        var maskTool = Brush("MaskTool", -1f, painter, ScribbleTool.ScribbleType.Scribble);
+        var shower = Brush("Shower", 1f, painter, ScribbleTool.ScribbleType.Erase);
+        shower.GetComponent<Image>().raycastTarget = false;
+        var mask = maskTool.gameObject.AddComponent<ToolMask>();
+        mask._mask = painter;
+        mask._toolShower = shower;
+        mask._toolDoneParticle = Make<ParticleSystem>("Shiny", maskTool.transform, Vector3.zero);
+        mask.OnToolDone = new CallbackType.UnityEventV();
+        mask.OnToolDone.AddListener(() => done++);
+        maskTool.OnPainterFinishCallback.AddListener(p => mask.OnPaintFinish());
+        maskTool.OnToolStart.AddListener(() => mask.OnUseToolMask(true));
+        maskTool.OnToolEnd.AddListener(() => mask.OnUseToolMask(false));
+        shower.OnPainterFinishCallback.AddListener(p => mask.CleanMask());
+        shower.OnToolStart.AddListener(() => mask.OnUseToolShower(true));
+        shower.OnToolEnd.AddListener(() => mask.OnUseToolShower(false));
+        EngineRunner.RunFrames(1);
+
+        DragOver(maskTool, new Vector3(-0.3f, 0, 0));
+        Assert.Equal(0, done);
+        Assert.False(shower.GetComponent<Image>().raycastTarget);
+        DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Assert.Equal(1, done);
+        Assert.Equal(1f, Alpha(painter, 2, 98));
+        Assert.True(shower.GetComponent<Image>().raycastTarget);
+
+        DragOver(shower, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Assert.Equal(0f, Alpha(painter, 2, 98));
+        Assert.True(maskTool.GetComponent<Image>().raycastTarget);
+        DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Assert.Equal(2, done);
+        AssertNoError();
+    }
+
+    static float Alpha(RenderTexturePainter painter, int x, int y)
+    {
+        RenderTexture.active = painter.renderTexture;
+        var read = new Texture2D(painter.canvasWidth, painter.canvasHeight);
+        read.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
+        return read.GetPixels()[y * painter.canvasWidth + x].a;
+    }
+
+    /// <summary>A drag-mode scribble tool on the painter, whose checker wants both check points of the painter's area covered.</summary>
+    static ScribbleTool Brush(string name, float x, RenderTexturePainter painter, ScribbleTool.ScribbleType type)
+    {
+        var go = Make<UGUIDrag>(name, null, new Vector3(x, -3, 0)).gameObject;
+        go.AddComponent<Image>();
+        var tool = go.AddComponent<ScribbleTool>();
+        tool._scribbleMode = ScribbleTool.ScribbleMode.DragTool;
+        tool._scribbleType = type;
+        tool._arrayPainter = new[] { painter };
+        tool._painterChecker = Make<PaintCompleteChecker>(name + "Checker", painter.transform, Vector3.zero);
+        tool._painterChecker.checkData = new ScribbleCheckData { gridSize = new Vector2(20, 20) };
+        tool._painterChecker.checkData.checkPoints.AddRange(new[] { new Vector2(-0.3f, 0), new Vector2(0.3f, 0) });
+        tool._checkerTargetPercentage = 0.9f;
+        return tool;
     }
 
     [Fact]
@@ -55,8 +113,7 @@ public class Level3Tests : GameTest
         EngineRunner.RunFrames(1);
 
         DragOver(pimpleTool, pimples._pimpleParent.GetChild(0).position, pimples._pimpleParent.GetChild(1).position);
-        Assert.Equal(0, pimplesDone);
-        EngineRunner.RunSeconds(0.6f);
+        EngineRunner.RunSeconds(0.1f);
         Assert.False(pimples._pimpleParent.GetChild(1).gameObject.activeSelf);
         Assert.Equal(1, pimplesDone);
 
@@ -67,7 +124,6 @@ public class Level3Tests : GameTest
         EngineRunner.RunSeconds(2.5f);
         Assert.Equal(1, messyDone);
         Assert.False(forceps._messyParent.GetChild(1).gameObject.activeSelf);
-        Dump();
         AssertNoError();
     }
 
@@ -81,6 +137,8 @@ public class Level3Tests : GameTest
         whiteFace.OnToolDone.AddListener(() => done++);
         whiteFace._toolDoneParticle = Make<ParticleSystem>("Shiny", whiteFace.transform, Vector3.zero);
         whiteFace._blackFace = Make<RenderTexturePainter>("BlackFace", whiteFace.transform, Vector3.zero);
+        whiteFace._blackFace.canvasWidth = whiteFace._blackFace.canvasHeight = 100;
+        whiteFace._blackFace.isShowSource = true;
         var foam = Make<UGUIDrag>("Foam", null, new Vector3(-1, -3, 0)).gameObject.AddComponent<BubbleTool>();
         foam._checkData = new ScribbleCheckData { gridSize = new Vector2(40, 40) };
         foam._checkData.checkPoints.AddRange(new[] { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) });
@@ -98,6 +156,7 @@ public class Level3Tests : GameTest
         DragOver(sponge, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
         Assert.Equal(0, foam.DicBubbleCount);
         Assert.Equal(1, done);
+        Assert.Equal(0f, Alpha(whiteFace._blackFace, 2, 98));
         AssertNoError();
     }
 
@@ -133,11 +192,60 @@ public class Level3Tests : GameTest
 
         canvas.OnClickNext();
         EngineRunner.RunSeconds(6f);
-        Dump();
         Assert.Equal(3, GameManager.Instance.PassLevelIndex);
         Assert.Equal(4, GameManager.Instance.CurrentLevelIndex);
         Assert.Contains("[scene] SceneMap loaded", Lines);
         AssertNoError();
+    }
+
+    [Fact]
+    public void ASavedStyleShowsTheStyleHairInsteadOfThePartHair()
+    {
+        GameManager.Instance.HairStyleIndex = 3;
+        GameManager.Instance.SaveHairData();
+        NewGameManager();
+        WriteImage("Hair/Style_3.png", 8, 4);
+        var level = LoadLevel<SceneLevel3Manager>(3);
+        HairHandler hair = level._canvasController._hairHandler;
+        hair._hairStylePreloadItem._asset = new ResManager.Asset("Hair/Style_{0}.png");
+        SpriteRenderer style = hair._hairStylePreloadItem.GetComponent<SpriteRenderer>();
+        style.enabled = false;
+        var back = Make<ResPreloadKit>("Back", hair.transform, Vector3.zero);
+        back._asset = new ResManager.Asset("Hair/{0}_{1}_{2}.png");
+        hair._arrayHairDesignPreloadItem = new[] { back };
+        back.gameObject.AddComponent<SpriteRenderer>();
+
+        EngineRunner.RunSeconds(1f);
+        Assert.True(style.enabled);
+        Assert.Equal(8, style.sprite.texture.width);
+        Assert.False(back.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal("Hair/{0}_{1}_{2}.png", back._asset.url);
+    }
+
+    [Fact]
+    public void TheBenchPagesOnlyTowardsTheOtherPageAndBlocksTouchWhileItMoves()
+    {
+        Level3CanvasController canvas = LoadLevel<SceneLevel3Manager>(3)._canvasController;
+        canvas._blockView.SetActive(false);
+        EngineRunner.RunSeconds(3f);
+        canvas.OnClickBenchLeft();
+        Assert.False(canvas._blockView.activeSelf);
+        Assert.True(canvas._btnBenchRight.activeSelf);
+
+        canvas.OnClickBenchRight();
+        Assert.True(canvas._blockView.activeSelf);
+        EngineRunner.RunSeconds(0.6f);
+        Assert.Equal(-450f, canvas._benchTool.anchoredPosition.x, 3);
+        Assert.False(canvas._blockView.activeSelf);
+        Assert.False(canvas._btnBenchRight.activeSelf);
+        canvas.OnClickBenchRight();
+        Assert.False(canvas._blockView.activeSelf);
+
+        canvas.OnClickBenchLeft();
+        EngineRunner.RunSeconds(0.6f);
+        Assert.Equal(0f, canvas._benchTool.anchoredPosition.x, 3);
+        Assert.True(canvas._btnBenchRight.activeSelf);
+        Assert.False(canvas._btnBenchLeft.activeSelf);
     }
 
     static float Tint(GameObject tool)
@@ -163,7 +271,7 @@ public class Level3Tests : GameTest
         return tool;
     }
 
-    /// <summary>Pulls the tool up from where it rests and drags it over the world points, one a frame.</summary>
+    /// <summary>Pulls the tool up from where it rests, drags it over the world points, one a frame, and lets it go back.</summary>
     static void DragOver(BaseTool tool, params Vector3[] points)
     {
         Vector2 rest = Screen(tool.transform.position);
@@ -172,5 +280,6 @@ public class Level3Tests : GameTest
         screen[1] = rest;
         for (int i = 0; i < points.Length; i++) screen[i + 2] = Screen(points[i]);
         Drag(tool.gameObject, screen);
+        EngineRunner.RunSeconds(0.5f);
     }
 }
