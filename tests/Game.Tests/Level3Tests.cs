@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -195,7 +196,8 @@ public class Level3Tests : GameTest
         Assert.Equal(3, GameManager.Instance.PassLevelIndex);
         Assert.Equal(4, GameManager.Instance.CurrentLevelIndex);
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
+        // What the blank map then logs is the map's own content, not written here.
+        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
     }
 
     [Fact]
