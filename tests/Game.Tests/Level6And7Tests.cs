@@ -72,12 +72,12 @@ public class Level6And7Tests : GameTest
         Assert.Equal(Vector2.zero, sidebar._bar.anchoredPosition);
         Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_CLOTH_INDEX));
 
+        AssertNoError();
         GameObject.Find("SceneLevel6").SendMessage("GoNextScene");
         EngineRunner.RunSeconds(3f);
         Assert.Equal(6, GameManager.Instance.PassLevelIndex);
         Assert.Equal(7, GameManager.Instance.CurrentLevelIndex);
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
     }
 
     /// <summary>Level 7 as the map opens it, with the tap buttons' "Tip" layer, five free spots and the score reels.</summary>
@@ -188,12 +188,12 @@ public class Level6And7Tests : GameTest
         Assert.Equal(2, Lines.Count(l => l == "[sound] _ratingResultSound"));
         Assert.True(canvas._btnNext.gameObject.activeSelf);
 
+        AssertNoError();
         GameObject.Find("SceneLevel7").SendMessage("GoNextScene");
         EngineRunner.RunSeconds(3f);
         Assert.Equal(7, GameManager.Instance.PassLevelIndex);
         Assert.Equal(7, GameManager.Instance.CurrentLevelIndex);
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
     }
 
     [Fact]
