@@ -101,6 +101,7 @@ public class MissionController : MonoBehaviour
 		
 		_listDoneObj.Add(doneObjName);
 		++_currentMissionDone;
+		UpdateProgress();
 		
 		if (_arrayMilestone != null && _arrayMilestone.Length > 0)
 		{

@@ -277,7 +277,7 @@ public class ToolDye : MonoBehaviour
 
     string GetImagePath(string hairParentPartName, string hairPartName, int index)
     {
-        return string.Format(_formatImage, hairParentPartName, hairPartName, _targetImageIndex);
+        return string.Format(_formatImage, hairParentPartName, hairPartName, index);
     }
 
 

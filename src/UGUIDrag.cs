@@ -99,7 +99,14 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
             OnDragAction(this, eventData);
         }
-        if (sendHoverEvent)
+    }
+
+    /// <summary>
+    /// Hover is checked every frame of a drag, so a tool held still over a target keeps reporting it.
+    /// </summary>
+    void Update()
+    {
+        if (_isDragging && sendHoverEvent)
         {
             SendHoverEvent();
         }
