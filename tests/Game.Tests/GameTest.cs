@@ -112,6 +112,20 @@ public abstract class GameTest : IDisposable
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
+    /// <summary>
+    /// Like Make, for content whose own fields the test leaves as the scene's blank content: the object
+    /// answers GetComponent for a component it lacks with a new one, its serialized fields filled with
+    /// blank placeholders.
+    /// </summary>
+    protected static T MakeBlank<T>(string name, Transform parent, Vector3 position) where T : Component
+    {
+        RectTransform rect = UnityEngine.Object.Instantiate(Resources.Load<RectTransform>(name));
+        rect.gameObject.name = name;
+        if (parent != null) rect.SetParent(parent);
+        rect.position = position;
+        return rect.GetComponent<T>();
+    }
+
     /// <summary>Where a world point shows on the screen.</summary>
     protected static Vector2 Screen(Vector3 world)
     {
