@@ -115,17 +115,17 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Like Make, for content whose own fields the test leaves as the scene's blank content: the object
-    /// answers GetComponent for a component it lacks with a new one, its serialized fields filled with
-    /// blank placeholders.
+    /// Like Make, for content whose own fields the test leaves as the scene's blank content: a copy of a
+    /// blank prefab holding T, which starts on the next frame. The copy answers GetComponent for a
+    /// component it lacks with a new blank one, as a loaded scene's content does.
     /// </summary>
     protected static T MakeBlank<T>(string name, Transform parent, Vector3 position) where T : Component
     {
-        RectTransform rect = UnityEngine.Object.Instantiate(Resources.Load<RectTransform>(name));
-        rect.gameObject.name = name;
-        if (parent != null) rect.SetParent(parent);
-        rect.position = position;
-        return rect.GetComponent<T>();
+        T component = UnityEngine.Object.Instantiate(Resources.Load<T>(name));
+        component.gameObject.name = name;
+        if (parent != null) component.transform.SetParent(parent);
+        component.transform.position = position;
+        return component;
     }
 
     /// <summary>Where a world point shows on the screen.</summary>

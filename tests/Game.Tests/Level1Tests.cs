@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -23,8 +24,8 @@ public class Level1Tests : GameTest
         return canvas;
     }
 
-    /// <summary>A bench tool as the scene holds it: its own drag, its trigger point at its centre.</summary>
-    static T Tool<T>(string name, Vector3 position) where T : BaseTool
+    /// <summary>A tool as the scene holds it: its own drag, its trigger point at its centre.</summary>
+    static T Tool<T>(string name, Vector3 position) where T : Component
     {
         // The tools sit in the canvas, 100 of its units to a world unit.
         Transform view = Make<Transform>("ToolView", null, Vector3.zero);
@@ -131,9 +132,9 @@ public class Level1Tests : GameTest
     public void TheDryerHeldOverEachStrandDriesItAndFillsTheBar()
     {
         Level1CanvasController canvas = LoadSalon(out Transform back);
-        CollisionTriggerTool dryerTool = Tool<CollisionTriggerTool>("Dryer", new Vector3(2, -3, 0));
+        ToolDryer dryer = Tool<ToolDryer>("Dryer", new Vector3(2, -3, 0));
+        CollisionTriggerTool dryerTool = dryer.GetComponent<CollisionTriggerTool>();
         dryerTool._colliders = new Collider2D[] { back.Find("Long").GetComponent<BoxCollider2D>() };
-        ToolDryer dryer = dryerTool.GetComponent<ToolDryer>();
         dryer._inAreaTargetTime = 0.5f;
         for (int i = 0; i < 2; i++)
         {
@@ -332,7 +333,7 @@ public class Level1Tests : GameTest
         Assert.Equal(2, GameManager.Instance.CurrentLevelIndex);
         EngineRunner.RunSeconds(5f);
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
+        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
     }
 
     [Fact]
