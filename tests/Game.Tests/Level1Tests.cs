@@ -9,9 +9,9 @@ public class Level1Tests : GameTest
 {
     /// <summary>
     /// The hair salon as the program loads it, with the model's Back hair part: its three lengths,
-    /// each a sprite with a collider, only showing one active.
+    /// each a sprite with a collider, Long showing.
     /// </summary>
-    static Level1CanvasController LoadSalon(out Transform back, string showing = "Long")
+    static Level1CanvasController LoadSalon(out Transform back)
     {
         Level1CanvasController canvas = LoadLevel<SceneLevel1Manager>(1)._canvasController;
         Transform hair = Make<Transform>("Hair", null, new Vector3(0, 1, 0));
@@ -19,7 +19,7 @@ public class Level1Tests : GameTest
         foreach (string length in new[] { "Short", "Middle", "Long" })
         {
             Make<SpriteRenderer>(length, back, new Vector3(0, 1, 0)).gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
-            back.Find(length).gameObject.SetActive(length == showing);
+            back.Find(length).gameObject.SetActive(length == "Long");
         }
         return canvas;
     }
