@@ -114,6 +114,20 @@ public abstract class GameTest : IDisposable
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
+    /// <summary>
+    /// Like Make, for content whose own fields the test leaves as the scene's blank content: a copy of a
+    /// blank prefab holding T, which starts on the next frame. The copy answers GetComponent for a
+    /// component it lacks with a new blank one, as a loaded scene's content does.
+    /// </summary>
+    protected static T MakeBlank<T>(string name, Transform parent, Vector3 position) where T : Component
+    {
+        T component = UnityEngine.Object.Instantiate(Resources.Load<T>(name));
+        component.gameObject.name = name;
+        if (parent != null) component.transform.SetParent(parent);
+        component.transform.position = position;
+        return component;
+    }
+
     /// <summary>Where a world point shows on the screen.</summary>
     protected static Vector2 Screen(Vector3 world)
     {
