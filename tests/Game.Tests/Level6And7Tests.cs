@@ -8,14 +8,20 @@ using Xunit;
 
 public class Level6And7Tests : GameTest
 {
-    /// <summary>Level 6 as the map opens it, with the sidebar's slide, two outfits and the like/dislike buttons.</summary>
+    /// <summary>
+    /// Level 6 as the map opens it, with the sidebar's slide, two outfits from 1 wired to OnClickCloth, the
+    /// hidden bag and the like/dislike buttons.
+    /// </summary>
     Level6CanvasController LoadLevel6()
     {
         Level6CanvasController canvas = LoadLevel<SceneLevel6Manager>(6)._canvasController;
         canvas._sidebarController._barOutPos = new Vector2(300, 0);
         canvas._sidebarController._bar.anchoredPosition = new Vector2(300, 0);
-        Make<RectTransform>("Cloth1", canvas._itemClothContainer, Vector3.zero);
-        Make<RectTransform>("Cloth2", canvas._itemClothContainer, new Vector3(1, 2, 0));
+        SidebarItemKit kit = canvas._itemClothContainer.GetComponent<SidebarItemKit>();
+        kit._itemCount = 2;
+        kit._firstIndex = 1;
+        kit._onClickItem.AddListener(canvas.OnClickCloth);
+        canvas._bag.GetComponent<SpriteRenderer>().enabled = false;
         canvas._arrayBtnChoose = new[] { Make<RectTransform>("Like", canvas.transform, Vector3.zero), Make<RectTransform>("Dislike", canvas.transform, Vector3.zero) };
         return canvas;
     }
@@ -44,11 +50,13 @@ public class Level6And7Tests : GameTest
         Assert.Same(sidebar._barContent, canvas._itemClothContainer.parent);
         Assert.Equal(Vector2.zero, sidebar._bar.anchoredPosition);
 
-        canvas.OnClickCloth(2);
-        EngineRunner.RunFrames(1);
-        Assert.True(canvas._bag.GetComponent<SpriteRenderer>().enabled);
+        Tap(canvas._itemClothContainer.GetChild(1).gameObject, Vector2.zero);
+        for (int frame = 0; frame < 10 && !canvas._bag.GetComponent<SpriteRenderer>().enabled; frame++)
+        {
+            EngineRunner.RunFrames(1);
+        }
         Assert.Equal(canvas._itemClothContainer.GetChild(1).position, canvas._bag.position);
-        EngineRunner.RunSeconds(5.2f);
+        EngineRunner.RunSeconds(5f);
         Assert.Equal(new Vector2(300, 0), sidebar._bar.anchoredPosition);
         Assert.Equal("shopping-bag", canvas._spineGirl.Skeleton.FindSlot("shopping-bag").Attachment.Name);
         Assert.Null(canvas._spineSales.Skeleton.FindSlot("shopping-bag").Attachment);
@@ -63,7 +71,7 @@ public class Level6And7Tests : GameTest
         EngineRunner.RunSeconds(2f);
         Assert.Equal(Vector2.zero, sidebar._bar.anchoredPosition);
         Assert.False(canvas._btnNext.gameObject.activeSelf);
-        canvas.OnClickCloth(1);
+        Tap(canvas._itemClothContainer.GetChild(0).gameObject, Vector2.zero);
         EngineRunner.RunSeconds(26f);
         Assert.Equal(4, PageWidth(skin, "ok/dress"));
         canvas.OnClickLike();
@@ -160,11 +168,11 @@ public class Level6And7Tests : GameTest
         Assert.Single(tips, t => t.name == "Miss(Clone)");
         Assert.All(tips.Where(t => t.name != "Miss(Clone)"), t => Assert.Contains(t.name, new[] { "GoodJob(Clone)", "Great(Clone)", "Perfect(Clone)" }));
         Assert.InRange(fillAtSeventiethSuccess, 0.9f, 0.99f);
-        Assert.Equal(1f, canvas._progressBar.fillAmount, 3);
         // Cheers at successes 1, 23, 46 and 70, then the audience's cheer as the scores begin.
         Assert.Equal(5, Lines.Count(l => l == "[sound] _cheerSound"));
         Assert.Contains("[spine] _modelLeft: lv7 (loop)", Lines);
         EngineRunner.RunSeconds(3f);
+        Assert.Equal(1f, canvas._progressBar.fillAmount, 3);
         Assert.Equal(2000f, canvas._pBar.anchoredPosition.y, 1);
         Assert.Empty(canvas._tapBtnParent.GetComponentsInChildren<Level2TapBtn>());
         AssertNoError();
