@@ -1,0 +1,217 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Level 5 as the map loads it, behind the bought lock. The hand with its five nails and the bench tools
+/// are scene content that is not written: they are set up here as the scene holds them, with the tools'
+/// events wired as the scene wires them (each step's done event marks its mission and shows the bench).
+/// </summary>
+public class Level5Tests : GameTest
+{
+    readonly Level5CanvasController _canvas;
+    readonly Transform _hand;
+    readonly Transform[] _nails = new Transform[5];
+    readonly GameObject[] _missions = new GameObject[6];
+    readonly ToolWax _wax;
+    readonly ToolCream _cream;
+    readonly ToolPaper _paper;
+    readonly ToolNailfile _file;
+    readonly ToolOil _oil;
+
+    public Level5Tests()
+    {
+        SceneLevel5Manager scene = LoadLevel<SceneLevel5Manager>(5);
+        _canvas = scene._canvasController;
+        _canvas._missionController._totalMissionCount = 6;
+        _hand = Make<Transform>("Hand", null, Vector3.zero);
+        for (int i = 0; i < 5; i++)
+        {
+            _nails[i] = Nail(i);
+        }
+        _canvas._arrayNail = _nails;
+        Transform bench = Make<Transform>("Bench", null, new Vector3(0, -4, 0));
+
+        // The wax slot holds its background, the cream tool and the paper tool.
+        _wax = Mission<ToolWax>(0, "ToolWax", bench);
+        Make<Image>("Background", _wax.transform, _wax.transform.position);
+        _cream = Tool<ToolCream>("ToolCream", _wax.transform, new Vector3(-3, -4, 0), Area("CreamArea"));
+        _cream._conditionType = CollisionTriggerHandler.ConditionType.IN_AREA_TIME;
+        _cream._inAreaTargetTime = 0.3f;
+        _cream._targetCream = Make<SpriteRenderer>("Cream", _hand, Vector3.zero);
+        _cream._targetCream.color = new Color(1, 1, 1, 0);
+        _paper = Tool<ToolPaper>("ToolPaper", _wax.transform, new Vector3(-2.5f, -4, 0), Area("WaxArea"));
+        _paper._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
+        _paper._targetPaper = Make<Image>("Paper", _hand, Vector3.zero).rectTransform;
+        for (int i = 1; i <= 3; i++)
+        {
+            Make<Image>("Step " + i, _paper._targetPaper, Vector3.zero).enabled = i == 1;
+        }
+        _paper._targetPaper.gameObject.SetActive(false);
+        _paper._toolWax = _wax;
+        _paper._cream = _cream._targetCream.gameObject;
+        _wax._toolCream = _cream;
+        _wax._toolPaper = _paper;
+        _cream.OnActionDone.AddListener(_wax.OnCreamDone);
+        Done(_paper.OnActionDone, 0);
+
+        _file = Tool<ToolNailfile>("ToolNailfile", bench, new Vector3(-1, -4, 0), Part(0, "Broken"), Part(2, "Broken"));
+        _missions[1] = _file.gameObject;
+        _file._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
+        _file._arrayTarget = new[] { _nails[0].gameObject, _nails[2].gameObject };
+        _file._targetView = Make<RectTransform>("FileView", null, Vector3.zero);
+        _file._arrayTargetPos = new[] { Make<RectTransform>("Pos1", null, Vector3.zero), Make<RectTransform>("Pos2", null, Vector3.zero) };
+        _file._nailPieceParticle = Make<Particle2DSystem>("NailPiece", _hand, Vector3.zero);
+        Done(_file.OnActionDone, 1);
+
+        _oil = Tool<ToolOil>("ToolOil", bench, new Vector3(0, -4, 0), Part(0, "Oil"), Part(1, "Oil"));
+        _missions[2] = _oil.gameObject;
+        _oil._conditionType = CollisionTriggerHandler.ConditionType.IN_AREA_TIME;
+        _oil._inAreaTargetTime = 0.2f;
+        _oil._arrayTarget = new[] { _nails[0].gameObject, _nails[1].gameObject };
+        Done(_oil.OnActionDone, 2);
+
+        Mission<Image>(3, "ToolNailType", bench);
+        Mission<Image>(4, "ToolNailDesign", bench);
+        Mission<Image>(5, "ToolHand", bench);
+        _canvas._arrayMissionObj = _missions;
+
+        // The finger entries of the nail art, each with its bouncing tip.
+        RectTransform entry = Make<RectTransform>("NailDesignEntry", null, new Vector3(0, 3.5f, 0));
+        for (int i = 0; i < 5; i++)
+        {
+            Make<Image>("Tip", Make<Image>("Nail" + (i + 1), entry, entry.position).transform, entry.position);
+        }
+        _canvas._toolNailType._nailDesignEntry = _canvas._toolNailDesign._nailDesignEntry = entry;
+        EngineRunner.RunSeconds(3f);
+    }
+
+    /// <summary>A nail: broken and oily sprites with their colliders, its sparkle, and the design it gets.</summary>
+    Transform Nail(int i)
+    {
+        Transform nail = Make<Transform>("Nail" + (i + 1), _hand, new Vector3(i - 2f, 2f, 0));
+        Make<BoxCollider2D>("Broken", nail, nail.position).gameObject.AddComponent<SpriteRenderer>();
+        Make<BoxCollider2D>("Oil", nail, nail.position).gameObject.AddComponent<SpriteRenderer>();
+        Make<ParticleSystem>("NailDone", nail, nail.position);
+        Transform design = Make<SpriteMask>("Design", nail, nail.position).transform;
+        foreach (string part in new[] { "Base", "Highlight", "TempColor", "Pattern" })
+        {
+            Make<SpriteRenderer>(part, design, nail.position);
+        }
+        RenderTexturePainter painter = Make<RenderTexturePainter>("Color", design, nail.position);
+        painter.canvasWidth = painter.canvasHeight = 80;
+        Make<Transform>("Decoration", design, nail.position);
+        Make<BoxCollider2D>("MaskArea", design, nail.position);
+        return nail;
+    }
+
+    Collider2D Part(int nail, string name)
+    {
+        return _nails[nail].Find(name).GetComponent<Collider2D>();
+    }
+
+    Collider2D Area(string name)
+    {
+        BoxCollider2D area = Make<BoxCollider2D>(name, _hand, new Vector3(0, 0.5f, 0));
+        area.gameObject.AddComponent<SpriteRenderer>();
+        return area;
+    }
+
+    /// <summary>A bench slot that the mission order locks: an image with its lock.</summary>
+    T Mission<T>(int index, string name, Transform bench) where T : Component
+    {
+        Image image = Make<Image>(name, bench, bench.position + new Vector3(index - 2.5f, 0, 0));
+        image.gameObject.AddComponent<LockItemKit>();
+        _missions[index] = image.gameObject;
+        return image.GetComponent<T>() ?? image.gameObject.AddComponent<T>();
+    }
+
+    /// <summary>A bench tool dragged onto its target colliders, its hover wired to its own handler T.</summary>
+    T Tool<T>(string name, Transform parent, Vector3 position, params Collider2D[] targets) where T : CollisionTriggerHandler
+    {
+        Image image = Make<Image>(name, parent, position);
+        image.gameObject.AddComponent<UGUIDrag>();
+        image.gameObject.AddComponent<LockItemKit>();
+        CollisionTriggerTool tool = image.gameObject.AddComponent<CollisionTriggerTool>();
+        tool._colliders = targets;
+        T handler = image.gameObject.AddComponent<T>();
+        tool.OnHonverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
+        return handler;
+    }
+
+    void Done(UnityEvent done, int mission)
+    {
+        done.AddListener(() =>
+        {
+            _canvas._missionController.MissionDone(_missions[mission]);
+            _canvas.ShowToolBenchAndCheckDone();
+        });
+    }
+
+    /// <summary>The finger picks the tool up with an upward pull and holds it over the world point.</summary>
+    static void DragTo(Component tool, Vector3 target, int holdFrames)
+    {
+        Vector2 from = Screen(tool.transform.position);
+        var points = new List<Vector2> { from, from + new Vector2(0, 20) };
+        points.AddRange(Enumerable.Repeat(Screen(target) + new Vector2(0, 20), holdFrames));
+        Drag(tool.gameObject, points.ToArray());
+    }
+
+    [Fact]
+    public void CreamHeldInThreeStepsThenWaxPaperDroppedAndPeeledOff()
+    {
+        Vector2 creamSlot = _cream.GetComponent<RectTransform>().anchoredPosition;
+        for (int step = 1; step <= 3; step++)
+        {
+            Assert.False(_cream.IsDone);
+            DragTo(_cream, new Vector3(0, 0.5f, 0), 12);
+            EngineRunner.RunSeconds(0.5f);
+        }
+        Assert.Equal(1f, _cream._targetCream.color.a);
+        Assert.True(_cream.IsDone);
+        Assert.Equal(creamSlot, _paper.GetComponent<RectTransform>().anchoredPosition);
+
+        DragTo(_paper, new Vector3(0, 0.5f, 0), 3);
+        EngineRunner.RunSeconds(3f);
+        Assert.True(_paper._targetPaper.gameObject.activeSelf);
+        Assert.False(_cream._targetCream.gameObject.activeSelf);
+
+        _paper.OnClickPaper(_paper._targetPaper);
+        EngineRunner.RunSeconds(2f);
+        Assert.False(_paper._targetPaper.gameObject.activeSelf);
+        Assert.True(_paper.IsDone);
+        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void EachBrokenNailFiledThenEachNailOiledUntilTheLastEndsTheStep()
+    {
+        int filedOne = 0, oiledOne = 0;
+        _file.OnActionDoneOne.AddListener(() => filedOne++);
+        _oil.OnActionDoneOne.AddListener(() => oiledOne++);
+        DragTo(_file, _nails[0].position, 3);
+        EngineRunner.RunSeconds(4f);
+        Assert.False(_nails[0].Find("Broken").GetComponent<SpriteRenderer>().enabled);
+        Assert.True(_nails[0].Find("Design/Base").GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(1, filedOne);
+        Assert.Equal(0, _canvas._missionController._currentMissionDone);
+        DragTo(_file, _nails[2].position, 3);
+        EngineRunner.RunSeconds(4f);
+        Assert.Equal(1, filedOne);
+        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+
+        DragTo(_oil, _nails[0].position, 60);
+        EngineRunner.RunSeconds(1f);
+        Assert.False(_nails[0].Find("Oil").gameObject.activeSelf);
+        Assert.Equal(1, oiledOne);
+        DragTo(_oil, _nails[1].position, 60);
+        EngineRunner.RunSeconds(1f);
+        Assert.False(_nails[1].Find("Oil").gameObject.activeSelf);
+        Assert.Equal(2, _canvas._missionController._currentMissionDone);
+        AssertNoError();
+    }
+}
