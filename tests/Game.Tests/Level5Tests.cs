@@ -27,6 +27,9 @@ public class Level5Tests : GameTest
         SceneLevel5Manager scene = LoadLevel<SceneLevel5Manager>(5);
         _canvas = scene._canvasController;
         _canvas._missionController._totalMissionCount = 6;
+        _canvas._missionController._progress.rectTransform.sizeDelta = new Vector2(4f, 0.3f);
+        _canvas._missionController._progress.transform.position = new Vector3(0, 4.8f, 0);
+        _canvas._btnNext.gameObject.SetActive(false);
         _hand = Make<Transform>("Hand", null, Vector3.zero);
         for (int i = 0; i < 5; i++)
         {
@@ -37,7 +40,7 @@ public class Level5Tests : GameTest
 
         // The wax slot holds its background, the cream tool and the paper tool.
         _wax = Mission<ToolWax>(0, "ToolWax", bench);
-        Make<Image>("Background", _wax.transform, _wax.transform.position);
+        Ui("Background", _wax.transform, _wax.transform.position);
         _cream = Tool<ToolCream>("ToolCream", _wax.transform, new Vector3(-3, -4, 0), Area("CreamArea"));
         _cream._conditionType = CollisionTriggerHandler.ConditionType.IN_AREA_TIME;
         _cream._inAreaTargetTime = 0.3f;
@@ -45,10 +48,10 @@ public class Level5Tests : GameTest
         _cream._targetCream.color = new Color(1, 1, 1, 0);
         _paper = Tool<ToolPaper>("ToolPaper", _wax.transform, new Vector3(-2.5f, -4, 0), Area("WaxArea"));
         _paper._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
-        _paper._targetPaper = Make<Image>("Paper", _hand, Vector3.zero).rectTransform;
+        _paper._targetPaper = Ui("Paper", _hand, Vector3.zero).rectTransform;
         for (int i = 1; i <= 3; i++)
         {
-            Make<Image>("Step " + i, _paper._targetPaper, Vector3.zero).enabled = i == 1;
+            Ui("Step " + i, _paper._targetPaper, Vector3.zero).enabled = i == 1;
         }
         _paper._targetPaper.gameObject.SetActive(false);
         _paper._toolWax = _wax;
@@ -83,9 +86,12 @@ public class Level5Tests : GameTest
         RectTransform entry = Make<RectTransform>("NailDesignEntry", null, new Vector3(0, 3.5f, 0));
         for (int i = 0; i < 5; i++)
         {
-            Make<Image>("Tip", Make<Image>("Nail" + (i + 1), entry, entry.position).transform, entry.position);
+            Ui("Tip", Ui("Nail" + (i + 1), entry, entry.position).transform, entry.position);
         }
         _canvas._toolNailType._nailDesignEntry = _canvas._toolNailDesign._nailDesignEntry = entry;
+        Done(_canvas._toolNailType.OnDone, 3);
+        Done(_canvas._toolNailDesign.OnDone, 4);
+        Done(_canvas._toolHand.OnDone, 5);
         EngineRunner.RunSeconds(3f);
     }
 
@@ -102,10 +108,18 @@ public class Level5Tests : GameTest
             Make<SpriteRenderer>(part, design, nail.position);
         }
         RenderTexturePainter painter = Make<RenderTexturePainter>("Color", design, nail.position);
-        painter.canvasWidth = painter.canvasHeight = 80;
+        painter.canvasWidth = painter.canvasHeight = 200;
         Make<Transform>("Decoration", design, nail.position);
         Make<BoxCollider2D>("MaskArea", design, nail.position);
         return nail;
+    }
+
+    /// <summary>A piece of the UI, sized in the world units that the stand-in's UI lives in.</summary>
+    static Image Ui(string name, Transform parent, Vector3 position)
+    {
+        Image image = Make<Image>(name, parent, position);
+        image.rectTransform.sizeDelta = new Vector2(0.8f, 0.8f);
+        return image;
     }
 
     Collider2D Part(int nail, string name)
@@ -123,7 +137,7 @@ public class Level5Tests : GameTest
     /// <summary>A bench slot that the mission order locks: an image with its lock.</summary>
     T Mission<T>(int index, string name, Transform bench) where T : Component
     {
-        Image image = Make<Image>(name, bench, bench.position + new Vector3(index - 2.5f, 0, 0));
+        Image image = Ui(name, bench, bench.position + new Vector3(index - 2.5f, 0, 0));
         image.gameObject.AddComponent<LockItemKit>();
         _missions[index] = image.gameObject;
         return image.GetComponent<T>() ?? image.gameObject.AddComponent<T>();
@@ -132,7 +146,7 @@ public class Level5Tests : GameTest
     /// <summary>A bench tool dragged onto its target colliders, its hover wired to its own handler T.</summary>
     T Tool<T>(string name, Transform parent, Vector3 position, params Collider2D[] targets) where T : CollisionTriggerHandler
     {
-        Image image = Make<Image>(name, parent, position);
+        Image image = Ui(name, parent, position);
         image.gameObject.AddComponent<UGUIDrag>();
         image.gameObject.AddComponent<LockItemKit>();
         CollisionTriggerTool tool = image.gameObject.AddComponent<CollisionTriggerTool>();
@@ -213,5 +227,170 @@ public class Level5Tests : GameTest
         Assert.False(_nails[1].Find("Oil").gameObject.activeSelf);
         Assert.Equal(2, _canvas._missionController._currentMissionDone);
         AssertNoError();
+    }
+
+    [Fact]
+    public void AShapePickedChangesTheNailsMasksAndClosingTheBarEndsTheStep()
+    {
+        ToolNailType type = _canvas._toolNailType;
+        Transform[] designs = _nails.Select(n => n.Find("Design")).ToArray();
+        Material[] shapes = { new Material(null), new Material(null) };
+        type._nail1 = designs[0];
+        type._nail2 = designs[1];
+        type._nail3 = designs[2];
+        type._nail4 = designs[3];
+        type._nail5 = designs[4];
+        type._arrayNail1Material = type._arrayNail2Material = type._arrayNail3Material = type._arrayNail4Material = shapes;
+        type._arrayMaskTexture = new Texture[] { new Texture2D(8, 8), new Texture2D(8, 8) };
+
+        type.OnClickType(2);
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Same(shapes[1], designs[i].GetComponent<SpriteMask>().maskMaterials[0]);
+            Assert.Same(shapes[1], designs[i].Find("Pattern").GetComponent<SpriteRenderer>().material);
+        }
+        Assert.Null(designs[4].GetComponent<SpriteMask>().maskMaterials[0]);
+        Assert.Contains("[sound] " + GameResPath.SFX_SHINY, Lines);
+
+        type.SetShowBenchBar(false);
+        EngineRunner.RunSeconds(1f);
+        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        AssertNoError();
+    }
+
+    /// <summary>What the finger paints on the canvas, read back as the game reads it.</summary>
+    static Color Pixel(RenderTexturePainter painter, int x, int y)
+    {
+        RenderTexture.active = painter.renderTexture;
+        var read = new Texture2D(painter.canvasWidth, painter.canvasHeight);
+        read.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
+        RenderTexture.active = null;
+        return read.GetPixels()[y * painter.canvasWidth + x];
+    }
+
+    /// <summary>A finger stroke across the painter, from one of its local points to another.</summary>
+    static void Stroke(RenderTexturePainter painter, Vector3 from, Vector3 to)
+    {
+        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(from)), true);
+        EngineRunner.RunFrames(1);
+        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(to)), true);
+        EngineRunner.RunFrames(1);
+        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(to)), false);
+        EngineRunner.RunFrames(1);
+    }
+
+    [Fact]
+    public void AFingerPickedZoomsInTakesColourAndPatternAndApplyAllCopiesItToEveryNail()
+    {
+        ToolNailDesign design = _canvas._toolNailDesign;
+        design._arrayNail = _nails;
+        design._hand = _hand;
+        Make<RectTransform>("Area", design._coverNail.transform, Vector3.zero);
+        Make<RectTransform>("Frame", design._coverNail.transform, Vector3.zero);
+        design._toolColor = Ui("ToolNailColor", null, new Vector3(3, -4, 0)).gameObject.AddComponent<ToolNailColor>();
+        design._toolColor.gameObject.AddComponent<ScribbleTool>()._arrayPainter = new RenderTexturePainter[1];
+        WriteImage("Pattern/2.png", 4, 4);
+        design._toolPattern._formatImage = "Pattern/{0}.png";
+        RenderTexturePainter painter = _nails[1].Find("Design/Color").GetComponent<RenderTexturePainter>();
+
+        design.OnSelectFinger(2);
+        EngineRunner.RunSeconds(2f);
+        Assert.Equal(new Vector3(5.3f, 5.3f, 1f), _hand.localScale);
+        Assert.True(design._finger1.enabled);
+        Assert.Same(painter, design._toolColor._painter);
+
+        design._toolColor.OnChangeColor(1);
+        Stroke(painter, new Vector3(-0.3f, 0.6f, 0), new Vector3(0.3f, 0.6f, 0));
+        Assert.Equal(1f, Pixel(painter, 100, 160).a);
+        design._toolColor.OnChangeColor(0);
+        Assert.Equal(0f, Pixel(painter, 100, 160).a);
+        design._toolColor.OnChangeColor(2);
+        Stroke(painter, new Vector3(-0.3f, -0.6f, 0), new Vector3(0.3f, -0.6f, 0));
+        Assert.Equal(design._toolColor._arrayColor[0], Pixel(painter, 100, 40));
+
+        design.ShowPatternSidebar();
+        design._toolPattern.OnClickSidebarItem(2);
+        EngineRunner.RunSeconds(0.5f);
+        Sprite pattern = _nails[1].Find("Design/Pattern").GetComponent<SpriteRenderer>().sprite;
+        Assert.NotNull(pattern);
+
+        design.OnClickApplyAll();
+        EngineRunner.RunSeconds(2f);
+        foreach (int i in new[] { 0, 2, 3, 4 })
+        {
+            Assert.Same(pattern, _nails[i].Find("Design/Pattern").GetComponent<SpriteRenderer>().sprite);
+            Texture2D copied = _nails[i].Find("Design/TempColor").GetComponent<SpriteRenderer>().sprite.texture;
+            Assert.Equal(design._toolColor._arrayColor[0], copied.GetPixels()[40 * copied.width + 100]);
+        }
+        Assert.Equal(Vector3.one, _hand.localScale);
+        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+
+        design.OnSelectFinger(5);
+        EngineRunner.RunSeconds(2f);
+        Assert.True(design._finger2.enabled);
+        design.OnClickClose();
+        EngineRunner.RunSeconds(2f);
+        Assert.Equal(Vector3.one, _hand.localScale);
+        Assert.True(design._smallHand.enabled);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void ARingPickedShowsOnItsFingerAndZeroHidesThemAll()
+    {
+        ToolHand hand = _canvas._toolHand;
+        ToolRing ring = Make<ToolRing>("ToolRing", null, Vector3.zero);
+        SpriteRenderer[] rings = _nails.Select(n => Make<SpriteRenderer>("Ring", n, n.position)).ToArray();
+        ring._fingerRing1 = rings[0];
+        ring._fingerRing2 = rings[1];
+        ring._fingerRing3 = rings[2];
+        ring._fingerRing4 = rings[3];
+        ring._fingerRing5 = rings[4];
+        ring._particleChange = new GameObject("RingChange");
+        WriteImage("Ring/3.png", 4, 4);
+        ring._formatImage = System.IO.Path.Combine(DataPath, "StreamingAssets", "Ring/{0}.png");
+        int changed = 0;
+        ring.OnTriggerChangeDone.AddListener(i => changed = i);
+
+        hand.ShowRingSidebar();
+        ring.OnClickSidebarItem(3);
+        EngineRunner.RunSeconds(0.5f);
+        Assert.True(rings[1].enabled);
+        Assert.NotNull(rings[1].sprite);
+        Assert.Equal(3, changed);
+        ring.OnClickSidebarItem(0);
+        Assert.All(rings, r => Assert.False(r.enabled));
+
+        hand.SetShowSidebar(false);
+        EngineRunner.RunSeconds(1f);
+        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void MissionsUnlockTheNextToolPageTheBenchAtThreeAndNextRecordsTheLevelAndLoadsTheMap()
+    {
+        Assert.True(_cream.GetComponent<Image>().raycastTarget);
+        Assert.Equal(Color.white, _wax.transform.Find("Background").GetComponent<Image>().color);
+        Assert.All(_missions.Skip(1), m => Assert.False(m.GetComponent<Image>().raycastTarget));
+        UnityEvent[] steps = { _paper.OnActionDone, _file.OnActionDone, _oil.OnActionDone,
+            _canvas._toolNailType.OnDone, _canvas._toolNailDesign.OnDone, _canvas._toolHand.OnDone };
+        for (int i = 0; i < steps.Length; i++)
+        {
+            steps[i].Invoke();
+            EngineRunner.RunSeconds(1f);
+            if (i < steps.Length - 1)
+            {
+                Assert.True(_missions[i + 1].GetComponent<Image>().raycastTarget);
+            }
+            Assert.Equal(i < 2 ? 0f : -450f, _canvas._benchTool.anchoredPosition.x);
+            Assert.Equal(i == steps.Length - 1, _canvas._btnNext.gameObject.activeSelf);
+        }
+
+        _canvas.GetComponentInParent<SceneLevel5Manager>().GoNextScene();
+        EngineRunner.RunSeconds(5f);
+        Assert.Equal(5, GameManager.Instance.PassLevelIndex);
+        Assert.Equal(6, GameManager.Instance.CurrentLevelIndex);
+        Assert.Contains("[scene] SceneMap loaded", Lines);
     }
 }
