@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,6 +12,8 @@ public class Level4Tests : GameTest
     Level4CanvasController LoadLevel4()
     {
         _scene = LoadLevel<SceneLevel4Manager>(4);
+        // A screen-space canvas: 100 of its units to a world unit, as the camera shows the screen.
+        _scene._canvasController.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
         HalfModelHandler model = _scene._canvasController._halfModelHandler;
         foreach (GameObject cover in new[] { model._coverEyebrow, model._coverEyeMakeup, model._coverBlusher, model._coverLip })
         {
@@ -27,8 +31,11 @@ public class Level4Tests : GameTest
         var tools = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            tools[i] = Make<RectTransform>("Tool" + i, parent, Vector3.zero).gameObject;
-            Make<Image>("Image", tools[i].transform, Vector3.zero).sprite = Resources.Load<Sprite>("ToolImage");
+            RectTransform tool = Make<RectTransform>("Tool" + i, parent, Vector3.zero);
+            Image image = Make<Image>("Image", tool, Vector3.zero);
+            image.sprite = Resources.Load<Sprite>("ToolImage");
+            tool.localScale = image.transform.localScale = new Vector3(1f, 1f, 1f);
+            tools[i] = tool.gameObject;
         }
         return tools;
     }
@@ -36,6 +43,68 @@ public class Level4Tests : GameTest
     static bool IsLocked(GameObject tool)
     {
         return tool.transform.GetChild(0).GetComponent<Image>().color.r < 1f;
+    }
+
+    /// <summary>A picture of one colour, as the sidebar's item images are.</summary>
+    void WriteColorImage(string url, Color color)
+    {
+        WriteImage(url, 4, 4);
+        var texture = new Texture2D(4, 4);
+        texture.SetPixels(Enumerable.Repeat(color, 16).ToArray());
+        File.WriteAllBytes(Path.Combine(DataPath, "StreamingAssets", url), texture.EncodeToPNG());
+    }
+
+    /// <summary>
+    /// A paint tool's part of the face at a world point: its canvases there, on the model and not on the UI, and the check points that a
+    /// stroke must cover, on a line 1.2 units long.
+    /// </summary>
+    static void SetUpPaintArea(ScribbleTool tool, Vector3 at)
+    {
+        foreach (RenderTexturePainter painter in tool._arrayPainter)
+        {
+            painter.transform.SetParent(null);
+            painter.transform.position = at;
+            painter.canvasWidth = 160;
+            painter.canvasHeight = 80;
+        }
+        tool._painterChecker = Make<PaintCompleteChecker>("Checker", null, at);
+        tool._painterChecker.checkData = new ScribbleCheckData { gridSize = new Vector2(20f, 20f) };
+        tool._painterChecker.checkData.checkPoints.AddRange(new[] { new Vector2(-0.6f, 0f), new Vector2(0f, 0f), new Vector2(0.6f, 0f) });
+        tool._checkerTargetPercentage = 0.9f;
+    }
+
+    /// <summary>
+    /// A colour tool as the scene holds it: a scribble tool (a finger, or a brush that is dragged) that
+    /// paints the picked picture, its finish wired to the tool's OnPaintFinish.
+    /// </summary>
+    static ScribbleTool PaintTool(BaseTexturePaintTool tool, ScribbleTool.ScribbleMode mode)
+    {
+        ScribbleTool scribble = tool.Tool;
+        scribble._scribbleMode = mode;
+        scribble._scribbleType = ScribbleTool.ScribbleType.Replace;
+        scribble.OnPainterFinishCallback.AddListener(p => tool.OnPaintFinish());
+        return scribble;
+    }
+
+    /// <summary>
+    /// The brush pulled up from where it rests and drawn across the part of the face at a point; it is
+    /// its own drag target and tip.
+    /// </summary>
+    static void Stroke(ScribbleTool brush, Vector3 at)
+    {
+        brush.Drag.dragTarget = (RectTransform)brush.transform;
+        brush.Drag.triggerPos = null;
+        Vector3 from = brush.transform.position;
+        Drag(brush.gameObject, Screen(from), Screen(from + new Vector3(0f, 0.05f, 0f)), Screen(at - new Vector3(0.7f, 0f, 0f)), Screen(at), Screen(at + new Vector3(0.7f, 0f, 0f)));
+    }
+
+    /// <summary>The colour in the middle of a painter's canvas.</summary>
+    static Color CanvasColor(RenderTexturePainter painter)
+    {
+        RenderTexture.active = painter.renderTexture;
+        var texture = new Texture2D(painter.canvasWidth, painter.canvasHeight);
+        texture.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
+        return texture.GetPixels()[painter.canvasHeight / 2 * painter.canvasWidth + painter.canvasWidth / 2];
     }
 
     /// <summary>A sticker tool's content: the prefab with its picture and collider, and the mask area.</summary>
@@ -50,25 +119,66 @@ public class Level4Tests : GameTest
     }
 
     [Fact]
-    public void EyeBenchToolsUnlockInOrderAndCloseChecksThePaintAndEndsTheStep()
+    public void EyebrowColourPickedIsPaintedWithTheBrushUntilTheCheckerIsDoneAndZeroClearsIt()
     {
+        WriteColorImage("2.png", new Color(1f, 0f, 0f, 1f));
+        WriteImage("0.png", 4, 4);
+        Level4CanvasController canvas = LoadLevel4();
+        ToolEyebrow eyebrow = Make<ToolEyebrow>("ToolEyebrow", canvas._barItemEyebrow, Vector3.zero);
+        eyebrow.gameObject.AddComponent<UGUIDrag>();
+        ScribbleTool brush = PaintTool(eyebrow, ScribbleTool.ScribbleMode.DragTool);
+        brush._arrayPainter = new[] { Make<RenderTexturePainter>("Eyebrow", null, Vector3.zero), Make<RenderTexturePainter>("EyebrowTemp", null, Vector3.zero) };
+        int marked = -1;
+        eyebrow.OnMarkIndex.AddListener(i => marked = i);
+        EngineRunner.RunSeconds(4f);
+        var brow = new Vector3(1.5f, 3f, 0f);
+        SetUpPaintArea(brush, brow);
+
+        canvas.ShowEyebrowSidebar();
+        EngineRunner.RunSeconds(1f);
+        eyebrow.OnClickSidebarItem(2);
+        EngineRunner.RunFrames(2);
+        var rect = (RectTransform)brush.transform;
+        Assert.Equal(190f, rect.anchoredPosition.x);
+        Stroke(brush, brow);
+        Assert.Equal(2, marked);
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), CanvasColor(brush._arrayPainter[0]));
+
+        eyebrow.OnClickSidebarItem(0);
+        EngineRunner.RunFrames(2);
+        Assert.Equal(0f, CanvasColor(brush._arrayPainter[0]).a);
+        Assert.Equal(1190f, rect.anchoredPosition.x);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void EyeBenchToolsUnlockInOrderAndClosePassesThePaintedEyeshadowAndEndsTheStep()
+    {
+        WriteColorImage("2.png", new Color(0f, 0f, 1f, 1f));
         Level4CanvasController canvas = LoadLevel4();
         EyeMakeupController eye = canvas._eyeMakeupController;
         GameObject[] tools = BenchTools(eye.transform, 4);
         eye._arrayToolObj = tools;
+        ScribbleTool shadow = PaintTool(eye._toolColor, ScribbleTool.ScribbleMode.MoveFinger);
         EngineRunner.RunSeconds(4f);
+        var lid = new Vector3(-1.5f, 3f, 0f);
+        SetUpPaintArea(shadow, lid);
         Assert.False(IsLocked(tools[0]));
         Assert.True(IsLocked(tools[1]) && IsLocked(tools[3]));
 
-        int tips = 0, actionsDone = 0, done = 0, notPainted = 0;
+        int tips = 0, actionsDone = 0, done = 0, painted = 0;
         eye.OnFirstTip.AddListener(() => tips++);
         eye.OnToolActionDone.AddListener(() => actionsDone++);
         eye.OnDone.AddListener(() => done++);
-        eye._toolColor.OnPaintNotComplete.AddListener(() => notPainted++);
+        eye._toolColor.OnPaintComplete.AddListener(() => painted++);
         canvas.ShowEyeMakeupBench();
         EngineRunner.RunSeconds(2f);
         Assert.Equal(1, tips);
-        Assert.Same(eye._toolColor.Tool, BaseTool._currentTool);
+        Assert.Same(shadow, BaseTool._currentTool);
+        eye._toolColor.OnClickSidebarItem(2);
+        EngineRunner.RunFrames(2);
+        Drag(shadow._arrayPainter[0].gameObject, Screen(lid - new Vector3(0.7f, 0f, 0f)), Screen(lid), Screen(lid + new Vector3(0.7f, 0f, 0f)));
+        Assert.Equal(new Color(0f, 0f, 1f, 1f), CanvasColor(shadow._arrayPainter[0]));
 
         for (int i = 0; i < 3; i++)
         {
@@ -81,9 +191,64 @@ public class Level4Tests : GameTest
 
         eye.OnClickClose();
         Assert.Null(BaseTool._currentTool);
-        Assert.Equal(1, notPainted);
+        Assert.Equal(1, painted);
         EngineRunner.RunSeconds(1f);
         Assert.Equal(1, done);
+        AssertNoError();
+    }
+
+    [Fact]
+    public void BlushAndLipBenchesPaintUnlockInOrderAndCloseEndsTheirStepPaintedOrNot()
+    {
+        WriteColorImage("2.png", new Color(1f, 0f, 1f, 1f));
+        Level4CanvasController canvas = LoadLevel4();
+        BlusherController blush = canvas._blusherController;
+        LipController lip = canvas._LipController;
+        GameObject[] blushTools = BenchTools(blush.transform, 3);
+        GameObject[] lipTools = BenchTools(lip.transform, 2);
+        blush._arrayToolObj = blushTools;
+        lip._arrayToolObj = lipTools;
+        ScribbleTool brush = PaintTool(blush._toolColor, ScribbleTool.ScribbleMode.DragTool);
+        PaintTool(lip._toolColor, ScribbleTool.ScribbleMode.DragTool);
+        int done = 0, painted = 0, lipNotPainted = 0, actionsDone = 0;
+        blush.OnDone.AddListener(() => done++);
+        lip.OnDone.AddListener(() => done++);
+        blush._toolColor.OnPaintComplete.AddListener(() => painted++);
+        lip._toolColor.OnPaintNotComplete.AddListener(() => lipNotPainted++);
+        blush.OnToolActionDone.AddListener(() => actionsDone++);
+        lip.OnToolActionDone.AddListener(() => actionsDone++);
+        EngineRunner.RunSeconds(4f);
+        var cheek = new Vector3(1.5f, 1.5f, 0f);
+        SetUpPaintArea(brush, cheek);
+        Assert.True(IsLocked(blushTools[1]) && IsLocked(lipTools[1]));
+        Assert.False(IsLocked(blushTools[0]) || IsLocked(lipTools[0]));
+
+        canvas.ShowBlusherBench();
+        EngineRunner.RunSeconds(2f);
+        blush._toolColor.OnClickSidebarItem(2);
+        EngineRunner.RunFrames(2);
+        Stroke(brush, cheek);
+        Assert.Equal(new Color(1f, 0f, 1f, 1f), CanvasColor(brush._arrayPainter[0]));
+        blush.ToolActionDone(blushTools[0]);
+        Assert.False(IsLocked(blushTools[1]));
+        Assert.True(IsLocked(blushTools[2]));
+        blush.ToolActionDone(blushTools[1]);
+        blush.ToolActionDone(blushTools[2]);
+        blush.OnClickClose();
+        EngineRunner.RunSeconds(1f);
+        Assert.Equal(1, painted);
+        Assert.Equal(1, done);
+
+        canvas.ShowLipBench();
+        EngineRunner.RunSeconds(2f);
+        lip.ToolActionDone(lipTools[0]);
+        Assert.False(IsLocked(lipTools[1]));
+        lip.ToolActionDone(lipTools[1]);
+        Assert.Equal(2, actionsDone);
+        lip.OnClickClose();
+        EngineRunner.RunSeconds(1f);
+        Assert.Equal(1, lipNotPainted);
+        Assert.Equal(2, done);
         AssertNoError();
     }
 
@@ -149,6 +314,8 @@ public class Level4Tests : GameTest
         Assert.False(IsLocked(steps[3]));
         Assert.DoesNotContain("[sound] _doneVO", Lines);
         canvas._LipController.OnClickClose();
+        EngineRunner.RunSeconds(1f);
+        canvas.ShowToolBenchAndCheckDone();
         EngineRunner.RunSeconds(1f);
         Assert.Single(Lines, "[sound] _doneVO");
         Assert.True(canvas._btnNext.gameObject.activeSelf);
