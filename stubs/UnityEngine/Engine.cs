@@ -136,6 +136,15 @@ namespace UnityEngine
             }
         }
 
+        internal static void StartNow(Component c)
+        {
+            if (c is MonoBehaviour behaviour && behaviour._awoken && !behaviour._started)
+            {
+                behaviour._started = true;
+                SendIfLive(behaviour, "Start");
+            }
+        }
+
         static void SendIfLive(MonoBehaviour behaviour, string message)
         {
             if (!behaviour._destroyed && behaviour.enabled && behaviour._gameObject.IsLive) SendLifecycle(behaviour, message);
