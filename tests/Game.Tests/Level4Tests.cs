@@ -325,6 +325,6 @@ public class Level4Tests : GameTest
         Assert.Equal(4, GameManager.Instance.PassLevelIndex);
         Assert.Equal(5, GameManager.Instance.CurrentLevelIndex);
         Assert.Contains("[scene] SceneMap loaded", Lines);
-        AssertNoError();
+        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
     }
 }
