@@ -1,10 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Stickers and decorations placed from a sidebar. Picking an item puts a copy of _itemPrefab, showing
-/// the item's image, under _itemParent at the middle of _maskCollisionArea; index 0 removes them all.
-/// While SetItemMovable(true), a placed item follows the finger, and it never leaves
-/// _maskCollisionArea: a move that would take it out is not taken.
+/// Stickers and decorations placed from a sidebar. Picking an item (its index, as the sidebar hands it to
+/// every tool) puts a copy of _itemPrefab, showing the item's image, under _itemParent at the middle of
+/// _maskCollisionArea; the copy keeps the prefab's material, which a masked part (a nail) sets to its
+/// _mask's. Index 0 removes them all. While SetItemMovable(true), a placed item follows the finger, and
+/// it never leaves _maskCollisionArea: a move that would take it out is not taken.
 /// </summary>
 public class ToolDecorations : MonoBehaviour
 {
