@@ -13,12 +13,22 @@ namespace Spine
 
     public class EventData
     {
+        public EventData(string name)
+        {
+            Name = name;
+        }
+
         public string Name { get; internal set; }
     }
 
     /// <summary>An event keyed in an animation; the skeleton data raises them, so this stand-in never does.</summary>
     public class Event
     {
+        public Event(float time, EventData data)
+        {
+            Data = data;
+        }
+
         public EventData Data { get; internal set; }
     }
 
