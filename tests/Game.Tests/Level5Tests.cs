@@ -27,8 +27,8 @@ public class Level5Tests : GameTest
         SceneLevel5Manager scene = LoadLevel<SceneLevel5Manager>(5);
         _canvas = scene._canvasController;
         _canvas._missionController._totalMissionCount = 6;
-        _canvas._missionController._progress.rectTransform.sizeDelta = new Vector2(4f, 0.3f);
-        _canvas._missionController._progress.transform.position = new Vector3(0, 4.8f, 0);
+        // A screen-space canvas: 100 of its units to a world unit, as the camera shows the screen.
+        _canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
         _canvas._btnNext.gameObject.SetActive(false);
         _hand = Make<Transform>("Hand", null, Vector3.zero);
         for (int i = 0; i < 5; i++)
@@ -36,7 +36,7 @@ public class Level5Tests : GameTest
             _nails[i] = Nail(i);
         }
         _canvas._arrayNail = _nails;
-        Transform bench = Make<Transform>("Bench", null, new Vector3(0, -4, 0));
+        Transform bench = Ui("Bench", _canvas.transform, new Vector3(0, -4, 0)).transform;
 
         // The wax slot holds its background, the cream tool and the paper tool.
         _wax = Mission<ToolWax>(0, "ToolWax", bench);
@@ -48,7 +48,7 @@ public class Level5Tests : GameTest
         _cream._targetCream.color = new Color(1, 1, 1, 0);
         _paper = Tool<ToolPaper>("ToolPaper", _wax.transform, new Vector3(-2.5f, -4, 0), Area("WaxArea"));
         _paper._conditionType = CollisionTriggerHandler.ConditionType.IMMEDIATELY;
-        _paper._targetPaper = Ui("Paper", _hand, Vector3.zero).rectTransform;
+        _paper._targetPaper = Ui("Paper", _canvas.transform, Vector3.zero).rectTransform;
         for (int i = 1; i <= 3; i++)
         {
             Ui("Step " + i, _paper._targetPaper, Vector3.zero).enabled = i == 1;
@@ -83,7 +83,7 @@ public class Level5Tests : GameTest
         _canvas._arrayMissionObj = _missions;
 
         // The finger entries of the nail art, each with its bouncing tip.
-        RectTransform entry = Make<RectTransform>("NailDesignEntry", null, new Vector3(0, 3.5f, 0));
+        RectTransform entry = Ui("NailDesignEntry", _canvas.transform, new Vector3(0, 3.5f, 0)).rectTransform;
         for (int i = 0; i < 5; i++)
         {
             Ui("Tip", Ui("Nail" + (i + 1), entry, entry.position).transform, entry.position);
@@ -114,11 +114,11 @@ public class Level5Tests : GameTest
         return nail;
     }
 
-    /// <summary>A piece of the UI, sized in the world units that the stand-in's UI lives in.</summary>
+    /// <summary>A piece of the canvas, at the canvas's own scale.</summary>
     static Image Ui(string name, Transform parent, Vector3 position)
     {
         Image image = Make<Image>(name, parent, position);
-        image.rectTransform.sizeDelta = new Vector2(0.8f, 0.8f);
+        image.transform.localScale = Vector3.one;
         return image;
     }
 
@@ -287,7 +287,7 @@ public class Level5Tests : GameTest
         design._hand = _hand;
         Make<RectTransform>("Area", design._coverNail.transform, Vector3.zero);
         Make<RectTransform>("Frame", design._coverNail.transform, Vector3.zero);
-        design._toolColor = Ui("ToolNailColor", null, new Vector3(3, -4, 0)).gameObject.AddComponent<ToolNailColor>();
+        design._toolColor = Ui("ToolNailColor", _canvas.transform, new Vector3(3, -4, 0)).gameObject.AddComponent<ToolNailColor>();
         design._toolColor.gameObject.AddComponent<ScribbleTool>()._arrayPainter = new RenderTexturePainter[1];
         WriteImage("Pattern/2.png", 4, 4);
         design._toolPattern._formatImage = "Pattern/{0}.png";
