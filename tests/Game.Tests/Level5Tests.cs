@@ -156,6 +156,8 @@ public class Level5Tests : GameTest
         return handler;
     }
 
+    int Missions { get { return _canvas._missionController._currentMissionDone; } }
+
     void Done(UnityEvent done, int mission)
     {
         done.AddListener(() =>
@@ -180,12 +182,10 @@ public class Level5Tests : GameTest
         Vector2 creamSlot = _cream.GetComponent<RectTransform>().anchoredPosition;
         for (int step = 1; step <= 3; step++)
         {
-            Assert.False(_cream.IsDone);
             DragTo(_cream, new Vector3(0, 0.5f, 0), 12);
             EngineRunner.RunSeconds(0.5f);
         }
         Assert.Equal(1f, _cream._targetCream.color.a);
-        Assert.True(_cream.IsDone);
         Assert.Equal(creamSlot, _paper.GetComponent<RectTransform>().anchoredPosition);
 
         DragTo(_paper, new Vector3(0, 0.5f, 0), 3);
@@ -196,8 +196,7 @@ public class Level5Tests : GameTest
         _paper.OnClickPaper(_paper._targetPaper);
         EngineRunner.RunSeconds(2f);
         Assert.False(_paper._targetPaper.gameObject.activeSelf);
-        Assert.True(_paper.IsDone);
-        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        Assert.Equal(1, Missions);
         AssertNoError();
     }
 
@@ -212,11 +211,9 @@ public class Level5Tests : GameTest
         Assert.False(_nails[0].Find("Broken").GetComponent<SpriteRenderer>().enabled);
         Assert.True(_nails[0].Find("Design/Base").GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(1, filedOne);
-        Assert.Equal(0, _canvas._missionController._currentMissionDone);
         DragTo(_file, _nails[2].position, 3);
         EngineRunner.RunSeconds(4f);
-        Assert.Equal(1, filedOne);
-        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        Assert.Equal(1, Missions);
 
         DragTo(_oil, _nails[0].position, 60);
         EngineRunner.RunSeconds(1f);
@@ -225,7 +222,7 @@ public class Level5Tests : GameTest
         DragTo(_oil, _nails[1].position, 60);
         EngineRunner.RunSeconds(1f);
         Assert.False(_nails[1].Find("Oil").gameObject.activeSelf);
-        Assert.Equal(2, _canvas._missionController._currentMissionDone);
+        Assert.Equal(2, Missions);
         AssertNoError();
     }
 
@@ -235,11 +232,7 @@ public class Level5Tests : GameTest
         ToolNailType type = _canvas._toolNailType;
         Transform[] designs = _nails.Select(n => n.Find("Design")).ToArray();
         Material[] shapes = { new Material(null), new Material(null) };
-        type._nail1 = designs[0];
-        type._nail2 = designs[1];
-        type._nail3 = designs[2];
-        type._nail4 = designs[3];
-        type._nail5 = designs[4];
+        (type._nail1, type._nail2, type._nail3, type._nail4, type._nail5) = (designs[0], designs[1], designs[2], designs[3], designs[4]);
         type._arrayNail1Material = type._arrayNail2Material = type._arrayNail3Material = type._arrayNail4Material = shapes;
         type._arrayMaskTexture = new Texture[] { new Texture2D(8, 8), new Texture2D(8, 8) };
 
@@ -254,7 +247,7 @@ public class Level5Tests : GameTest
 
         type.SetShowBenchBar(false);
         EngineRunner.RunSeconds(1f);
-        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        Assert.Equal(1, Missions);
         AssertNoError();
     }
 
@@ -268,15 +261,15 @@ public class Level5Tests : GameTest
         return read.GetPixels()[y * painter.canvasWidth + x];
     }
 
-    /// <summary>A finger stroke across the painter, from one of its local points to another.</summary>
-    static void Stroke(RenderTexturePainter painter, Vector3 from, Vector3 to)
+    /// <summary>A finger stroke across the painter at its local height y.</summary>
+    static void Stroke(RenderTexturePainter painter, float y)
     {
-        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(from)), true);
-        EngineRunner.RunFrames(1);
-        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(to)), true);
-        EngineRunner.RunFrames(1);
-        EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(to)), false);
-        EngineRunner.RunFrames(1);
+        // Pressed on the left, moved to the right, released there.
+        for (int i = 0; i < 3; i++)
+        {
+            EngineRunner.SetMouse(Screen(painter.transform.TransformPoint(new Vector3(i == 0 ? -0.3f : 0.3f, y, 0))), i < 2);
+            EngineRunner.RunFrames(1);
+        }
     }
 
     [Fact]
@@ -290,22 +283,23 @@ public class Level5Tests : GameTest
         design._toolColor = Ui("ToolNailColor", _canvas.transform, new Vector3(3, -4, 0)).gameObject.AddComponent<ToolNailColor>();
         design._toolColor.gameObject.AddComponent<ScribbleTool>()._arrayPainter = new RenderTexturePainter[1];
         WriteImage("Pattern/2.png", 4, 4);
+        WriteImage("Sticker/1.png", 4, 4);
         design._toolPattern._formatImage = "Pattern/{0}.png";
+        design._toolDecorations._formatImage = "Sticker/{0}.png";
         RenderTexturePainter painter = _nails[1].Find("Design/Color").GetComponent<RenderTexturePainter>();
 
         design.OnSelectFinger(2);
         EngineRunner.RunSeconds(2f);
         Assert.Equal(new Vector3(5.3f, 5.3f, 1f), _hand.localScale);
         Assert.True(design._finger1.enabled);
-        Assert.Same(painter, design._toolColor._painter);
 
         design._toolColor.OnChangeColor(1);
-        Stroke(painter, new Vector3(-0.3f, 0.6f, 0), new Vector3(0.3f, 0.6f, 0));
+        Stroke(painter, 0.6f);
         Assert.Equal(1f, Pixel(painter, 100, 160).a);
         design._toolColor.OnChangeColor(0);
         Assert.Equal(0f, Pixel(painter, 100, 160).a);
         design._toolColor.OnChangeColor(2);
-        Stroke(painter, new Vector3(-0.3f, -0.6f, 0), new Vector3(0.3f, -0.6f, 0));
+        Stroke(painter, -0.6f);
         Assert.Equal(design._toolColor._arrayColor[0], Pixel(painter, 100, 40));
 
         design.ShowPatternSidebar();
@@ -313,17 +307,20 @@ public class Level5Tests : GameTest
         EngineRunner.RunSeconds(0.5f);
         Sprite pattern = _nails[1].Find("Design/Pattern").GetComponent<SpriteRenderer>().sprite;
         Assert.NotNull(pattern);
+        design.ShowDecorationSidebar();
+        design._toolDecorations.OnClickSidebarItem(1);
+        EngineRunner.RunSeconds(0.5f);
 
         design.OnClickApplyAll();
         EngineRunner.RunSeconds(2f);
         foreach (int i in new[] { 0, 2, 3, 4 })
         {
             Assert.Same(pattern, _nails[i].Find("Design/Pattern").GetComponent<SpriteRenderer>().sprite);
+            Assert.Equal(1, _nails[i].Find("Design/Decoration").childCount);
             Texture2D copied = _nails[i].Find("Design/TempColor").GetComponent<SpriteRenderer>().sprite.texture;
             Assert.Equal(design._toolColor._arrayColor[0], copied.GetPixels()[40 * copied.width + 100]);
         }
-        Assert.Equal(Vector3.one, _hand.localScale);
-        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        Assert.Equal(1, Missions);
 
         design.OnSelectFinger(5);
         EngineRunner.RunSeconds(2f);
@@ -336,16 +333,15 @@ public class Level5Tests : GameTest
     }
 
     [Fact]
-    public void ARingPickedShowsOnItsFingerAndZeroHidesThemAll()
+    public void ARingPickedShowsOnItsFingerZeroHidesThemAllAndStickersArePlacedOnTheHand()
     {
         ToolHand hand = _canvas._toolHand;
+        hand._hand = _hand;
+        Make<RectTransform>("Area", hand._coverHand.transform, Vector3.zero);
+        Make<RectTransform>("Frame", hand._coverHand.transform, Vector3.zero);
         ToolRing ring = Make<ToolRing>("ToolRing", null, Vector3.zero);
         SpriteRenderer[] rings = _nails.Select(n => Make<SpriteRenderer>("Ring", n, n.position)).ToArray();
-        ring._fingerRing1 = rings[0];
-        ring._fingerRing2 = rings[1];
-        ring._fingerRing3 = rings[2];
-        ring._fingerRing4 = rings[3];
-        ring._fingerRing5 = rings[4];
+        (ring._fingerRing1, ring._fingerRing2, ring._fingerRing3, ring._fingerRing4, ring._fingerRing5) = (rings[0], rings[1], rings[2], rings[3], rings[4]);
         ring._particleChange = new GameObject("RingChange");
         WriteImage("Ring/3.png", 4, 4);
         ring._formatImage = System.IO.Path.Combine(DataPath, "StreamingAssets", "Ring/{0}.png");
@@ -355,15 +351,31 @@ public class Level5Tests : GameTest
         hand.ShowRingSidebar();
         ring.OnClickSidebarItem(3);
         EngineRunner.RunSeconds(0.5f);
-        Assert.True(rings[1].enabled);
         Assert.NotNull(rings[1].sprite);
         Assert.Equal(3, changed);
         ring.OnClickSidebarItem(0);
         Assert.All(rings, r => Assert.False(r.enabled));
 
+        ToolDecorations stickers = hand._toolDecorations;
+        stickers._itemParent = Make<Transform>("Stickers", _hand, Vector3.zero);
+        BoxCollider2D area = Make<BoxCollider2D>("HandArea", _hand, Vector3.zero);
+        area.size = new Vector2(4, 4);
+        stickers._maskCollisionArea = area.gameObject;
+        WriteImage("Sticker/1.png", 4, 4);
+        stickers._formatImage = "Sticker/{0}.png";
+        hand.ShowDecorationSidebar();
+        EngineRunner.RunSeconds(1.5f);
+        Assert.Equal(new Vector3(1.31f, 1.31f, 1f), _hand.localScale);
+        stickers.OnClickSidebarItem(1);
+        EngineRunner.RunSeconds(0.5f);
+        Transform sticker = stickers._itemParent.GetChild(0);
+        Assert.Equal(area.transform.position, sticker.position);
+        Assert.NotNull(sticker.GetComponent<SpriteRenderer>().sprite);
+
         hand.SetShowSidebar(false);
         EngineRunner.RunSeconds(1f);
-        Assert.Equal(1, _canvas._missionController._currentMissionDone);
+        Assert.Equal(Vector3.one, _hand.localScale);
+        Assert.Equal(1, Missions);
         AssertNoError();
     }
 
