@@ -88,7 +88,7 @@ public class Level2TapBtn : MonoBehaviour
 
         // The count starts at 0, so the first success is heard. For example, counts 0, 4, 4… play
         // the voice and the count is reset each time.
-        if (_successSoundCount == 4)
+        if (_successSoundCount % 4 == 0)
         {
             isMute = false;
             _successSoundCount = 0;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -237,6 +238,7 @@ public class Level6And7Tests : GameTest
     public void ATapInTimeWaitsForItsAnimationEvenPastTheLimitAndReportsOneSuccess()
     {
         var results = new List<bool>();
+        typeof(Level2TapBtn).GetField("_successSoundCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         Level2TapBtn btn = TapButton(results);
         EngineRunner.RunSeconds(2f);
         btn.SetTap();
@@ -246,6 +248,8 @@ public class Level6And7Tests : GameTest
         btn.OnTap();
         EngineRunner.RunSeconds(0.5f);
         Assert.Contains(new[] { "GoodJob", "Great", "Perfect" }, n => GameObject.Find("Layer/Tip/" + n + "(Clone)") != null);
+        // The first success of the walk is voiced.
+        Assert.Single(Lines, l => l.StartsWith("[sound] Level7/TapVO/"));
         EngineRunner.RunSeconds(1f);
         Assert.Equal(new[] { true }, results);
         Assert.True(btn == null);
