@@ -87,7 +87,10 @@ namespace Spine
             _owner = owner;
         }
 
+        // Events are keyed in the skeleton data, which is not written, so nothing here raises them.
+#pragma warning disable 67
         public event TrackEntryEventDelegate Event;
+#pragma warning restore 67
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {

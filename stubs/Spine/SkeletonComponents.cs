@@ -5,7 +5,8 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-    public class SkeletonAnimation : MonoBehaviour
+    /// <summary>What both components hold: the skeleton and its animation state, made when first asked for.</summary>
+    public class SkeletonComponent : MonoBehaviour
     {
         [NonSerialized] AnimationState _state;
         [NonSerialized] Skeleton _skeleton;
@@ -22,22 +23,9 @@ namespace Spine.Unity
         }
     }
 
-    public class SkeletonGraphic : MonoBehaviour
-    {
-        [NonSerialized] AnimationState _state;
-        [NonSerialized] Skeleton _skeleton;
+    public class SkeletonAnimation : SkeletonComponent { }
 
-        public float timeScale = 1f;
-
-        public AnimationState AnimationState { get { return _state ?? (_state = new AnimationState(this)); } }
-
-        public Skeleton Skeleton { get { return _skeleton ?? (_skeleton = new Skeleton()); } }
-
-        void Update()
-        {
-            if (_state != null) _state.Update(Time.deltaTime * timeScale);
-        }
-    }
+    public class SkeletonGraphic : SkeletonComponent { }
 
     /// <summary>Marks a field that names a Spine event in the Inspector.</summary>
     [AttributeUsage(AttributeTargets.Field)]
