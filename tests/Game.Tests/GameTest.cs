@@ -148,6 +148,23 @@ public abstract class GameTest : IDisposable
         get { return _output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray(); }
     }
 
+    /// <summary>A pixel of the painter's canvas, read back as the game reads it.</summary>
+    protected static Color CanvasPixel(RenderTexturePainter painter, int x, int y)
+    {
+        RenderTexture.active = painter.renderTexture;
+        var read = new Texture2D(painter.canvasWidth, painter.canvasHeight);
+        read.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
+        RenderTexture.active = null;
+        return read.GetPixels()[y * painter.canvasWidth + x];
+    }
+
+    /// <summary>The line was printed, with no error before it: what is logged after it belongs to what it loaded.</summary>
+    protected void AssertNoErrorBefore(string line)
+    {
+        Assert.Contains(line, Lines);
+        Assert.DoesNotContain(Lines.TakeWhile(l => l != line), l => l.StartsWith("[error]"));
+    }
+
     protected void AssertNoError()
     {
         Assert.DoesNotContain(Lines, l => l.StartsWith("[error]"));

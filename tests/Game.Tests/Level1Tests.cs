@@ -332,8 +332,7 @@ public class Level1Tests : GameTest
         Assert.Equal(1, GameManager.Instance.PassLevelIndex);
         Assert.Equal(2, GameManager.Instance.CurrentLevelIndex);
         EngineRunner.RunSeconds(5f);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
-        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
+        AssertNoErrorBefore("[scene] SceneMap loaded");
     }
 
     [Fact]

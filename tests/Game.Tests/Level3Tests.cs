@@ -56,23 +56,15 @@ public class Level3Tests : GameTest
         Assert.False(shower.GetComponent<Image>().raycastTarget);
         DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
         Assert.Equal(1, done);
-        Assert.Equal(1f, Alpha(painter, 2, 98));
+        Assert.Equal(1f, CanvasPixel(painter, 2, 98).a);
         Assert.True(shower.GetComponent<Image>().raycastTarget);
 
         DragOver(shower, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
-        Assert.Equal(0f, Alpha(painter, 2, 98));
+        Assert.Equal(0f, CanvasPixel(painter, 2, 98).a);
         Assert.True(maskTool.GetComponent<Image>().raycastTarget);
         DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
         Assert.Equal(2, done);
         AssertNoError();
-    }
-
-    static float Alpha(RenderTexturePainter painter, int x, int y)
-    {
-        RenderTexture.active = painter.renderTexture;
-        var read = new Texture2D(painter.canvasWidth, painter.canvasHeight);
-        read.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
-        return read.GetPixels()[y * painter.canvasWidth + x].a;
     }
 
     /// <summary>A drag-mode scribble tool on the painter, whose checker wants both check points of the painter's area covered.</summary>
@@ -157,7 +149,7 @@ public class Level3Tests : GameTest
         DragOver(sponge, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
         Assert.Equal(0, foam.DicBubbleCount);
         Assert.Equal(1, done);
-        Assert.Equal(0f, Alpha(whiteFace._blackFace, 2, 98));
+        Assert.Equal(0f, CanvasPixel(whiteFace._blackFace, 2, 98).a);
         AssertNoError();
     }
 
@@ -195,9 +187,8 @@ public class Level3Tests : GameTest
         EngineRunner.RunSeconds(6f);
         Assert.Equal(3, GameManager.Instance.PassLevelIndex);
         Assert.Equal(4, GameManager.Instance.CurrentLevelIndex);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
         // What the blank map then logs is the map's own content, not written here.
-        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
+        AssertNoErrorBefore("[scene] SceneMap loaded");
     }
 
     [Fact]

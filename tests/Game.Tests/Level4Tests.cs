@@ -98,15 +98,6 @@ public class Level4Tests : GameTest
         Drag(brush.gameObject, Screen(from), Screen(from + new Vector3(0f, 0.05f, 0f)), Screen(at - new Vector3(0.7f, 0f, 0f)), Screen(at), Screen(at + new Vector3(0.7f, 0f, 0f)));
     }
 
-    /// <summary>The colour in the middle of a painter's canvas.</summary>
-    static Color CanvasColor(RenderTexturePainter painter)
-    {
-        RenderTexture.active = painter.renderTexture;
-        var texture = new Texture2D(painter.canvasWidth, painter.canvasHeight);
-        texture.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
-        return texture.GetPixels()[painter.canvasHeight / 2 * painter.canvasWidth + painter.canvasWidth / 2];
-    }
-
     /// <summary>A sticker tool's content: the prefab with its picture and collider, and the mask area.</summary>
     static void SetUpStickers(ToolDecorations tool)
     {
@@ -142,11 +133,11 @@ public class Level4Tests : GameTest
         Assert.Equal(190f, rect.anchoredPosition.x);
         Stroke(brush, brow);
         Assert.Equal(2, marked);
-        Assert.Equal(new Color(1f, 0f, 0f, 1f), CanvasColor(brush._arrayPainter[0]));
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), CanvasPixel(brush._arrayPainter[0], 80, 40));
 
         eyebrow.OnClickSidebarItem(0);
         EngineRunner.RunFrames(2);
-        Assert.Equal(0f, CanvasColor(brush._arrayPainter[0]).a);
+        Assert.Equal(0f, CanvasPixel(brush._arrayPainter[0], 80, 40).a);
         Assert.Equal(1190f, rect.anchoredPosition.x);
         AssertNoError();
     }
@@ -178,7 +169,7 @@ public class Level4Tests : GameTest
         eye._toolColor.OnClickSidebarItem(2);
         EngineRunner.RunFrames(2);
         Drag(shadow._arrayPainter[0].gameObject, Screen(lid - new Vector3(0.7f, 0f, 0f)), Screen(lid), Screen(lid + new Vector3(0.7f, 0f, 0f)));
-        Assert.Equal(new Color(0f, 0f, 1f, 1f), CanvasColor(shadow._arrayPainter[0]));
+        Assert.Equal(new Color(0f, 0f, 1f, 1f), CanvasPixel(shadow._arrayPainter[0], 80, 40));
 
         for (int i = 0; i < 3; i++)
         {
@@ -228,7 +219,7 @@ public class Level4Tests : GameTest
         blush._toolColor.OnClickSidebarItem(2);
         EngineRunner.RunFrames(2);
         Stroke(brush, cheek);
-        Assert.Equal(new Color(1f, 0f, 1f, 1f), CanvasColor(brush._arrayPainter[0]));
+        Assert.Equal(new Color(1f, 0f, 1f, 1f), CanvasPixel(brush._arrayPainter[0], 80, 40));
         blush.ToolActionDone(blushTools[0]);
         Assert.False(IsLocked(blushTools[1]));
         Assert.True(IsLocked(blushTools[2]));
@@ -324,7 +315,6 @@ public class Level4Tests : GameTest
         EngineRunner.RunSeconds(5f);
         Assert.Equal(4, GameManager.Instance.PassLevelIndex);
         Assert.Equal(5, GameManager.Instance.CurrentLevelIndex);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
-        Assert.DoesNotContain(Lines.TakeWhile(l => l != "[scene] SceneMap loaded"), l => l.StartsWith("[error]"));
+        AssertNoErrorBefore("[scene] SceneMap loaded");
     }
 }

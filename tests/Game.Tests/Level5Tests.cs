@@ -251,16 +251,6 @@ public class Level5Tests : GameTest
         AssertNoError();
     }
 
-    /// <summary>What the finger paints on the canvas, read back as the game reads it.</summary>
-    static Color Pixel(RenderTexturePainter painter, int x, int y)
-    {
-        RenderTexture.active = painter.renderTexture;
-        var read = new Texture2D(painter.canvasWidth, painter.canvasHeight);
-        read.ReadPixels(new Rect(0, 0, painter.canvasWidth, painter.canvasHeight), 0, 0);
-        RenderTexture.active = null;
-        return read.GetPixels()[y * painter.canvasWidth + x];
-    }
-
     /// <summary>A finger stroke across the painter at its local height y.</summary>
     static void Stroke(RenderTexturePainter painter, float y)
     {
@@ -295,12 +285,12 @@ public class Level5Tests : GameTest
 
         design._toolColor.OnChangeColor(1);
         Stroke(painter, 0.6f);
-        Assert.Equal(1f, Pixel(painter, 100, 160).a);
+        Assert.Equal(1f, CanvasPixel(painter, 100, 160).a);
         design._toolColor.OnChangeColor(0);
-        Assert.Equal(0f, Pixel(painter, 100, 160).a);
+        Assert.Equal(0f, CanvasPixel(painter, 100, 160).a);
         design._toolColor.OnChangeColor(2);
         Stroke(painter, -0.6f);
-        Assert.Equal(design._toolColor._arrayColor[0], Pixel(painter, 100, 40));
+        Assert.Equal(design._toolColor._arrayColor[0], CanvasPixel(painter, 100, 40));
 
         design.ShowPatternSidebar();
         design._toolPattern.OnClickSidebarItem(2);

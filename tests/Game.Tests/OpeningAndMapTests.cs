@@ -78,12 +78,6 @@ public class OpeningAndMapTests : GameTest
         Tap(scroll.gameObject, Screen(scroll._arrayLevel[level].Find("Spot").position));
     }
 
-    void AssertNoErrorBefore(string line)
-    {
-        Assert.Contains(line, Lines);
-        Assert.DoesNotContain(Lines.TakeWhile(l => l != line), l => l.StartsWith("[error]"));
-    }
-
     [Fact]
     public void PlayOnHomeLoadsTheOpeningWhoseStoryBringsInTheFramesAndThePhone()
     {

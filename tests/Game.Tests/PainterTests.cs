@@ -4,14 +4,6 @@ using Xunit;
 
 public class PainterTests : GameTest
 {
-    static float Alpha(RenderTexturePainter painter, Vector2 world)
-    {
-        RenderTexture.active = painter.renderTexture;
-        var pixel = new Texture2D(1, 1);
-        pixel.ReadPixels(new Rect(painter.canvasWidth / 2 + world.x * 100f, painter.canvasHeight / 2 + world.y * 100f, 1, 1), 0, 0);
-        return pixel.GetPixels()[0].a;
-    }
-
     [Fact]
     public void AScribbleStrokeCoversTheCheckPointsItPassesAndFinishesPastTheTarget()
     {
@@ -38,8 +30,8 @@ public class PainterTests : GameTest
 
         Assert.Equal(new[] { 0f, 0.2f, 0.6f, 1.2f }, reported.ToArray(), new FloatComparer());
         Assert.Equal(new[] { 0.6f }, finished.ToArray(), new FloatComparer());
-        Assert.True(Alpha(tool._arrayPainter[0], new Vector2(-0.5f, -0.05f)) > 0.9f);
-        Assert.Equal(0f, Alpha(tool._arrayPainter[0], new Vector2(0.5f, -0.05f)));
+        Assert.True(CanvasPixel(tool._arrayPainter[0], 206, 251).a > 0.9f);
+        Assert.Equal(0f, CanvasPixel(tool._arrayPainter[0], 306, 251).a);
 
         tool.ResetPainterChecker();
         Assert.Equal(0f, checker.Progress);
