@@ -94,7 +94,8 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            Engine.Print(string.Format("[spine] {0}: {1}{2}", _owner.name, animationName, loop ? " (loop)" : ""));
+            // A skeleton whose object is gone shows nothing, so only a live one prints.
+            if (_owner) Engine.Print(string.Format("[spine] {0}: {1}{2}", _owner.name, animationName, loop ? " (loop)" : ""));
             var entry = new TrackEntry(this, trackIndex, loop);
             _tracks[trackIndex] = entry;
             return entry;
