@@ -28,7 +28,6 @@ namespace DG.Tweening
     {
         Fast,
         FastBeyond360,
-        WorldAxisAdd,
         LocalAxisAdd
     }
 

@@ -1,7 +1,5 @@
 // Stand-in for the native plug-in's ad kinds.
 public enum AdType
 {
-    Banner,
-    Interstitial,
-    RewardedVideo
+    Interstitial
 }

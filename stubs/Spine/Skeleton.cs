@@ -100,7 +100,6 @@ namespace Spine
 
     public enum TextureWrap
     {
-        ClampToEdge = 33071,
-        Repeat = 10497
+        ClampToEdge = 33071
     }
 }

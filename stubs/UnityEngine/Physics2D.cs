@@ -1,5 +1,5 @@
-// Stand-ins for Unity's 2D colliders: a box collider's world bounds come from its transform, offset
-// and size (rotation ignored); Physics2D finds the live, enabled colliders under a point.
+// Stand-ins for Unity's 2D colliders: a box collider's world bounds come from its transform and size
+// (rotation ignored); Physics2D finds the live, enabled colliders under a point.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,13 +11,11 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        public Vector2 offset { get; set; }
-
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
         internal override bool OverlapPoint(Vector2 point)
         {
-            Vector3 centre = transform.TransformPoint(offset);
+            Vector3 centre = transform.position;
             Vector3 scale = transform.lossyScale;
             return System.Math.Abs(point.x - centre.x) <= System.Math.Abs(size.x * scale.x) / 2f
                 && System.Math.Abs(point.y - centre.y) <= System.Math.Abs(size.y * scale.y) / 2f;

@@ -134,7 +134,6 @@ namespace UnityEngine
 
     public enum RenderTextureReadWrite
     {
-        Default = 0,
         Linear = 1
     }
 
@@ -218,12 +217,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             _floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            return _floats.TryGetValue(name, out value) ? value : 0f;
         }
     }
 
