@@ -9,7 +9,6 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset,
         Linear,
         InSine,
         OutSine,
@@ -348,7 +347,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            t.ease = ease;
             return t;
         }
 
