@@ -48,15 +48,12 @@ namespace Spine
         public object RendererObject;
         public float Width, Height, X, Y, Rotation, ScaleX = 1f, ScaleY = 1f;
         public float[] offset = new float[8];
-        public float[] uvs = new float[8];
         public string Path;
 
         public RegionAttachment(string name) : base(name) { }
 
-        public void SetUVs(float u, float v, float u2, float v2, bool rotate)
-        {
-            uvs = rotate ? new[] { u2, v2, u, v2, u, v, u2, v } : new[] { u, v2, u, v, u2, v, u2, v2 };
-        }
+        /// <summary>The renderer's texture coordinates; nothing is drawn, so nothing is kept.</summary>
+        public void SetUVs(float u, float v, float u2, float v2, bool rotate) { }
     }
 
     public class MeshAttachment : Attachment
@@ -64,23 +61,15 @@ namespace Spine
         public object RendererObject;
         public string Path;
         public int[] Bones, Edges, Triangles;
-        public float[] Vertices, RegionUVs, UVs;
+        public float[] Vertices, RegionUVs;
         public int WorldVerticesLength, HullLength;
         public bool RegionRotate;
         public float RegionU, RegionV, RegionU2, RegionV2;
 
         public MeshAttachment(string name) : base(name) { }
 
-        /// <summary>Maps the region's UVs into the U/V rectangle.</summary>
-        public void UpdateUVs()
-        {
-            UVs = new float[RegionUVs == null ? 0 : RegionUVs.Length];
-            for (int i = 0; i + 1 < UVs.Length; i += 2)
-            {
-                UVs[i] = RegionU + RegionUVs[i] * (RegionU2 - RegionU);
-                UVs[i + 1] = RegionV + RegionUVs[i + 1] * (RegionV2 - RegionV);
-            }
-        }
+        /// <summary>The renderer's texture coordinates; nothing is drawn, so nothing is kept.</summary>
+        public void UpdateUVs() { }
     }
 
     public class AtlasRegion
