@@ -13,7 +13,6 @@ public class PluginManager
 
     static bool _grantNext;
 
-    readonly List<Action<string>> _networkCheckCallbacks = new List<Action<string>>();
     readonly List<string> _boughtProducts = new List<string>();
 
     public static PluginManager Instance
@@ -29,10 +28,9 @@ public class PluginManager
     public event Action<AdType> OnAdsRemoveHandler;
 #pragma warning restore 67
 
-    /// <summary>Kept for the native network check, which does not exist here, so it is never called.</summary>
+    /// <summary>For the native network check, which does not exist here, so the callback is never called.</summary>
     public void AddNetworkCheckCallBack(Action<string> callback)
     {
-        _networkCheckCallbacks.Add(callback);
     }
 
     /// <summary>Asks for an interstitial ad at the placement; none is ever shown here.</summary>
