@@ -1,8 +1,6 @@
 // Stand-in for the DragonBones runtime: two scripts import the namespace and use nothing from it, so
-// it holds one empty type to exist.
+// it holds one empty internal type to exist.
 namespace DragonBones
 {
-    public sealed class UnityFactory
-    {
-    }
+    internal static class Unused { }
 }
