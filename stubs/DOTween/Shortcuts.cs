@@ -25,9 +25,10 @@ namespace DG.Tweening
             return new TweenerCore<Vector3>(target, () => target.localScale, v => target.localScale = v, endValue, duration, Vector3.LerpUnclamped);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return new TweenerCore<Vector3>(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Vector3.LerpUnclamped);
+            return new TweenerCore<Vector3>(target, () => target.localPosition, v => target.localPosition = snapping
+                ? new Vector3(Snap(v.x, true), Snap(v.y, true), Snap(v.z, true)) : v, endValue, duration, Vector3.LerpUnclamped);
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
@@ -64,12 +65,6 @@ namespace DG.Tweening
         {
             return new TweenerCore<float>(target, () => target.localScale.x,
                 x => target.localScale = new Vector3(x, target.localScale.y, target.localScale.z), endValue, duration, Lerp);
-        }
-
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping)
-        {
-            return new TweenerCore<Vector3>(target, () => target.localPosition, v => target.localPosition = snapping
-                ? new Vector3(Snap(v.x, true), Snap(v.y, true), Snap(v.z, true)) : v, endValue, duration, Vector3.LerpUnclamped);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
