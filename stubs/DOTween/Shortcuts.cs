@@ -44,10 +44,16 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Image target, float endValue, float duration)
         {
-            return new TweenerCore<float>(target, () => target.color.a, a =>
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
+        }
+
+        /// <summary>Tweens the alpha of the target's colour, which the getter reads and the setter writes.</summary>
+        static Tweener Fade(object target, Func<Color> getColor, Action<Color> setColor, float endValue, float duration)
+        {
+            return new TweenerCore<float>(target, () => getColor().a, a =>
             {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, a);
+                Color c = getColor();
+                setColor(new Color(c.r, c.g, c.b, a));
             }, endValue, duration, Lerp);
         }
 
@@ -120,11 +126,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return new TweenerCore<float>(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, a);
-            }, endValue, duration, Lerp);
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
