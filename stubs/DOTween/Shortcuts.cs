@@ -92,14 +92,19 @@ namespace DG.Tweening
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             Tweener tween = new TweenerCore<Vector3>(target, () => target.localEulerAngles, v => target.localEulerAngles = v,
-                endValue, duration, (a, b, t) => Vector3.LerpUnclamped(a, mode == RotateMode.Fast ? a + WrapAngles(b - a) : b, t));
+                endValue, duration, Turn(mode));
             return mode == RotateMode.LocalAxisAdd ? tween.SetRelative() : tween;
         }
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return new TweenerCore<Vector3>(target, () => target.eulerAngles, v => target.eulerAngles = v,
-                endValue, duration, (a, b, t) => Vector3.LerpUnclamped(a, mode == RotateMode.Fast ? a + WrapAngles(b - a) : b, t));
+            return new TweenerCore<Vector3>(target, () => target.eulerAngles, v => target.eulerAngles = v, endValue, duration, Turn(mode));
+        }
+
+        /// <summary>From the angles a towards b: Fast the shortest way, the other modes to b as it is.</summary>
+        static Func<Vector3, Vector3, float, Vector3> Turn(RotateMode mode)
+        {
+            return (a, b, t) => Vector3.LerpUnclamped(a, mode == RotateMode.Fast ? a + WrapAngles(b - a) : b, t);
         }
 
         static Vector3 WrapAngles(Vector3 d)
