@@ -115,7 +115,7 @@ namespace UnityEngine
         static Object Placeholder(Type type, string fieldName, GameObject owner)
         {
             if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject)) return BlankAsset(type, fieldName);
-            if (owner == null || type.IsAbstract || Depth(owner._transform) >= MaxPlaceholderDepth) return null;
+            if (type.IsAbstract || Depth(owner._transform) >= MaxPlaceholderDepth) return null;
             if (!IsStubType(type))
             {
                 // A game script that this object or a parent already holds stands for the field, so
