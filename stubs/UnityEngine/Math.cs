@@ -251,7 +251,7 @@ namespace UnityEngine
             return max <= min ? min : Generator.Next(min, max);
         }
 
-        /// <summary>From min to max, both included.</summary>
+        /// <summary>From min to just below max.</summary>
         public static float Range(float min, float max)
         {
             return min + (float)Generator.NextDouble() * (max - min);
