@@ -94,6 +94,7 @@ public class ResManager : MonoBehaviour
             loaded = asset;
             _dicAsset[asset.url] = asset;
         }
+        // The sprite is made here, once, for a file just read or one that was first loaded as a Texture.
         if (asset.type == AssetType.Sprite && null == loaded.sprite)
         {
             loaded.sprite = CreateSprite(loaded.texture);
@@ -124,10 +125,6 @@ public class ResManager : MonoBehaviour
         }
         texture.name = asset.url;
         asset.texture = texture;
-        if (asset.type == AssetType.Sprite)
-        {
-            asset.sprite = CreateSprite(texture);
-        }
         return true;
     }
 
