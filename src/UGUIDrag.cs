@@ -38,6 +38,9 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     private bool _isDragging;
     private bool _isBacking;
+    // Set when the player let go while the game held the target (canDrag and releaseAutoBack off);
+    // the game's own release, OnEndDrag(null), then still sends the target back.
+    private bool _isHeldRelease;
     private Vector3 _originLocalPosition;
     private Vector3 _pointerOffset;
 
@@ -128,12 +131,17 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     /// <summary>
     /// Ends the drag. eventData is null when the game forces the release; the target then goes back
-    /// by backEffect even while releaseAutoBack is off.
+    /// by backEffect even while releaseAutoBack is off, and also when the player let go first while
+    /// the game held it.
     /// </summary>
     public void OnEndDrag(PointerEventData eventData)
     {
         if (!_isDragging)
         {
+            if (eventData == null && _isHeldRelease)
+            {
+                BackPosition();
+            }
             return;
         }
         _isDragging = false;
@@ -145,6 +153,10 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
             BackPosition();
         }
+        else if (!canDrag)
+        {
+            _isHeldRelease = true;
+        }
     }
 
     /// <summary>
@@ -152,6 +164,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     /// </summary>
     public void BackPosition()
     {
+        _isHeldRelease = false;
         dragTarget.DOKill();
         if (backEffect == DragBackEffect.NONE || backEffect == DragBackEffect.IMMEDIATELY)
         {

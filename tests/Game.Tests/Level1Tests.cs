@@ -409,6 +409,23 @@ public class Level1Tests : GameTest
     }
 
     [Fact]
+    public void APoppingTargetSendsTheToolHomeWhenTheFingerLetsGoDuringThePop()
+    {
+        LoadSalon(out _);
+        CollisionTriggerTool tool = Tool<CollisionTriggerTool>("Tool", new Vector3(0, -3, 0));
+        tool._colliders = new Collider2D[] { Make<BoxCollider2D>("Area", null, new Vector3(0, 1, 0)) };
+        tool._colliders[0].gameObject.AddComponent<CollisionTriggerHandler>();
+        tool.OnHonverCollisions.AddListener(() => tool.CurrentCollider.GetComponent<CollisionTriggerHandler>().OnAreaTrigger(tool));
+        EngineRunner.RunFrames(1);
+        Vector3 home = tool.transform.position;
+
+        Carry(tool, 3, new Vector3(0, 1, 0));
+        EngineRunner.RunSeconds(0.3f);
+        Assert.Equal(home, tool.transform.position);
+        AssertNoError();
+    }
+
+    [Fact]
     public void MissionsNeedATotalRaiseTheirMilestoneOnceAndAllDoneTwoSecondsAfterTheLast()
     {
         MissionController missions = LoadSalon(out Transform back)._missionController;
