@@ -39,6 +39,8 @@ public class ToolDecorations : MonoBehaviour
         string url = string.Format(_formatImage, index);
         ResManager.Instance.LoadAsset(new ResManager.Asset(url, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
         {
+            // Cached, so the image stays when the sidebar's images are freed as another bar comes in.
+            obj.cached = true;
             GameObject item = Instantiate(_itemPrefab, _maskCollisionArea.transform.position, Quaternion.identity);
             item.transform.SetParent(_itemParent);
             item.GetComponent<SpriteRenderer>().sprite = obj.sprite;

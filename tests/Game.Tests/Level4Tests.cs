@@ -266,6 +266,8 @@ public class Level4Tests : GameTest
         eye.ShowColorBar();
         Drag(sticker.gameObject, Screen(new Vector3(2.5f, 2.4f, 0f)), Screen(new Vector3(2f, 2f, 0f)));
         Assert.Equal(2.5f, sticker.position.x, 3);
+        // The sticker bar's images are freed as the colour bar comes in; the placed sticker keeps its own.
+        Assert.True(sticker.GetComponent<SpriteRenderer>().sprite);
 
         eye._toolSticker.OnClickSidebarItem(0);
         EngineRunner.RunFrames(1);
