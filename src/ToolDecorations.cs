@@ -77,10 +77,11 @@ public class ToolDecorations : MonoBehaviour
     /// <summary>The placed item under the point, the top one first.</summary>
     Transform FindItem(Vector3 pos)
     {
+        Collider2D[] colliders = Physics2D.OverlapPointAll(pos);
         for (int i = _itemParent.childCount - 1; i >= 0; i--)
         {
             Transform item = _itemParent.GetChild(i);
-            foreach (Collider2D c in Physics2D.OverlapPointAll(pos))
+            foreach (Collider2D c in colliders)
             {
                 if (c.transform == item)
                 {
