@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// A horizontal pager: its content scrolls with drags and snaps to pages of the view's width.
+/// A horizontal pager: its content scrolls with drags and snaps to pages _pageWidth apart.
 /// </summary>
 public class PageView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
