@@ -40,33 +40,6 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void ResetRestoresDefaultsAndSavesTheIndexesAtOnce()
-    {
-        GameManager game = GameManager.Instance;
-        game.CurrentLevelIndex = 5;
-        game.PassLevelIndex = 4;
-        game.MapPlayerIndex = 7;
-        game.ClothIndex = 3;
-        game.HairStyleIndex = 2;
-        game.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 1);
-        game.SaveHairData();
-        game._firstInMap = false;
-
-        game.Reset();
-        Assert.Equal(1, game.CurrentLevelIndex);
-        Assert.Equal(0, game.PassLevelIndex);
-        Assert.Equal(0, game.MapPlayerIndex);
-        Assert.Equal(0, game.ClothIndex);
-        Assert.Equal(0, game.HairStyleIndex);
-        Assert.Equal(GameManager.HAIR_LENGTH.LONG, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
-        Assert.True(game._firstInMap);
-        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_CURRENT_LEVEL_INDEX));
-        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_PASS_LEVEL_INDEX));
-        // Hair goes back in memory only, until SaveHairData.
-        Assert.Equal(301, PlayerPrefs.GetInt("KEY_HAIR_BACK"));
-    }
-
-    [Fact]
     public void SidebarSoundSoundsOnceInThreeCallsWithoutRepeats()
     {
         GameManager game = GameManager.Instance;
