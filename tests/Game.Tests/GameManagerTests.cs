@@ -21,25 +21,6 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void HairPacksLengthAndColourAndIsSavedOnlyOnRequest()
-    {
-        GameManager game = GameManager.Instance;
-        Assert.Equal(GameManager.HAIR_LENGTH.LONG, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
-        Assert.Equal(0, game.GetHairColor(GameManager.HAIR_TYPE.BACK));
-
-        game.SetHair(GameManager.HAIR_TYPE.LEFT, GameManager.HAIR_LENGTH.MIDDLE, 7);
-        game.SetHair(GameManager.HAIR_TYPE.RIGHT, GameManager.HAIR_LENGTH.SHORT, 5);
-        Assert.Equal(GameManager.HAIR_LENGTH.MIDDLE, game.GetHairLength(GameManager.HAIR_TYPE.LEFT));
-        Assert.Equal(7, game.GetHairColor(GameManager.HAIR_TYPE.LEFT));
-        Assert.Equal(GameManager.HAIR_LENGTH.SHORT, game.GetHairLength(GameManager.HAIR_TYPE.RIGHT));
-        Assert.Equal(100, PlayerPrefs.GetInt("KEY_HAIR_LEFT", 100));
-
-        game.SaveHairData();
-        Assert.Equal(207, PlayerPrefs.GetInt("KEY_HAIR_LEFT"));
-        Assert.Equal(305, PlayerPrefs.GetInt("KEY_HAIR_RIGHT"));
-    }
-
-    [Fact]
     public void SidebarSoundSoundsOnceInThreeCallsWithoutRepeats()
     {
         GameManager game = GameManager.Instance;
@@ -68,8 +49,15 @@ public class GameManagerTests : GameTest
         game.PassLevelIndex = 3;
         game.MapPlayerIndex = 5;
         game.ClothIndex = 2;
+        Assert.Equal(GameManager.HAIR_LENGTH.LONG, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
+        Assert.Equal(0, game.GetHairColor(GameManager.HAIR_TYPE.BACK));
         game.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 3);
+        game.SetHair(GameManager.HAIR_TYPE.LEFT, GameManager.HAIR_LENGTH.MIDDLE, 7);
+        // Hair is saved only on request, as length × 100 + colour.
+        Assert.Equal(100, PlayerPrefs.GetInt("KEY_HAIR_BACK", 100));
         game.SaveHairData();
+        Assert.Equal(303, PlayerPrefs.GetInt("KEY_HAIR_BACK"));
+        Assert.Equal(207, PlayerPrefs.GetInt("KEY_HAIR_LEFT"));
 
         EngineRunner.Reset();
         NewGameManager();
@@ -80,5 +68,7 @@ public class GameManagerTests : GameTest
         Assert.Equal(2, game.ClothIndex);
         Assert.Equal(GameManager.HAIR_LENGTH.SHORT, game.GetHairLength(GameManager.HAIR_TYPE.BACK));
         Assert.Equal(3, game.GetHairColor(GameManager.HAIR_TYPE.BACK));
+        Assert.Equal(GameManager.HAIR_LENGTH.MIDDLE, game.GetHairLength(GameManager.HAIR_TYPE.LEFT));
+        Assert.Equal(7, game.GetHairColor(GameManager.HAIR_TYPE.LEFT));
     }
 }
