@@ -45,13 +45,19 @@ public abstract class GameTest : IDisposable
         new GameObject("Launch").AddComponent<LaunchManager>()._loadingPrefab = Resources.Load<LaunchLogic>("LaunchLogic").gameObject;
     }
 
+    /// <summary>The scene as the program loads it, one frame on: a component of its root object.</summary>
+    protected static T LoadScene<T>(string name) where T : Component
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        EngineRunner.RunFrames(1);
+        return GameObject.Find(name).GetComponent<T>();
+    }
+
     /// <summary>The level scene as the map opens it, with the levels bought so that its lock stays shut.</summary>
     protected static T LoadLevel<T>(int level) where T : Component
     {
         BuyLevels();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("SceneLevel" + level);
-        EngineRunner.RunFrames(1);
-        return GameObject.Find("SceneLevel" + level).GetComponent<T>();
+        return LoadScene<T>("SceneLevel" + level);
     }
 
     /// <summary>The full shop's levels purchase, made paid by the test's own call to the store stand-in.</summary>

@@ -4,7 +4,6 @@ using System.Reflection;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -12,13 +11,6 @@ public class OpeningAndMapTests : GameTest
 {
     static readonly string[] ShowEvents = { "surprise_begin", "speak_bengin", "speak2_begin" };
     static readonly string[] HideEvents = { "surprise_end", "speak_end", "speak2_end" };
-
-    static T Loaded<T>(string sceneName) where T : Component
-    {
-        SceneManager.LoadScene(sceneName);
-        EngineRunner.RunFrames(1);
-        return GameObject.Find(sceneName).GetComponent<T>();
-    }
 
     static T AddChild<T>(Transform parent, string name) where T : Component
     {
@@ -111,7 +103,7 @@ public class OpeningAndMapTests : GameTest
     [Fact]
     public void TheTalkEventsTypeEachLineThenTheLastOneShowsSkipAndItsEndLoadsTheMap()
     {
-        OpeningStoryController story = Loaded<SceneOpeningManager>("SceneOpening")._storyController;
+        OpeningStoryController story = LoadScene<SceneOpeningManager>("SceneOpening")._storyController;
         SetUpStory(story);
         Spine.AnimationState model = story._model.AnimationState;
         Text text = story._talkBox.Find("Text").GetComponent<Text>();
@@ -153,7 +145,7 @@ public class OpeningAndMapTests : GameTest
     [Fact]
     public void SkipEndsTheStoryOnceAndLoadsTheMap()
     {
-        Loaded<SceneOpeningManager>("SceneOpening");
+        LoadScene<SceneOpeningManager>("SceneOpening");
         EngineRunner.RunSeconds(2f);
         GameObject.Find("SceneOpening/_storyController").SendMessage("OnClickSkip");
         GameObject.Find("SceneOpening/_storyController").SendMessage("OnClickSkip");
@@ -201,7 +193,7 @@ public class OpeningAndMapTests : GameTest
         GameManager.Instance.CurrentLevelIndex = 3;
         GameManager.Instance.PassLevelIndex = 2;
         GameManager.Instance.MapPlayerIndex = 2;
-        SceneMapManager map = Loaded<SceneMapManager>("SceneMap");
+        SceneMapManager map = LoadScene<SceneMapManager>("SceneMap");
         MapScrollView scroll = SetUpMap(map);
         RectTransform leftTop = map._canvasController.GetComponent<UIButtonController>()._leftTopBtns;
         EngineRunner.RunFrames(1);
@@ -241,7 +233,7 @@ public class OpeningAndMapTests : GameTest
         GameManager.Instance.CurrentLevelIndex = 3;
         GameManager.Instance.PassLevelIndex = 2;
         GameManager.Instance.MapPlayerIndex = 2;
-        MapScrollView scroll = SetUpMap(Loaded<SceneMapManager>("SceneMap"));
+        MapScrollView scroll = SetUpMap(LoadScene<SceneMapManager>("SceneMap"));
         EngineRunner.RunSeconds(14f);
 
         TapLevel(scroll, 3);

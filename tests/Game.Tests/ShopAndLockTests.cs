@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,9 +8,9 @@ public class ShopAndLockTests : GameTest
 {
     static T Load<T>(string scene) where T : Component
     {
-        SceneManager.LoadScene(scene);
+        T loaded = LoadScene<T>(scene);
         EngineRunner.RunSeconds(1f);
-        return GameObject.Find(scene).GetComponent<T>();
+        return loaded;
     }
 
     static T Popup<T>(string name) where T : Component
