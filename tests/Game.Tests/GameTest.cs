@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -92,6 +93,23 @@ public abstract class GameTest : IDisposable
         EngineRunner.SetMouse(data.position, false);
         foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         EngineRunner.RunFrames(1);
+    }
+
+    /// <summary>A finger pulls the tool up from just below it, carries it over the points and holds it on the last for some frames.</summary>
+    protected static void Carry(BaseTool tool, int holdFrames, params Vector3[] points)
+    {
+        Vector2 at = Screen(tool.transform.position);
+        var path = new List<Vector2> { at - new Vector2(0, 20), at };
+        foreach (Vector3 point in points)
+        {
+            path.Add(Screen(point));
+        }
+        for (int i = 0; i < holdFrames; i++)
+        {
+            path.Add(path[path.Count - 1]);
+        }
+        Drag(tool.gameObject, path.ToArray());
+        EngineRunner.RunSeconds(0.5f);
     }
 
     /// <summary>A tap on the object: down, up and click handlers, the mouse pressed on the point.</summary>

@@ -35,23 +35,6 @@ public class Level1Tests : GameTest
         return tool;
     }
 
-    /// <summary>A finger pulls the tool up from just below it, carries it over the points and holds it on the last for some frames.</summary>
-    static void Carry(BaseTool tool, int holdFrames, params Vector3[] points)
-    {
-        Vector2 at = Screen(tool.transform.position);
-        var path = new List<Vector2> { at - new Vector2(0, 20), at };
-        foreach (Vector3 point in points)
-        {
-            path.Add(Screen(point));
-        }
-        for (int i = 0; i < holdFrames; i++)
-        {
-            path.Add(path[path.Count - 1]);
-        }
-        Drag(tool.gameObject, path.ToArray());
-        EngineRunner.RunSeconds(0.5f);
-    }
-
     /// <summary>A finger pulls the tool up and holds it over the point, still, until the test lets go.</summary>
     static PointerEventData Hold(BaseTool tool, Vector3 point)
     {

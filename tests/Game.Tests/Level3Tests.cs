@@ -51,18 +51,18 @@ public class Level3Tests : GameTest
         shower.OnToolEnd.AddListener(() => mask.OnUseToolShower(false));
         EngineRunner.RunFrames(1);
 
-        DragOver(maskTool, new Vector3(-0.3f, 0, 0));
+        Carry(maskTool, 0, new Vector3(-0.3f, 0, 0));
         Assert.Equal(0, done);
         Assert.False(shower.GetComponent<Image>().raycastTarget);
-        DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Carry(maskTool, 0, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
         Assert.Equal(1, done);
         Assert.Equal(1f, CanvasPixel(painter, 2, 98).a);
         Assert.True(shower.GetComponent<Image>().raycastTarget);
 
-        DragOver(shower, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Carry(shower, 0, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
         Assert.Equal(0f, CanvasPixel(painter, 2, 98).a);
         Assert.True(maskTool.GetComponent<Image>().raycastTarget);
-        DragOver(maskTool, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
+        Carry(maskTool, 0, new Vector3(-0.3f, 0, 0), new Vector3(0.3f, 0, 0));
         Assert.Equal(2, done);
         AssertNoError();
     }
@@ -105,15 +105,15 @@ public class Level3Tests : GameTest
         var forcepsTool = Tool("ForcepsTool", forceps, forceps._messyParent);
         EngineRunner.RunFrames(1);
 
-        DragOver(pimpleTool, pimples._pimpleParent.GetChild(0).position, pimples._pimpleParent.GetChild(1).position);
+        Carry(pimpleTool, 0, pimples._pimpleParent.GetChild(0).position, pimples._pimpleParent.GetChild(1).position);
         EngineRunner.RunSeconds(0.1f);
         Assert.False(pimples._pimpleParent.GetChild(1).gameObject.activeSelf);
         Assert.Equal(1, pimplesDone);
 
-        DragOver(forcepsTool, forceps._messyParent.GetChild(0).position, forceps._messyParent.GetChild(1).position);
+        Carry(forcepsTool, 0, forceps._messyParent.GetChild(0).position, forceps._messyParent.GetChild(1).position);
         EngineRunner.RunSeconds(1f);
         Assert.Equal(0, messyDone);
-        DragOver(forcepsTool, forceps._messyParent.GetChild(1).position);
+        Carry(forcepsTool, 0, forceps._messyParent.GetChild(1).position);
         EngineRunner.RunSeconds(2.5f);
         Assert.Equal(1, messyDone);
         Assert.False(forceps._messyParent.GetChild(1).gameObject.activeSelf);
@@ -144,9 +144,9 @@ public class Level3Tests : GameTest
         sponge.OnCleanDone.AddListener(whiteFace.OnCleanDoneCallback);
         EngineRunner.RunFrames(1);
 
-        DragOver(foam, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
+        Carry(foam, 0, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
         Assert.Equal(2, foam.DicBubbleCount);
-        DragOver(sponge, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
+        Carry(sponge, 0, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0));
         Assert.Equal(0, foam.DicBubbleCount);
         Assert.Equal(1, done);
         Assert.Equal(0f, CanvasPixel(whiteFace._blackFace, 2, 98).a);
@@ -262,17 +262,5 @@ public class Level3Tests : GameTest
         tool._isAutoInitColliders = true;
         tool.OnHonverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
         return tool;
-    }
-
-    /// <summary>Pulls the tool up from where it rests, drags it over the world points, one a frame, and lets it go back.</summary>
-    static void DragOver(BaseTool tool, params Vector3[] points)
-    {
-        Vector2 rest = Screen(tool.transform.position);
-        var screen = new Vector2[points.Length + 2];
-        screen[0] = rest - new Vector2(0, 20);
-        screen[1] = rest;
-        for (int i = 0; i < points.Length; i++) screen[i + 2] = Screen(points[i]);
-        Drag(tool.gameObject, screen);
-        EngineRunner.RunSeconds(0.5f);
     }
 }

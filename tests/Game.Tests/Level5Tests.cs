@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -167,28 +166,19 @@ public class Level5Tests : GameTest
         });
     }
 
-    /// <summary>The finger picks the tool up with an upward pull and holds it over the world point.</summary>
-    static void DragTo(Component tool, Vector3 target, int holdFrames)
-    {
-        Vector2 from = Screen(tool.transform.position);
-        var points = new List<Vector2> { from, from + new Vector2(0, 20) };
-        points.AddRange(Enumerable.Repeat(Screen(target) + new Vector2(0, 20), holdFrames));
-        Drag(tool.gameObject, points.ToArray());
-    }
-
     [Fact]
     public void CreamHeldInThreeStepsThenWaxPaperDroppedAndPeeledOff()
     {
         Vector2 creamSlot = _cream.GetComponent<RectTransform>().anchoredPosition;
         for (int step = 1; step <= 3; step++)
         {
-            DragTo(_cream, new Vector3(0, 0.5f, 0), 12);
+            Carry(_cream.GetComponent<BaseTool>(), 11, new Vector3(0, 0.5f, 0));
             EngineRunner.RunSeconds(0.5f);
         }
         Assert.Equal(1f, _cream._targetCream.color.a);
         Assert.Equal(creamSlot, _paper.GetComponent<RectTransform>().anchoredPosition);
 
-        DragTo(_paper, new Vector3(0, 0.5f, 0), 3);
+        Carry(_paper.GetComponent<BaseTool>(), 2, new Vector3(0, 0.5f, 0));
         EngineRunner.RunSeconds(3f);
         Assert.True(_paper._targetPaper.gameObject.activeSelf);
         Assert.False(_cream._targetCream.gameObject.activeSelf);
@@ -206,20 +196,20 @@ public class Level5Tests : GameTest
         int filedOne = 0, oiledOne = 0;
         _file.OnActionDoneOne.AddListener(() => filedOne++);
         _oil.OnActionDoneOne.AddListener(() => oiledOne++);
-        DragTo(_file, _nails[0].position, 3);
+        Carry(_file.GetComponent<BaseTool>(), 2, _nails[0].position);
         EngineRunner.RunSeconds(4f);
         Assert.False(_nails[0].Find("Broken").GetComponent<SpriteRenderer>().enabled);
         Assert.True(_nails[0].Find("Design/Base").GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(1, filedOne);
-        DragTo(_file, _nails[2].position, 3);
+        Carry(_file.GetComponent<BaseTool>(), 2, _nails[2].position);
         EngineRunner.RunSeconds(4f);
         Assert.Equal(1, Missions);
 
-        DragTo(_oil, _nails[0].position, 60);
+        Carry(_oil.GetComponent<BaseTool>(), 59, _nails[0].position);
         EngineRunner.RunSeconds(1f);
         Assert.False(_nails[0].Find("Oil").gameObject.activeSelf);
         Assert.Equal(1, oiledOne);
-        DragTo(_oil, _nails[1].position, 60);
+        Carry(_oil.GetComponent<BaseTool>(), 59, _nails[1].position);
         EngineRunner.RunSeconds(1f);
         Assert.False(_nails[1].Find("Oil").gameObject.activeSelf);
         Assert.Equal(2, Missions);
