@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is static state shared by every test.
@@ -150,6 +151,30 @@ public abstract class GameTest : IDisposable
         if (parent != null) component.transform.SetParent(parent);
         component.transform.position = position;
         return component;
+    }
+
+    /// <summary>
+    /// A level's bench tools as the scene holds them, in mission order: each an image that takes touch,
+    /// with an icon image, which the mission order's lock dims.
+    /// </summary>
+    protected static GameObject[] BenchTools(Transform bench, int count)
+    {
+        var tools = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            Transform tool = Make<Image>("Tool" + i, bench, Vector3.zero).transform;
+            Image icon = Make<Image>("Icon", tool, Vector3.zero);
+            icon.sprite = Resources.Load<Sprite>("Icon" + i);
+            tool.localScale = icon.transform.localScale = new Vector3(1f, 1f, 1f);
+            tools[i] = tool.gameObject;
+        }
+        return tools;
+    }
+
+    /// <summary>A bench tool's icon tint: 1 when open, 0.5 while the mission order locks it.</summary>
+    protected static float Tint(GameObject tool)
+    {
+        return tool.transform.Find("Icon").GetComponent<Image>().color.r;
     }
 
     /// <summary>Where a world point shows on the screen.</summary>

@@ -277,20 +277,14 @@ public class Level1Tests : GameTest
         Level1CanvasController canvas = LoadSalon(out Transform back);
         MissionController missions = canvas._missionController;
         missions._totalMissionCount = 8;
-        canvas._arrayMissionObj = new GameObject[8];
-        for (int i = 0; i < 8; i++)
-        {
-            canvas._arrayMissionObj[i] = Make<Image>("Tool" + i, canvas._benchTool, Vector3.zero).gameObject;
-            Make<Image>("Icon", canvas._arrayMissionObj[i].transform, Vector3.zero).sprite = Resources.Load<Sprite>("icon" + i);
-        }
+        canvas._arrayMissionObj = BenchTools(canvas._benchTool, 8);
         canvas._btnToHair.gameObject.SetActive(false);
         canvas._btnNext.gameObject.SetActive(false);
         canvas._toolHelmet.GetComponent<ToolHairStyle>()._styleHair.SetActive(false);
         canvas.OnAllDone.AddListener(canvas.GetComponentInParent<SceneLevel1Manager>().GoNextScene);
-        System.Func<int, bool> unlocked = i => canvas._arrayMissionObj[i].transform.GetChild(0).GetComponent<Image>().color.r == 1f;
         EngineRunner.RunSeconds(3f);
-        Assert.True(unlocked(0));
-        Assert.False(unlocked(1));
+        Assert.Equal(1f, Tint(canvas._arrayMissionObj[0]));
+        Assert.Equal(0.5f, Tint(canvas._arrayMissionObj[1]));
 
         for (int i = 0; i < 7; i++)
         {
@@ -298,7 +292,7 @@ public class Level1Tests : GameTest
             missions.MissionDone(canvas._arrayMissionObj[i]);
             canvas.ShowToolBenchAndCheckDone();
             EngineRunner.RunSeconds(1.5f);
-            Assert.True(unlocked(i + 1));
+            Assert.Equal(1f, Tint(canvas._arrayMissionObj[i + 1]));
             Assert.Equal((i + 1) / 8f, missions._progress.fillAmount, 3);
             Assert.Equal(i == 6, canvas._btnNext.gameObject.activeSelf);
             Assert.Equal(i >= 3 ? -600f : 0f, canvas._benchTool.anchoredPosition.x, 3);

@@ -15,12 +15,7 @@ public class Level2Tests : GameTest
     {
         Level2CanvasController canvas = LoadLevel<SceneLevel2Manager>(2)._canvasController;
         canvas._missionController._totalMissionCount = 6;
-        canvas._arrayMissionObj = new GameObject[6];
-        for (int i = 0; i < 6; i++)
-        {
-            canvas._arrayMissionObj[i] = Make<RectTransform>("Sport" + i, canvas._benchTool, Vector3.zero).gameObject;
-            Make<Image>("Icon", canvas._arrayMissionObj[i].transform, Vector3.zero).sprite = Resources.Load<Sprite>("icon" + i);
-        }
+        canvas._arrayMissionObj = BenchTools(canvas._benchTool, 6);
         canvas._btnNext.gameObject.SetActive(false);
 
         ToolSlider slider = canvas._slideBar;
@@ -72,11 +67,6 @@ public class Level2Tests : GameTest
         Drag(slider._tap.gameObject, points.ToArray());
     }
 
-    static bool Unlocked(GameObject tool)
-    {
-        return tool.transform.GetChild(0).GetComponent<Image>().color.r == 1f;
-    }
-
     [Fact]
     public void SlideSportScrubsThePoseAndEndsAfterTwentyTimes()
     {
@@ -102,7 +92,7 @@ public class Level2Tests : GameTest
         Slide(canvas._slideBar, -200, 1);
         EngineRunner.RunSeconds(1.6f);
         Assert.Equal(1, canvas._missionController._currentMissionDone);
-        Assert.NotNull(canvas._benchTool.Find("MissionDoneMark_Sport0"));
+        Assert.NotNull(canvas._benchTool.Find("MissionDoneMark_Tool0"));
         EngineRunner.RunSeconds(1f);
         Assert.Equal(-2000f, canvas._slideBar.GetComponent<RectTransform>().anchoredPosition.x, 3);
 
@@ -155,8 +145,8 @@ public class Level2Tests : GameTest
     {
         Level2CanvasController canvas = LoadGym();
         EngineRunner.RunSeconds(2f);
-        Assert.True(Unlocked(canvas._arrayMissionObj[0]));
-        Assert.False(Unlocked(canvas._arrayMissionObj[1]));
+        Assert.Equal(1f, Tint(canvas._arrayMissionObj[0]));
+        Assert.Equal(0.5f, Tint(canvas._arrayMissionObj[1]));
 
         for (int i = 0; i < 6; i++)
         {
@@ -164,7 +154,7 @@ public class Level2Tests : GameTest
             EngineRunner.RunSeconds(i < 5 ? 1f : 0.6f);
             if (i < 5)
             {
-                Assert.True(Unlocked(canvas._arrayMissionObj[i + 1]));
+                Assert.Equal(1f, Tint(canvas._arrayMissionObj[i + 1]));
             }
             Assert.Equal(i >= 3 ? -300f : 0f, canvas._benchTool.anchoredPosition.x, 3);
             Assert.Equal(i >= 3, canvas._btnBenchLeft.activeSelf);

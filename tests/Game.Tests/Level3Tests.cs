@@ -159,12 +159,7 @@ public class Level3Tests : GameTest
         var level = LoadLevel<SceneLevel3Manager>(3);
         Level3CanvasController canvas = level._canvasController;
         canvas._missionController._totalMissionCount = 5;
-        var tools = new GameObject[5];
-        for (int i = 0; i < 5; i++)
-        {
-            tools[i] = Make<RectTransform>("Tool" + i, canvas._benchTool, Vector3.zero).gameObject;
-            Make<Image>("Icon", tools[i].transform, Vector3.zero).sprite = Resources.Load<Sprite>("Level3/tool" + i);
-        }
+        GameObject[] tools = BenchTools(canvas._benchTool, 5);
         canvas._arrayMissionObj = tools;
         canvas._btnNext.gameObject.SetActive(false);
         canvas.OnAllDone.AddListener(level.GoNextScene);
@@ -239,11 +234,6 @@ public class Level3Tests : GameTest
         Assert.Equal(0f, canvas._benchTool.anchoredPosition.x, 3);
         Assert.True(canvas._btnBenchRight.activeSelf);
         Assert.False(canvas._btnBenchLeft.activeSelf);
-    }
-
-    static float Tint(GameObject tool)
-    {
-        return tool.transform.Find("Icon").GetComponent<Image>().color.r;
     }
 
     /// <summary>Two targets with colliders side by side, at the height y, under a new parent.</summary>

@@ -25,26 +25,6 @@ public class Level4Tests : GameTest
         return _scene._canvasController;
     }
 
-    /// <summary>Bench tools as the scene holds them: each with a tool image, which a lock dims.</summary>
-    static GameObject[] BenchTools(Transform parent, int count)
-    {
-        var tools = new GameObject[count];
-        for (int i = 0; i < count; i++)
-        {
-            RectTransform tool = Make<RectTransform>("Tool" + i, parent, Vector3.zero);
-            Image image = Make<Image>("Image", tool, Vector3.zero);
-            image.sprite = Resources.Load<Sprite>("ToolImage");
-            tool.localScale = image.transform.localScale = new Vector3(1f, 1f, 1f);
-            tools[i] = tool.gameObject;
-        }
-        return tools;
-    }
-
-    static bool IsLocked(GameObject tool)
-    {
-        return tool.transform.GetChild(0).GetComponent<Image>().color.r < 1f;
-    }
-
     /// <summary>A picture of one colour, as the sidebar's item images are.</summary>
     void WriteColorImage(string url, Color color)
     {
@@ -154,8 +134,9 @@ public class Level4Tests : GameTest
         EngineRunner.RunSeconds(4f);
         var lid = new Vector3(-1.5f, 3f, 0f);
         SetUpPaintArea(shadow, lid);
-        Assert.False(IsLocked(tools[0]));
-        Assert.True(IsLocked(tools[1]) && IsLocked(tools[3]));
+        Assert.Equal(1f, Tint(tools[0]));
+        Assert.Equal(0.5f, Tint(tools[1]));
+        Assert.Equal(0.5f, Tint(tools[3]));
 
         int tips = 0, actionsDone = 0, done = 0, painted = 0;
         eye.OnFirstTip.AddListener(() => tips++);
@@ -174,7 +155,7 @@ public class Level4Tests : GameTest
         for (int i = 0; i < 3; i++)
         {
             eye.ToolActionDone(tools[i]);
-            Assert.False(IsLocked(tools[i + 1]));
+            Assert.Equal(1f, Tint(tools[i + 1]));
         }
         Assert.Equal(0, actionsDone);
         eye.ToolActionDone(tools[3]);
@@ -211,8 +192,10 @@ public class Level4Tests : GameTest
         EngineRunner.RunSeconds(4f);
         var cheek = new Vector3(1.5f, 1.5f, 0f);
         SetUpPaintArea(brush, cheek);
-        Assert.True(IsLocked(blushTools[1]) && IsLocked(lipTools[1]));
-        Assert.False(IsLocked(blushTools[0]) || IsLocked(lipTools[0]));
+        Assert.Equal(0.5f, Tint(blushTools[1]));
+        Assert.Equal(0.5f, Tint(lipTools[1]));
+        Assert.Equal(1f, Tint(blushTools[0]));
+        Assert.Equal(1f, Tint(lipTools[0]));
 
         canvas.ShowBlusherBench();
         EngineRunner.RunSeconds(2f);
@@ -221,8 +204,8 @@ public class Level4Tests : GameTest
         Stroke(brush, cheek);
         Assert.Equal(new Color(1f, 0f, 1f, 1f), CanvasPixel(brush._arrayPainter[0], 80, 40));
         blush.ToolActionDone(blushTools[0]);
-        Assert.False(IsLocked(blushTools[1]));
-        Assert.True(IsLocked(blushTools[2]));
+        Assert.Equal(1f, Tint(blushTools[1]));
+        Assert.Equal(0.5f, Tint(blushTools[2]));
         blush.ToolActionDone(blushTools[1]);
         blush.ToolActionDone(blushTools[2]);
         blush.OnClickClose();
@@ -233,7 +216,7 @@ public class Level4Tests : GameTest
         canvas.ShowLipBench();
         EngineRunner.RunSeconds(2f);
         lip.ToolActionDone(lipTools[0]);
-        Assert.False(IsLocked(lipTools[1]));
+        Assert.Equal(1f, Tint(lipTools[1]));
         lip.ToolActionDone(lipTools[1]);
         Assert.Equal(2, actionsDone);
         lip.OnClickClose();
@@ -286,23 +269,23 @@ public class Level4Tests : GameTest
         canvas._LipController.OnDone.AddListener(() => { canvas._missionController.MissionDone(steps[3]); canvas.ShowToolBenchAndCheckDone(); });
         canvas.OnAllDone.AddListener(_scene.GoNextScene);
         EngineRunner.RunSeconds(4f);
-        Assert.False(IsLocked(steps[0]));
-        Assert.True(IsLocked(steps[1]));
+        Assert.Equal(1f, Tint(steps[0]));
+        Assert.Equal(0.5f, Tint(steps[1]));
 
         canvas.ShowEyebrowSidebar();
         EngineRunner.RunSeconds(1f);
         canvas._missionController.MissionDone(steps[0]);
         canvas.CloseBarShowBenchCheckDone();
         EngineRunner.RunSeconds(1f);
-        Assert.False(IsLocked(steps[1]));
-        Assert.True(IsLocked(steps[2]));
+        Assert.Equal(1f, Tint(steps[1]));
+        Assert.Equal(0.5f, Tint(steps[2]));
 
         canvas._eyeMakeupController.OnClickClose();
         EngineRunner.RunSeconds(1f);
-        Assert.False(IsLocked(steps[2]));
+        Assert.Equal(1f, Tint(steps[2]));
         canvas._blusherController.OnClickClose();
         EngineRunner.RunSeconds(1f);
-        Assert.False(IsLocked(steps[3]));
+        Assert.Equal(1f, Tint(steps[3]));
         Assert.DoesNotContain("[sound] _doneVO", Lines);
         canvas._LipController.OnClickClose();
         EngineRunner.RunSeconds(1f);
