@@ -39,6 +39,8 @@ public class ToolDecorations : MonoBehaviour
         string url = string.Format(_formatImage, index);
         ResManager.Instance.LoadAsset(new ResManager.Asset(url, ResManager.AssetType.Sprite), (ResManager.Asset obj) =>
         {
+            // Cached, so the image stays when the sidebar's images are freed as another bar comes in.
+            obj.cached = true;
             GameObject item = Instantiate(_itemPrefab, _maskCollisionArea.transform.position, Quaternion.identity);
             item.transform.SetParent(_itemParent);
             item.GetComponent<SpriteRenderer>().sprite = obj.sprite;
@@ -75,10 +77,11 @@ public class ToolDecorations : MonoBehaviour
     /// <summary>The placed item under the point, the top one first.</summary>
     Transform FindItem(Vector3 pos)
     {
+        Collider2D[] colliders = Physics2D.OverlapPointAll(pos);
         for (int i = _itemParent.childCount - 1; i >= 0; i--)
         {
             Transform item = _itemParent.GetChild(i);
-            foreach (Collider2D c in Physics2D.OverlapPointAll(pos))
+            foreach (Collider2D c in colliders)
             {
                 if (c.transform == item)
                 {
