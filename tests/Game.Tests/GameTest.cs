@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is static state shared by every test.
@@ -45,13 +47,19 @@ public abstract class GameTest : IDisposable
         new GameObject("Launch").AddComponent<LaunchManager>()._loadingPrefab = Resources.Load<LaunchLogic>("LaunchLogic").gameObject;
     }
 
+    /// <summary>The scene as the program loads it, one frame on: a component of its root object.</summary>
+    protected static T LoadScene<T>(string name) where T : Component
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        EngineRunner.RunFrames(1);
+        return GameObject.Find(name).GetComponent<T>();
+    }
+
     /// <summary>The level scene as the map opens it, with the levels bought so that its lock stays shut.</summary>
     protected static T LoadLevel<T>(int level) where T : Component
     {
         BuyLevels();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("SceneLevel" + level);
-        EngineRunner.RunFrames(1);
-        return GameObject.Find("SceneLevel" + level).GetComponent<T>();
+        return LoadScene<T>("SceneLevel" + level);
     }
 
     /// <summary>The full shop's levels purchase, made paid by the test's own call to the store stand-in.</summary>
@@ -86,6 +94,23 @@ public abstract class GameTest : IDisposable
         EngineRunner.SetMouse(data.position, false);
         foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         EngineRunner.RunFrames(1);
+    }
+
+    /// <summary>A finger pulls the tool up from just below it, carries it over the points and holds it on the last for some frames.</summary>
+    protected static void Carry(BaseTool tool, int holdFrames, params Vector3[] points)
+    {
+        Vector2 at = Screen(tool.transform.position);
+        var path = new List<Vector2> { at - new Vector2(0, 20), at };
+        foreach (Vector3 point in points)
+        {
+            path.Add(Screen(point));
+        }
+        for (int i = 0; i < holdFrames; i++)
+        {
+            path.Add(path[path.Count - 1]);
+        }
+        Drag(tool.gameObject, path.ToArray());
+        EngineRunner.RunSeconds(0.5f);
     }
 
     /// <summary>A tap on the object: down, up and click handlers, the mouse pressed on the point.</summary>
@@ -126,6 +151,30 @@ public abstract class GameTest : IDisposable
         if (parent != null) component.transform.SetParent(parent);
         component.transform.position = position;
         return component;
+    }
+
+    /// <summary>
+    /// A level's bench tools as the scene holds them, in mission order: each an image that takes touch,
+    /// with an icon image, which the mission order's lock dims.
+    /// </summary>
+    protected static GameObject[] BenchTools(Transform bench, int count)
+    {
+        var tools = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            Transform tool = Make<Image>("Tool" + i, bench, Vector3.zero).transform;
+            Image icon = Make<Image>("Icon", tool, Vector3.zero);
+            icon.sprite = Resources.Load<Sprite>("Icon" + i);
+            tool.localScale = icon.transform.localScale = new Vector3(1f, 1f, 1f);
+            tools[i] = tool.gameObject;
+        }
+        return tools;
+    }
+
+    /// <summary>A bench tool's icon tint: 1 when open, 0.5 while the mission order locks it.</summary>
+    protected static float Tint(GameObject tool)
+    {
+        return tool.transform.Find("Icon").GetComponent<Image>().color.r;
     }
 
     /// <summary>Where a world point shows on the screen.</summary>
