@@ -214,6 +214,14 @@ public abstract class GameTest : IDisposable
         Assert.DoesNotContain(Lines.TakeWhile(l => l != line), l => l.StartsWith("[error]"));
     }
 
+    /// <summary>A level's end: it is recorded passed, the next one is current, and the map loaded with no error before it.</summary>
+    protected void AssertLevelPassedToMap(int pass, int current)
+    {
+        Assert.Equal(pass, GameManager.Instance.PassLevelIndex);
+        Assert.Equal(current, GameManager.Instance.CurrentLevelIndex);
+        AssertNoErrorBefore("[scene] SceneMap loaded");
+    }
+
     protected void AssertNoError()
     {
         Assert.DoesNotContain(Lines, l => l.StartsWith("[error]"));

@@ -306,10 +306,8 @@ public class Level1Tests : GameTest
         canvas.OnClickNext();
         Assert.Equal(304, PlayerPrefs.GetInt("KEY_HAIR_BACK"));
         Assert.Equal(0, PlayerPrefs.GetInt("KEY_HAIR_STYLE", -1));
-        Assert.Equal(1, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(2, GameManager.Instance.CurrentLevelIndex);
         EngineRunner.RunSeconds(5f);
-        AssertNoErrorBefore("[scene] SceneMap loaded");
+        AssertLevelPassedToMap(1, 2);
     }
 
     [Fact]

@@ -165,11 +165,8 @@ public class Level2Tests : GameTest
         AssertNoError();
 
         canvas.GetComponentInParent<SceneLevel2Manager>().GoNextScene();
-        Assert.Equal(2, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(3, GameManager.Instance.CurrentLevelIndex);
         EngineRunner.RunSeconds(5f);
-        // The map is loaded on its blank content, whose errors are the map's own.
-        Assert.Contains("[scene] SceneMap loaded", Lines);
+        AssertLevelPassedToMap(2, 3);
     }
 
     [Fact]

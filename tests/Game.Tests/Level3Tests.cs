@@ -180,10 +180,7 @@ public class Level3Tests : GameTest
 
         canvas.OnClickNext();
         EngineRunner.RunSeconds(6f);
-        Assert.Equal(3, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(4, GameManager.Instance.CurrentLevelIndex);
-        // What the blank map then logs is the map's own content, not written here.
-        AssertNoErrorBefore("[scene] SceneMap loaded");
+        AssertLevelPassedToMap(3, 4);
     }
 
     [Fact]

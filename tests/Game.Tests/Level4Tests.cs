@@ -298,8 +298,6 @@ public class Level4Tests : GameTest
 
         canvas.OnClickNext();
         EngineRunner.RunSeconds(5f);
-        Assert.Equal(4, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(5, GameManager.Instance.CurrentLevelIndex);
-        AssertNoErrorBefore("[scene] SceneMap loaded");
+        AssertLevelPassedToMap(4, 5);
     }
 }

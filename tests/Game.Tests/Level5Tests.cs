@@ -381,8 +381,6 @@ public class Level5Tests : GameTest
 
         _canvas.GetComponentInParent<SceneLevel5Manager>().GoNextScene();
         EngineRunner.RunSeconds(5f);
-        Assert.Equal(5, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(6, GameManager.Instance.CurrentLevelIndex);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
+        AssertLevelPassedToMap(5, 6);
     }
 }

@@ -84,9 +84,7 @@ public class Level6And7Tests : GameTest
         AssertNoError();
         GameObject.Find("SceneLevel6").SendMessage("GoNextScene");
         EngineRunner.RunSeconds(3f);
-        Assert.Equal(6, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(7, GameManager.Instance.CurrentLevelIndex);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
+        AssertLevelPassedToMap(6, 7);
     }
 
     /// <summary>Level 7 as the map opens it, with the tap buttons' "Tip" layer, five free spots and the score reels.</summary>
@@ -200,9 +198,7 @@ public class Level6And7Tests : GameTest
         AssertNoError();
         GameObject.Find("SceneLevel7").SendMessage("GoNextScene");
         EngineRunner.RunSeconds(3f);
-        Assert.Equal(7, GameManager.Instance.PassLevelIndex);
-        Assert.Equal(7, GameManager.Instance.CurrentLevelIndex);
-        Assert.Contains("[scene] SceneMap loaded", Lines);
+        AssertLevelPassedToMap(7, 7);
     }
 
     [Fact]
