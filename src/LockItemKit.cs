@@ -4,7 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The lock of a tool or item that is sold in the levels or decorations product: it stays locked until
 /// that product or the full one is bought, or a rewarded video unlocks its key, and a tap on it opens
-/// the mini shop instead. Apart from that, the mission's order locks a tool until its turn.
+/// the mini shop instead. A kit with no _lockKey is not sold.
+/// Apart from that, the mission's order locks a tool until its turn.
 /// </summary>
 public class LockItemKit : MonoBehaviour
 {
@@ -13,7 +14,7 @@ public class LockItemKit : MonoBehaviour
 
     public bool IsLock()
     {
-        return !LockManager.Instance.IsItemUnlocked(_iapType, _lockKey);
+        return !string.IsNullOrEmpty(_lockKey) && !LockManager.Instance.IsItemUnlocked(_iapType, _lockKey);
     }
 
     public void Unlock()

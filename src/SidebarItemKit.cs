@@ -46,7 +46,10 @@ public class SidebarItemKit : MonoBehaviour
             int index = _firstIndex + i;
             RectTransform item = Instantiate(prefab);
             item.gameObject.name = prefab.gameObject.name + index;
+            // Scale is saved before SetParent and set again after it, so the item keeps its own.
+            Vector3 localScale = item.localScale;
             item.SetParent(rect);
+            item.localScale = localScale;
             // Items line up from the list's start, one _itemSpace apart.
             float offset = _itemSpace * (i + 0.5f);
             item.anchoredPosition = _isHorizontal ? new Vector2(offset, 0) : new Vector2(0, -offset);

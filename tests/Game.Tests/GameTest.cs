@@ -126,6 +126,21 @@ public abstract class GameTest : IDisposable
         EngineRunner.RunFrames(1);
     }
 
+    /// <summary>A sidebar's count items, ready to pick, calling the tool with the picked index.</summary>
+    protected static SidebarItemKit Items(RectTransform barItem, int count, UnityEngine.Events.UnityAction<int> onPick)
+    {
+        SidebarItemKit kit = barItem.GetComponent<SidebarItemKit>();
+        kit._itemCount = count;
+        kit._onClickItem.AddListener(onPick);
+        return kit;
+    }
+
+    protected static void Pick(SidebarItemKit kit, int index)
+    {
+        Tap(kit.transform.GetChild(index).gameObject, Vector2.zero);
+        EngineRunner.RunSeconds(0.3f);
+    }
+
     /// <summary>
     /// Scene content that is not written: a new object named name under parent (at the root when null),
     /// at the world position, with a RectTransform and the component T, made as the scene holds it.

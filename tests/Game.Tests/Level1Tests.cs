@@ -46,21 +46,6 @@ public class Level1Tests : GameTest
         return data;
     }
 
-    /// <summary>A sidebar's items, ready to pick, calling the tool with the picked index.</summary>
-    static SidebarItemKit Items(RectTransform barItem, UnityEngine.Events.UnityAction<int> onPick)
-    {
-        SidebarItemKit kit = barItem.GetComponent<SidebarItemKit>();
-        kit._itemCount = 4;
-        kit._onClickItem.AddListener(onPick);
-        return kit;
-    }
-
-    static void Pick(SidebarItemKit kit, int index)
-    {
-        Tap(kit.transform.GetChild(index).gameObject, Vector2.zero);
-        EngineRunner.RunSeconds(0.3f);
-    }
-
     static float Alpha(Transform sprite)
     {
         return sprite.GetComponent<SpriteRenderer>().color.a;
@@ -168,7 +153,7 @@ public class Level1Tests : GameTest
         {
             WriteImage("Hair/Back_" + length + "_2.png", 4, 4);
         }
-        SidebarItemKit kit = Items(canvas._barItemDye, dye.OnClickSidebarItem);
+        SidebarItemKit kit = Items(canvas._barItemDye, 4, dye.OnClickSidebarItem);
         EngineRunner.RunSeconds(3f);
 
         canvas.ShowDyeSidebar();
@@ -250,7 +235,7 @@ public class Level1Tests : GameTest
         style._styleHair.SetActive(false);
         style.OnTriggerChangeDone.AddListener(style.CheckShowStyle);
         WriteImage("Style/2.png", 4, 4);
-        SidebarItemKit kit = Items(canvas._barItemStyle, style.OnClickSidebarItem);
+        SidebarItemKit kit = Items(canvas._barItemStyle, 4, style.OnClickSidebarItem);
         EngineRunner.RunSeconds(3f);
 
         canvas.SetHelmetShow(true);

@@ -125,9 +125,11 @@ public class Level4Tests : GameTest
     [Fact]
     public void EyeBenchToolsUnlockInOrderAndClosePassesThePaintedEyeshadowAndEndsTheStep()
     {
+        WriteColorImage("5.png", new Color(1f, 0f, 0f, 1f));
         WriteColorImage("2.png", new Color(0f, 0f, 1f, 1f));
         Level4CanvasController canvas = LoadLevel4();
         EyeMakeupController eye = canvas._eyeMakeupController;
+        SidebarItemKit colours = Items(eye._barItemColor, 6, eye._toolColor.OnClickSidebarItem);
         GameObject[] tools = BenchTools(eye.transform, 4);
         eye._arrayToolObj = tools;
         ScribbleTool shadow = PaintTool(eye._toolColor, ScribbleTool.ScribbleMode.MoveFinger);
@@ -147,10 +149,13 @@ public class Level4Tests : GameTest
         EngineRunner.RunSeconds(2f);
         Assert.Equal(1, tips);
         Assert.Same(shadow, BaseTool._currentTool);
-        eye._toolColor.OnClickSidebarItem(2);
-        EngineRunner.RunFrames(2);
-        Drag(shadow._arrayPainter[0].gameObject, Screen(lid - new Vector3(0.7f, 0f, 0f)), Screen(lid), Screen(lid + new Vector3(0.7f, 0f, 0f)));
-        Assert.Equal(new Color(0f, 0f, 1f, 1f), CanvasPixel(shadow._arrayPainter[0], 80, 40));
+        // Eye shadow 5 across the lid, then eye shadow 2 over it.
+        foreach (var (index, colour) in new[] { (5, new Color(1f, 0f, 0f, 1f)), (2, new Color(0f, 0f, 1f, 1f)) })
+        {
+            Pick(colours, index);
+            Drag(shadow._arrayPainter[0].gameObject, Screen(lid - new Vector3(0.7f, 0f, 0f)), Screen(lid - new Vector3(0.65f, 0f, 0f)), Screen(lid), Screen(lid + new Vector3(0.7f, 0f, 0f)));
+            Assert.Equal(colour, CanvasPixel(shadow._arrayPainter[0], 80, 40));
+        }
 
         for (int i = 0; i < 3; i++)
         {

@@ -165,16 +165,20 @@ public class ShopAndLockTests : GameTest
         GameObject tool = new GameObject("Tool");
         tool.AddComponent<Image>();
         LockItemKit kit = tool.AddComponent<LockItemKit>();
+        // A kit with no key is not sold, with nothing bought: it is only the mission order's lock.
+        Assert.False(kit.IsLock());
+        kit.SetToolLock(true);
+        Assert.False(tool.GetComponent<Image>().raycastTarget);
+        Assert.False(kit.IsLock());
+        kit.SetToolLock(false);
+        Assert.True(tool.GetComponent<Image>().raycastTarget);
+
         kit._iapType = LockManager.IAP_TYPE.DECORATIONS;
         kit._lockKey = "ring";
         LockManager.Instance.SetIapUnlocked(LockManager.IAP_TYPE.LEVELS);
         Assert.True(kit.IsLock());
-
         kit.SetToolLock(true);
-        Assert.False(tool.GetComponent<Image>().raycastTarget);
         Assert.True(kit.IsLock());
-        kit.SetToolLock(false);
-        Assert.True(tool.GetComponent<Image>().raycastTarget);
 
         kit.Unlock();
         ShopController shop = Popup<ShopController>("ShopMini");
