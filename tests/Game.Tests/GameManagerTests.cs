@@ -60,7 +60,7 @@ public class GameManagerTests : GameTest
         Assert.Equal(207, PlayerPrefs.GetInt("KEY_HAIR_LEFT"));
 
         EngineRunner.Reset();
-        NewGameManager();
+        NewInstance<GameManager>();
         game = GameManager.Instance;
         Assert.Equal(4, game.CurrentLevelIndex);
         Assert.Equal(3, game.PassLevelIndex);

@@ -25,7 +25,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         EngineRunner.Output = _output;
         EngineRunner.Reset();
-        NewGameManager();
+        NewInstance<GameManager>();
     }
 
     public void Dispose()
@@ -36,9 +36,17 @@ public abstract class GameTest : IDisposable
         Directory.Delete(DataPath, true);
     }
 
-    protected static void NewGameManager()
+    /// <summary>Forgets the singleton T, so that its next Instance is a new one.</summary>
+    protected static void NewInstance<T>()
     {
-        typeof(GameManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(T).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>The open popup canvas made from the Resources prefab name, or null.</summary>
+    protected static T Popup<T>(string name) where T : Component
+    {
+        GameObject popup = GameObject.Find(name + "(Clone)");
+        return popup == null ? null : popup.GetComponent<T>();
     }
 
     /// <summary>What the host does at launch.</summary>
@@ -198,13 +206,31 @@ public abstract class GameTest : IDisposable
         return Camera.main.WorldToScreenPoint(world);
     }
 
-    /// <summary>Writes a PNG of the given size under a fresh StreamingAssets folder.</summary>
-    protected void WriteImage(string url, int width, int height)
+    /// <summary>Writes a PNG of the given size, blank or of one colour, under a fresh StreamingAssets folder.</summary>
+    protected void WriteImage(string url, int width, int height, Color? color = null)
     {
         string streaming = Path.Combine(DataPath, "StreamingAssets");
         Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", streaming);
         Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(streaming, url)));
-        File.WriteAllBytes(Path.Combine(streaming, url), new Texture2D(width, height).EncodeToPNG());
+        var texture = new Texture2D(width, height);
+        if (color != null)
+        {
+            texture.SetPixels(Enumerable.Repeat(color.Value, width * height).ToArray());
+        }
+        File.WriteAllBytes(Path.Combine(streaming, url), texture.EncodeToPNG());
+    }
+
+    /// <summary>
+    /// The tool's paint checker at a world point: it wants the check points covered, in cells of 20 screen
+    /// pixels, past the target share.
+    /// </summary>
+    protected static PaintCompleteChecker Checker(ScribbleTool tool, Transform parent, Vector3 at, float target, params Vector2[] points)
+    {
+        tool._painterChecker = Make<PaintCompleteChecker>(tool.name + "Checker", parent, at);
+        tool._painterChecker.checkData = new ScribbleCheckData { gridSize = new Vector2(20f, 20f) };
+        tool._painterChecker.checkData.checkPoints.AddRange(points);
+        tool._checkerTargetPercentage = target;
+        return tool._painterChecker;
     }
 
     protected string[] Lines

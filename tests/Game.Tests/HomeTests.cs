@@ -36,14 +36,14 @@ public class HomeTests : GameTest
         EngineRunner.PressKey(KeyCode.Escape);
         Assert.Single(Lines, "[sound] CommonAudio/popup_open");
 
-        GameObject.Find("QuitGameCanvas(Clone)").GetComponent<QuitGameController>().OnClickClose();
+        Popup<QuitGameController>("QuitGameCanvas").OnClickClose();
         EngineRunner.RunSeconds(0.5f);
-        Assert.Null(GameObject.Find("QuitGameCanvas(Clone)"));
+        Assert.Null(Popup<QuitGameController>("QuitGameCanvas"));
         EngineRunner.PressKey(KeyCode.Escape);
         EngineRunner.RunSeconds(0.5f);
         Assert.False(EngineRunner.QuitRequested);
 
-        GameObject.Find("QuitGameCanvas(Clone)").GetComponent<QuitGameController>().OnClickYes();
+        Popup<QuitGameController>("QuitGameCanvas").OnClickYes();
         Assert.True(EngineRunner.QuitRequested);
         AssertNoError();
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -32,10 +33,16 @@ public class Level2Tests : GameTest
         return canvas;
     }
 
-    static void WireDone(Level2CanvasController canvas, Level2CanvasController.SPORTS sport)
+    /// <summary>The gym, its sport's end wired to the sport's mission, once the sport's button is tapped and its character is in.</summary>
+    static Level2CanvasController StartSport(Level2CanvasController.SPORTS sport, Action<Level2CanvasController> tapButton)
     {
+        Level2CanvasController canvas = LoadGym();
         CallbackType.UnityEventV done = sport == Level2CanvasController.SPORTS.RUN || sport == Level2CanvasController.SPORTS.BOXING ? canvas._leftRightPanel._onTapDone : canvas._slideBar._onSlideDone;
         done.AddListener(delegate { SportDone(canvas, (int)sport); });
+        EngineRunner.RunSeconds(2f);
+        tapButton(canvas);
+        EngineRunner.RunSeconds(3.5f);
+        return canvas;
     }
 
     static void SportDone(Level2CanvasController canvas, int index)
@@ -70,11 +77,7 @@ public class Level2Tests : GameTest
     [Fact]
     public void SlideSportScrubsThePoseAndEndsAfterTwentyTimes()
     {
-        Level2CanvasController canvas = LoadGym();
-        WireDone(canvas, Level2CanvasController.SPORTS.STRENGTH);
-        EngineRunner.RunSeconds(2f);
-        canvas.OnClickStrength();
-        EngineRunner.RunSeconds(3.5f);
+        Level2CanvasController canvas = StartSport(Level2CanvasController.SPORTS.STRENGTH, c => c.OnClickStrength());
         // The view pans to the left side and the character drops in, offset by the view's move.
         Assert.Equal(7.68f, canvas._view.localPosition.x, 3);
         Assert.Equal(new Vector3(-7.68f, 0.65f, 0), canvas._animStrength.transform.localPosition);
@@ -110,11 +113,7 @@ public class Level2Tests : GameTest
     [Fact]
     public void TapSportFillsTheBarAtTheSpeedsRateUntilItEnds()
     {
-        Level2CanvasController canvas = LoadGym();
-        WireDone(canvas, Level2CanvasController.SPORTS.RUN);
-        EngineRunner.RunSeconds(2f);
-        canvas.OnClickRun();
-        EngineRunner.RunSeconds(3.5f);
+        Level2CanvasController canvas = StartSport(Level2CanvasController.SPORTS.RUN, c => c.OnClickRun());
         ToolLeftRight panel = canvas._leftRightPanel;
         Assert.Contains("[spine] _skeletonAnimation: zoulu (loop)", Lines);
 
@@ -199,11 +198,7 @@ public class Level2Tests : GameTest
     [Fact]
     public void TapPanelKeepsSpeedInItsRangeAndCountsOnlyAlternateTaps()
     {
-        Level2CanvasController canvas = LoadGym();
-        WireDone(canvas, Level2CanvasController.SPORTS.BOXING);
-        EngineRunner.RunSeconds(2f);
-        canvas.OnClickBoxing();
-        EngineRunner.RunSeconds(3.5f);
+        Level2CanvasController canvas = StartSport(Level2CanvasController.SPORTS.BOXING, c => c.OnClickBoxing());
         ToolLeftRight panel = canvas._leftRightPanel;
 
         // Boxing runs at 0.5 to 1.5: up stops at the top, down at the bottom, stop goes back to 0.5.

@@ -10,7 +10,7 @@ public class Level3Tests : GameTest
     {
         GameManager.Instance.SetHair(GameManager.HAIR_TYPE.BACK, GameManager.HAIR_LENGTH.SHORT, 2);
         GameManager.Instance.SaveHairData();
-        NewGameManager();
+        NewInstance<GameManager>();
         WriteImage("Hair/Back_Short_2.png", 8, 4);
         var level = LoadLevel<SceneLevel3Manager>(3);
         HairHandler hair = level._canvasController._hairHandler;
@@ -76,10 +76,7 @@ public class Level3Tests : GameTest
         tool._scribbleMode = ScribbleTool.ScribbleMode.DragTool;
         tool._scribbleType = type;
         tool._arrayPainter = new[] { painter };
-        tool._painterChecker = Make<PaintCompleteChecker>(name + "Checker", painter.transform, Vector3.zero);
-        tool._painterChecker.checkData = new ScribbleCheckData { gridSize = new Vector2(20, 20) };
-        tool._painterChecker.checkData.checkPoints.AddRange(new[] { new Vector2(-0.3f, 0), new Vector2(0.3f, 0) });
-        tool._checkerTargetPercentage = 0.9f;
+        Checker(tool, painter.transform, Vector3.zero, 0.9f, new Vector2(-0.3f, 0), new Vector2(0.3f, 0));
         return tool;
     }
 
@@ -188,7 +185,7 @@ public class Level3Tests : GameTest
     {
         GameManager.Instance.HairStyleIndex = 3;
         GameManager.Instance.SaveHairData();
-        NewGameManager();
+        NewInstance<GameManager>();
         WriteImage("Hair/Style_3.png", 8, 4);
         var level = LoadLevel<SceneLevel3Manager>(3);
         HairHandler hair = level._canvasController._hairHandler;

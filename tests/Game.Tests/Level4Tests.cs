@@ -1,6 +1,5 @@
-using System.IO;
-using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,15 +24,6 @@ public class Level4Tests : GameTest
         return _scene._canvasController;
     }
 
-    /// <summary>A picture of one colour, as the sidebar's item images are.</summary>
-    void WriteColorImage(string url, Color color)
-    {
-        WriteImage(url, 4, 4);
-        var texture = new Texture2D(4, 4);
-        texture.SetPixels(Enumerable.Repeat(color, 16).ToArray());
-        File.WriteAllBytes(Path.Combine(DataPath, "StreamingAssets", url), texture.EncodeToPNG());
-    }
-
     /// <summary>
     /// A paint tool's part of the face at a world point: its canvases there, on the model and not on the UI, and the check points that a
     /// stroke must cover, on a line 1.2 units long.
@@ -47,10 +37,7 @@ public class Level4Tests : GameTest
             painter.canvasWidth = 160;
             painter.canvasHeight = 80;
         }
-        tool._painterChecker = Make<PaintCompleteChecker>("Checker", null, at);
-        tool._painterChecker.checkData = new ScribbleCheckData { gridSize = new Vector2(20f, 20f) };
-        tool._painterChecker.checkData.checkPoints.AddRange(new[] { new Vector2(-0.6f, 0f), new Vector2(0f, 0f), new Vector2(0.6f, 0f) });
-        tool._checkerTargetPercentage = 0.9f;
+        Checker(tool, null, at, 0.9f, new Vector2(-0.6f, 0f), new Vector2(0f, 0f), new Vector2(0.6f, 0f));
     }
 
     /// <summary>
@@ -92,7 +79,7 @@ public class Level4Tests : GameTest
     [Fact]
     public void EyebrowColourPickedIsPaintedWithTheBrushUntilTheCheckerIsDoneAndZeroClearsIt()
     {
-        WriteColorImage("2.png", new Color(1f, 0f, 0f, 1f));
+        WriteImage("2.png", 4, 4, new Color(1f, 0f, 0f, 1f));
         WriteImage("0.png", 4, 4);
         Level4CanvasController canvas = LoadLevel4();
         ToolEyebrow eyebrow = Make<ToolEyebrow>("ToolEyebrow", canvas._barItemEyebrow, Vector3.zero);
@@ -125,8 +112,8 @@ public class Level4Tests : GameTest
     [Fact]
     public void EyeBenchToolsUnlockInOrderAndClosePassesThePaintedEyeshadowAndEndsTheStep()
     {
-        WriteColorImage("5.png", new Color(1f, 0f, 0f, 1f));
-        WriteColorImage("2.png", new Color(0f, 0f, 1f, 1f));
+        WriteImage("5.png", 4, 4, new Color(1f, 0f, 0f, 1f));
+        WriteImage("2.png", 4, 4, new Color(0f, 0f, 1f, 1f));
         Level4CanvasController canvas = LoadLevel4();
         EyeMakeupController eye = canvas._eyeMakeupController;
         SidebarItemKit colours = Items(eye._barItemColor, 6, eye._toolColor.OnClickSidebarItem);
@@ -177,7 +164,7 @@ public class Level4Tests : GameTest
     [Fact]
     public void BlushAndLipBenchesPaintUnlockInOrderAndCloseEndsTheirStepPaintedOrNot()
     {
-        WriteColorImage("2.png", new Color(1f, 0f, 1f, 1f));
+        WriteImage("2.png", 4, 4, new Color(1f, 0f, 1f, 1f));
         Level4CanvasController canvas = LoadLevel4();
         BlusherController blush = canvas._blusherController;
         LipController lip = canvas._LipController;
@@ -271,9 +258,12 @@ public class Level4Tests : GameTest
         canvas._arrayMissionObj = steps;
         canvas._missionController._totalMissionCount = 4;
         // The scene's wiring: each step's done event marks its mission and reopens the bench.
-        canvas._eyeMakeupController.OnDone.AddListener(() => { canvas._missionController.MissionDone(steps[1]); canvas.ShowToolBenchAndCheckDone(); });
-        canvas._blusherController.OnDone.AddListener(() => { canvas._missionController.MissionDone(steps[2]); canvas.ShowToolBenchAndCheckDone(); });
-        canvas._LipController.OnDone.AddListener(() => { canvas._missionController.MissionDone(steps[3]); canvas.ShowToolBenchAndCheckDone(); });
+        UnityEvent[] stepsDone = { canvas._eyeMakeupController.OnDone, canvas._blusherController.OnDone, canvas._LipController.OnDone };
+        for (int i = 0; i < stepsDone.Length; i++)
+        {
+            GameObject step = steps[i + 1];
+            stepsDone[i].AddListener(() => { canvas._missionController.MissionDone(step); canvas.ShowToolBenchAndCheckDone(); });
+        }
         canvas.OnAllDone.AddListener(_scene.GoNextScene);
         EngineRunner.RunSeconds(4f);
         Assert.Equal(1f, Tint(steps[0]));

@@ -18,10 +18,7 @@ public class Level6And7Tests : GameTest
         Level6CanvasController canvas = LoadLevel<SceneLevel6Manager>(6)._canvasController;
         canvas._sidebarController._barOutPos = new Vector2(300, 0);
         canvas._sidebarController._bar.anchoredPosition = new Vector2(300, 0);
-        SidebarItemKit kit = canvas._itemClothContainer.GetComponent<SidebarItemKit>();
-        kit._itemCount = 2;
-        kit._firstIndex = 1;
-        kit._onClickItem.AddListener(canvas.OnClickCloth);
+        Items(canvas._itemClothContainer, 2, canvas.OnClickCloth)._firstIndex = 1;
         canvas._bag.GetComponent<SpriteRenderer>().enabled = false;
         canvas._arrayBtnChoose = new[] { Make<RectTransform>("Like", canvas.transform, Vector3.zero), Make<RectTransform>("Dislike", canvas.transform, Vector3.zero) };
         return canvas;
@@ -41,7 +38,7 @@ public class Level6And7Tests : GameTest
         GameManager.Instance.HairStyleIndex = 3;
         GameManager.Instance.SaveHairData();
         GameManager.Instance.ClothIndex = 1;
-        NewGameManager();
+        NewInstance<GameManager>();
         Level6CanvasController canvas = LoadLevel6();
         SidebarController sidebar = canvas._sidebarController;
         EngineRunner.RunSeconds(2.5f);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,18 +8,11 @@ public class PainterTests : GameTest
     [Fact]
     public void AScribbleStrokeCoversTheCheckPointsItPassesAndFinishesPastTheTarget()
     {
-        PaintCompleteChecker checker = Make<PaintCompleteChecker>("Checker", null, Vector3.zero);
-        checker.checkData = new ScribbleCheckData { gridSize = new Vector2(20f, 20f) };
-        for (int i = 0; i < 10; i++)
-        {
-            checker.checkData.checkPoints.Add(new Vector2(-0.9f + 0.2f * i, 0f));
-        }
         UGUIDrag drag = Make<UGUIDrag>("Brush", null, new Vector3(-1f, -0.05f, 0f));
         var tool = drag.gameObject.AddComponent<ScribbleTool>();
         tool._scribbleMode = ScribbleTool.ScribbleMode.DragTool;
         tool._arrayPainter = new[] { Make<RenderTexturePainter>("Main", null, Vector3.zero), Make<RenderTexturePainter>("Temp", null, Vector3.zero) };
-        tool._painterChecker = checker;
-        tool._checkerTargetPercentage = 0.5f;
+        PaintCompleteChecker checker = Checker(tool, null, Vector3.zero, 0.5f, Enumerable.Range(0, 10).Select(i => new Vector2(-0.9f + 0.2f * i, 0f)).ToArray());
         var reported = new List<float>();
         var finished = new List<float>();
         tool.OnPainterPercentageCallback.AddListener(reported.Add);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,12 +10,6 @@ public class ShopAndLockTests : GameTest
         T loaded = LoadScene<T>(scene);
         EngineRunner.RunSeconds(1f);
         return loaded;
-    }
-
-    static T Popup<T>(string name) where T : Component
-    {
-        GameObject popup = GameObject.Find(name + "(Clone)");
-        return popup == null ? null : popup.GetComponent<T>();
     }
 
     [Fact]
@@ -122,12 +115,13 @@ public class ShopAndLockTests : GameTest
     [Fact]
     public void BackToTheMapAsksFirstAndYesLoadsTheMap()
     {
-        Load<ButtonManager>("SceneLevel2").BackToMapOnClick();
+        ButtonManager buttons = Load<ButtonManager>("SceneLevel2");
+        buttons.BackToMapOnClick();
         EngineRunner.RunSeconds(0.5f);
         Popup<TipToMapController>("TipToMapCanvas").OnClickClose();
         EngineRunner.RunSeconds(0.5f);
         Assert.Null(Popup<TipToMapController>("TipToMapCanvas"));
-        GameObject.Find("SceneLevel2").GetComponent<ButtonManager>().BackToMapOnClick();
+        buttons.BackToMapOnClick();
         EngineRunner.RunSeconds(0.5f);
 
         Popup<TipToMapController>("TipToMapCanvas").OnClickYes();
@@ -153,7 +147,7 @@ public class ShopAndLockTests : GameTest
 
         locks.SetIapUnlocked(LockManager.IAP_TYPE.FULL);
         EngineRunner.Reset();
-        typeof(LockManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        NewInstance<LockManager>();
         Assert.NotSame(locks, LockManager.Instance);
         Assert.True(LockManager.Instance.IsFullUnlocked());
         Assert.True(LockManager.Instance.IsItemUnlocked(LockManager.IAP_TYPE.DECORATIONS, "b"));
