@@ -32,7 +32,7 @@ public class PaintCompleteChecker : MonoBehaviour
         {
             return;
         }
-        Vector2 point = transform.InverseTransformPoint((cam ? cam : Camera.main).ScreenToWorldPoint(screenPos));
+        Vector2 point = RectTransformUtility.ScreenToLocal(transform, screenPos, cam);
         float cell = checkData.gridSize.x * 0.01f;
         Vector2 from = _isDrawing ? _lastPoint : point;
         _remaining.RemoveAll(p => DistanceToSegment(p, from, point) < cell);

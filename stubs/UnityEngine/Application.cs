@@ -89,8 +89,9 @@ namespace UnityEngine
         {
             Ints.Clear();
             _loaded = true;
-            if (!File.Exists(FilePath)) return;
-            foreach (string line in File.ReadAllLines(FilePath))
+            string path = FilePath;
+            if (!File.Exists(path)) return;
+            foreach (string line in File.ReadAllLines(path))
             {
                 string[] parts = line.Split('\t');
                 int value;

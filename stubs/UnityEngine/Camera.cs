@@ -48,8 +48,14 @@ namespace UnityEngine
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = rect.InverseTransformPoint((cam ? cam : Camera.main).ScreenToWorldPoint(screenPoint));
+            localPoint = ScreenToLocal(rect, screenPoint, cam);
             return true;
+        }
+
+        /// <summary>The screen point in the transform's own space, through cam or else the main camera.</summary>
+        internal static Vector3 ScreenToLocal(Transform transform, Vector3 screenPoint, Camera cam)
+        {
+            return transform.InverseTransformPoint((cam ? cam : Camera.main).ScreenToWorldPoint(screenPoint));
         }
     }
 

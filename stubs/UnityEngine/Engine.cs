@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -63,14 +64,13 @@ namespace UnityEngine
     internal static class Engine
     {
         internal static readonly List<GameObject> Roots = new List<GameObject>();
-        internal static bool BuildingAsset;
         internal static bool QuitRequested;
 
         static int _suspendAwake;
         static readonly List<Component> PendingAwake = new List<Component>();
         static readonly List<Object> PendingDestroy = new List<Object>();
         static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static string _pendingScene;
 
         internal static void Clear()
@@ -102,8 +102,7 @@ namespace UnityEngine
         internal static void Frame()
         {
             Time.Advance(1f / EngineRunner.FramesPerSecond);
-            RunStarts();
-            foreach (MonoBehaviour behaviour in LiveBehaviours())
+            foreach (MonoBehaviour behaviour in RunStarts())
             {
                 if (behaviour._started) SendIfLive(behaviour, "Update");
             }
@@ -115,24 +114,28 @@ namespace UnityEngine
             RunCoroutines(true);
             Input.KeysDown.Clear();
             Input.MouseHeldLastFrame = Input.MouseHeld;
-            foreach (Object obj in PendingDestroy.ToArray()) DestroyNow(obj);
-            PendingDestroy.Clear();
+            // What is destroyed meanwhile (by OnDisable or OnDestroy) waits for the next frame's end.
+            Object[] batch = PendingDestroy.ToArray();
+            foreach (Object obj in batch) DestroyNow(obj);
+            PendingDestroy.RemoveRange(0, batch.Length);
             if (_pendingScene != null) LoadScene();
         }
 
-        static void RunStarts()
+        /// <summary>Start for every live behaviour that has not had it; returns the live behaviours once all have.</summary>
+        static List<MonoBehaviour> RunStarts()
         {
-            bool any = true;
-            while (any)
+            while (true)
             {
-                any = false;
-                foreach (MonoBehaviour behaviour in LiveBehaviours())
+                List<MonoBehaviour> live = LiveBehaviours();
+                bool any = false;
+                foreach (MonoBehaviour behaviour in live)
                 {
                     if (behaviour._started) continue;
                     any = true;
                     behaviour._started = true;
                     SendIfLive(behaviour, "Start");
                 }
+                if (!any) return live;
             }
         }
 
@@ -152,30 +155,7 @@ namespace UnityEngine
 
         static List<MonoBehaviour> LiveBehaviours()
         {
-            var list = new List<MonoBehaviour>();
-            foreach (GameObject root in Roots.ToArray())
-            {
-                foreach (Component c in LiveComponents(root))
-                {
-                    if (c is MonoBehaviour mb && mb.enabled && !mb._destroyed) list.Add(mb);
-                }
-            }
-            return list;
-        }
-
-        // Every component of the live part of the subtree, in hierarchy order.
-        static List<Component> LiveComponents(GameObject go)
-        {
-            var list = new List<Component>();
-            CollectComponents(go, list);
-            return list;
-        }
-
-        static void CollectComponents(GameObject go, List<Component> list)
-        {
-            if (go._destroyed || !go._activeSelf) return;
-            list.AddRange(go._components);
-            foreach (Transform child in go._transform._children) CollectComponents(child._gameObject, list);
+            return Object.FindObjectsOfType<MonoBehaviour>().Where(mb => mb.enabled).ToList();
         }
 
         #region Lifecycle
@@ -212,7 +192,7 @@ namespace UnityEngine
 
         internal static void BecomeLive(GameObject go)
         {
-            foreach (Component c in LiveComponents(go))
+            foreach (Component c in go.GetComponentsInChildren<Component>())
             {
                 if (_suspendAwake > 0) PendingAwake.Add(c);
                 else if (!c._awoken) Awaken(c);
@@ -222,7 +202,7 @@ namespace UnityEngine
 
         internal static void BecomeInactive(GameObject go)
         {
-            foreach (Component c in LiveComponents(go))
+            foreach (Component c in go.GetComponentsInChildren<Component>())
             {
                 if (c._awoken && c is Behaviour b && b.enabled) SendLifecycle(c, "OnDisable");
             }
@@ -241,7 +221,7 @@ namespace UnityEngine
         /// </summary>
         internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
         {
-            string key = type.FullName + ":" + name + ":" + parameterCount;
+            var key = (type, name, parameterCount);
             MethodInfo found;
             if (Methods.TryGetValue(key, out found)) return found;
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -393,7 +373,7 @@ namespace UnityEngine
                 if (!root._dontDestroyOnLoad) DestroyNow(root);
             }
             SuspendAwake();
-            var sceneRoot = new GameObject(sceneName, true);
+            var sceneRoot = new GameObject(sceneName, true, true);
             Type manager = FindType(sceneName + "Manager");
             if (manager != null) Serialization.AddBlankComponent(sceneRoot, manager);
             Print("[scene] " + sceneName + " loaded");

@@ -23,15 +23,16 @@ namespace UnityEngine
         internal bool _inScene = true;
         internal bool _dontDestroyOnLoad;
 
-        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name) : this(name, false, true) { }
 
-        internal GameObject(string name, bool rectTransform)
+        /// <summary>A new root; one that is not inScene is a prefab asset.</summary>
+        internal GameObject(string name, bool rectTransform, bool inScene)
         {
             this.name = name;
             _transform = rectTransform ? new RectTransform() : new Transform();
             _transform._gameObject = this;
             _components.Add(_transform);
-            _inScene = !Engine.BuildingAsset;
+            _inScene = inScene;
             if (_inScene) Engine.Roots.Add(this);
         }
 
@@ -116,17 +117,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            CollectInChildren(this, includeInactive, list);
+            if (includeInactive || activeInHierarchy) CollectInChildren(this, includeInactive, list);
             return list.ToArray();
         }
 
+        // go is active in the hierarchy, or inactive objects are included.
         static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
             list.AddRange(go.GetComponents<T>());
-            foreach (Transform child in go._transform._children.ToArray())
+            foreach (Transform child in go._transform._children)
             {
-                CollectInChildren(child.gameObject, includeInactive, list);
+                if (includeInactive || child._gameObject._activeSelf) CollectInChildren(child._gameObject, includeInactive, list);
             }
         }
 

@@ -72,10 +72,16 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T copy = Instantiate(original);
-            Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
+            Transform t = GameObjectOf(copy).transform;
             t.position = position;
             t.rotation = rotation;
             return copy;
+        }
+
+        /// <summary>The object itself when it is a GameObject, a component's GameObject, else null.</summary>
+        internal static GameObject GameObjectOf(Object obj)
+        {
+            return obj as GameObject ?? (obj as Component)?._gameObject;
         }
 
         public static void Destroy(Object obj)
@@ -95,7 +101,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            GameObject go = GameObjectOf(target);
             if (go != null) go.transform.root.gameObject._dontDestroyOnLoad = true;
         }
     }

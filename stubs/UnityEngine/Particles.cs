@@ -1,12 +1,10 @@
-// Stand-in for Unity's ParticleSystem: nothing is drawn; Play and Stop mark it playing or not.
+// Stand-in for Unity's ParticleSystem: nothing is drawn, and Play and Stop do nothing.
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
-        internal bool _playing;
+        public void Play() { }
 
-        public void Play() { _playing = true; }
-
-        public void Stop() { _playing = false; }
+        public void Stop() { }
     }
 }

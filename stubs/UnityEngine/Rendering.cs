@@ -206,8 +206,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-
         public Material(Shader shader)
         {
         }
@@ -216,7 +214,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value)
         {
-            _floats[name] = value;
         }
     }
 

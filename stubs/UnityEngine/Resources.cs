@@ -16,10 +16,8 @@ namespace UnityEngine
             {
                 if (typeof(T) == typeof(GameObject) || typeof(Component).IsAssignableFrom(typeof(T)))
                 {
-                    Engine.BuildingAsset = true;
-                    var prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+                    var prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true, false);
                     prefab._isPlaceholder = true;
-                    Engine.BuildingAsset = false;
                     asset = prefab;
                 }
                 else

@@ -139,7 +139,7 @@ namespace UnityEngine
 
         static GameObject NewChild(string name, Transform parent, bool rectTransform)
         {
-            var go = new GameObject(name, rectTransform);
+            var go = new GameObject(name, rectTransform, true);
             if (parent != null)
             {
                 Engine.Roots.Remove(go);
@@ -165,7 +165,7 @@ namespace UnityEngine
         #region Instantiate
         internal static Object Clone(Object original)
         {
-            GameObject source = original as GameObject ?? (original as Component)?._gameObject;
+            GameObject source = Object.GameObjectOf(original);
             if (source == null)
             {
                 Object copy = original.CloneAsset();

@@ -111,7 +111,7 @@ namespace UnityEngine
             }
             if (!wasLive && willBeLive) Engine.BecomeLive(_gameObject);
             position = worldPosition;
-            _localRotation = newParent == null ? worldRotation : Quaternion.Inverse(newParent.rotation) * worldRotation;
+            rotation = worldRotation;
             Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
             _localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y),
                 Divide(worldScale.z, parentScale.z));
