@@ -459,9 +459,9 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 		{
 			return;
 		}
-		_isDragTool = false;
 		if(!_drag)
 		{
+			_isDragTool = false;
 			if(_pageView)
 			{
 				_pageView.OnDrag(eventData);
@@ -469,7 +469,8 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 			return;
 		}
         float angle = -Mathf.Atan2(eventData.pressPosition.y - eventData.position.y, eventData.pressPosition.x - eventData.position.x) * 180 / Mathf.PI;
-		// Upward pulls belong to the tool's own drag, so the page is not scrolled.
+		// Upward pulls belong to the tool's own drag, so the page is not scrolled and the tool-drag
+		// flag is kept.
 		if (eventData.delta.y > 0 && angle > 30 && angle < 150) // y方向有位移并且实际移动的角度在上方60度范围内
 		{
 			return;

@@ -58,7 +58,7 @@ public class BubbleCleanTool : BaseTool {
 		for (int i = 0; i < _bubbleTools.Length; i++) {
 			var item = _bubbleTools [i];
             var beforeCount = item.DicBubbleCount;
-			item.RemoveBubble (_drag.triggerPos.position, _cleanRadius);
+			item.RemoveBubble ((null != _drag.triggerPos ? _drag.triggerPos : _drag.dragTarget).position, _cleanRadius);
             if (beforeCount > item.DicBubbleCount)
             {
                 hasClean = true;
@@ -86,8 +86,7 @@ public class BubbleCleanTool : BaseTool {
 		{
 			if(item.isInited)
             {
-                // This falls back to dragTarget when triggerPos is null, yet the bubble loop above
-                // already reads triggerPos unguarded.
+                // As in the bubble loop above, this falls back to dragTarget when triggerPos is null.
                 var pos = (null != _drag.triggerPos ? _drag.triggerPos : _drag.dragTarget);
                 item.Drawing(Camera.main.WorldToScreenPoint(pos.position));
 			}

@@ -202,11 +202,14 @@ public class BubbleTool : BaseTool
         {
             _currentTool.ResetAnim();
             BubbleTool tool = _currentTool as BubbleTool;
-            tool._hand.DOKill();
-            tool._hand.DOFade(0, 0.5f).OnComplete(delegate ()
+            if (tool._hand != null)
             {
-                tool._hand.gameObject.SetActive(false);
-            });
+                tool._hand.DOKill();
+                tool._hand.DOFade(0, 0.5f).OnComplete(delegate ()
+                {
+                    tool._hand.gameObject.SetActive(false);
+                });
+            }
             // The current tool is cleared at once, while the hand is deactivated only after its
             // half-second fade ends.
             _currentTool = null;
@@ -241,18 +244,23 @@ public class BubbleTool : BaseTool
             {
                 RemoveBubbleAnim(_bubbleContainer.GetChild(i));
             }
-            _hand.DOKill();
-            _hand.DOFade(0, 0.5f).OnComplete(delegate ()
+            if (_hand != null)
             {
-                _hand.gameObject.SetActive(false);
-            });
+                _hand.DOKill();
+                _hand.DOFade(0, 0.5f).OnComplete(delegate ()
+                {
+                    _hand.gameObject.SetActive(false);
+                });
+            }
             if (_currentTool != null && _currentTool is BubbleTool)
             {
                 _currentTool = null;
             }
-            // Only the dictionary is cleared; the list of covered points, and so Progress, keeps
-            // its entries.
+            // The covered points go with the bubbles, so Progress starts again from 0 and the
+            // finish callback can fire again.
             ClearBubbleData();
+            _listCheckPoint.Clear();
+            _hasSendPainterFinishCallback = false;
         }
     }
     
@@ -472,9 +480,9 @@ public class BubbleTool : BaseTool
                     if (_usePainterChecker && !_hasSendPainterFinishCallback)
                     {
                         OnPainterPercentageCallback.Invoke(PaintPercentage);
-                        // The finish signal needs strictly more than the target share and fires
-                        // once, until every bubble is erased.
-                        if (Progress > _checkerTargetPercentage)
+                        // The finish signal needs the target share and fires once, until every
+                        // bubble is erased.
+                        if (Progress >= _checkerTargetPercentage)
                         {
                             _hasSendPainterFinishCallback = true;
                             OnPainterFinishCallback.Invoke();

@@ -73,6 +73,8 @@ public class ScribbleTool : BaseTool
 
     private bool _hasSendPainterCheckCallback;
     private bool _hasDoEndDrawActions;
+    // The running canvas fade, which a new ResetStatus stops before it starts its own.
+    private IEnumerator _fadeOutPaintCanvas;
 
     [Header("Click Item Callback")]
     [SerializeField]
@@ -371,10 +373,13 @@ public class ScribbleTool : BaseTool
         // Erase tools and tools that keep their status keep their canvas.
         if (!_isKeepStatus && _scribbleType != ScribbleType.Erase)
         {
-            // StopCoroutine is given a new iterator here, so it does not stop a fade that is
-            // already running; a second ResetStatus can start an overlapping fade.
-            StopCoroutine(FadeOutPaintCanvas());
-            StartCoroutine(FadeOutPaintCanvas());
+            // A fade that is already running is stopped, so two fades never overlap.
+            if (_fadeOutPaintCanvas != null)
+            {
+                StopCoroutine(_fadeOutPaintCanvas);
+            }
+            _fadeOutPaintCanvas = FadeOutPaintCanvas();
+            StartCoroutine(_fadeOutPaintCanvas);
         }
 
         DisableCurrentScribbleTool();
@@ -576,7 +581,7 @@ public class ScribbleTool : BaseTool
         }
 
         // Check the overflow, and do finish action.
-        if ( !_hasSendPainterCheckCallback && _painterChecker.Progress > _checkerTargetPercentage )
+        if ( !_hasSendPainterCheckCallback && _painterChecker.Progress >= _checkerTargetPercentage )
         {
             _hasSendPainterCheckCallback = true;
 

@@ -63,24 +63,25 @@ public class ToolDryer : MonoBehaviour
             return;
         }
 
-        // -1 means no timing has started yet; the first call only records the start, and time
-        // counts from the next call on.
+        // -1 means no timing has started yet; the first call only records the start, as the time
+        // counted so far, and time counts from the next call on.
         if (_inAreaTime == -1)
         {
-            _inAreaTime = Time.time;
-            _lastTime = _inAreaTime;
+            _inAreaTime = _countTime;
+            _lastTime = Time.time;
         }
         else
         {
-            // Only time between calls counts, so progress moves only while the dryer stays in the
-            // area.
-            _countTime += Time.time - _lastTime;
+            // Only time between calls counts, at most one frame's worth, so progress moves only
+            // while the dryer stays in the area and not while it was away.
+            _countTime += Mathf.Min(Time.time - _lastTime, Time.deltaTime);
             _lastTime = Time.time;
             float nProgress = Mathf.Clamp01(_countTime / _totalTime);
             OnToolProgressUpdate.Invoke(nProgress);
 
-            // Each strand needs its own full target time, counted from when its timing started.
-            if (Time.time - _inAreaTime > _inAreaTargetTime)
+            // Each strand needs its own full target time in the area, counted from when its timing
+            // started.
+            if (_countTime - _inAreaTime > _inAreaTargetTime)
             {
                 AnimMessyToWet(_cleanHairIndex);
                 _cleanHairIndex++;

@@ -113,7 +113,8 @@ public class ToolNailType : MonoBehaviour {
 
   /// <summary>
   /// The mask texture is set on every call, but the painter is reset only when the index differs
-  /// from the stored one. Picking the same shape again keeps the paint.
+  /// from the stored one, which OnClickType updates after all four nails. Picking the same shape
+  /// again keeps the paint.
   /// </summary>
   private void UpdateNailColorMask(Transform nail, int maskIndex) {
     Texture maskTexture = _arrayMaskTexture [maskIndex];
@@ -122,8 +123,6 @@ public class ToolNailType : MonoBehaviour {
     painter.maskTexture = maskTexture;
 
     if (_markMaskTextureIndex != maskIndex) {
-      _markMaskTextureIndex = maskIndex;
-
       painter.ResetPainter ();
     }
   }
@@ -149,6 +148,7 @@ public class ToolNailType : MonoBehaviour {
     UpdateNailColorMask (_nail2, maskIndex);
     UpdateNailColorMask (_nail3, maskIndex);
     UpdateNailColorMask (_nail4, maskIndex);
+    _markMaskTextureIndex = maskIndex;
 
     ShowParticle ();
 

@@ -107,6 +107,8 @@ public class ToolPaper : CollisionTriggerHandler {
     public void OnClickPaper(RectTransform btn) {
 
         _toolWax.HideTip();
+        // Clicks on the paper are blocked while it finishes, so the finish runs once.
+        btn.GetComponent<Image>().raycastTarget = false;
 
         var one = btn.Find("Step 1").GetComponent<Image>();
         var two = btn.Find("Step 2").GetComponent<Image>();

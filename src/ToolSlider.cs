@@ -144,7 +144,8 @@ public class ToolSlider : MonoBehaviour
 	{
 		_hasPlayVO = false;
 		this._isSliding = false;
-		this._isForward = true;
+		// The tip points forward again too, wherever the last slide left it.
+		ChangeTipDirection(true);
 		_currentTimes = 0;
 		// The handle starts at the top bound, matching _isForward true. Raycasts stay off until
 		// the slide-in finishes, so it can't be grabbed early.

@@ -57,17 +57,19 @@ public class Level1Tests : GameTest
         LoadSalon(out Transform back);
         BubbleTool shampoo = Tool<BubbleTool>("Shampoo", new Vector3(-2, -3, 0));
         shampoo._hand = null;
-        shampoo._bubbleContainer = back;
+        Transform bubbles = shampoo._bubbleContainer = Make<Transform>("Bubbles", back, new Vector3(0, 1, 0));
         shampoo._checkData.checkPoints.AddRange(new[] { new Vector2(-0.5f, 0), Vector2.zero, new Vector2(0.5f, 0) });
         shampoo._checkData.gridSize = new Vector2(30, 30);
         shampoo._usePainterChecker = true;
-        shampoo._checkerTargetPercentage = 0.9f;
+        shampoo._checkerTargetPercentage = 1f;
         ToolShampoo foam = shampoo.GetComponent<ToolShampoo>();
         shampoo.OnPainterFinishCallback.AddListener(foam.OnPaintFinish);
         int done = 0;
         foam.OnToolDone.AddListener(() => done++);
 
         BubbleCleanTool shower = Tool<BubbleCleanTool>("Shower", new Vector3(2, -3, 0));
+        // The shower has no trigger point: it rinses where it is dragged.
+        shower.GetComponent<UGUIDrag>().triggerPos = null;
         shower._bubbleTools = new[] { shampoo };
         ToolShower rinse = shower.GetComponent<ToolShower>();
         Transform wet = Make<SpriteRenderer>("Wet", rinse._wetHair, Vector3.zero).transform;
@@ -77,20 +79,28 @@ public class Level1Tests : GameTest
         rinse.OnToolDone.AddListener(() => done++);
         EngineRunner.RunFrames(1);
 
-        // Two of the three points: not past the target yet.
+        // Two of the three points: not at the target yet.
         Carry(shampoo, 0, new Vector3(-0.5f, 1, 0), new Vector3(0, 1, 0));
-        Assert.Equal(2, back.childCount - 3);
+        Assert.Equal(2, bubbles.childCount);
         Assert.Equal(0, done);
         Carry(shampoo, 0, new Vector3(0.5f, 1, 0));
         Assert.Equal(1f, shampoo.Progress);
         Assert.Equal(1, done);
 
+        // A reset takes the foam and what it covered away; foaming again finishes anew.
+        shampoo.ResetStatus();
+        EngineRunner.RunSeconds(0.5f);
+        Assert.Equal(0, bubbles.childCount);
+        Carry(shampoo, 0, new Vector3(-0.5f, 1, 0), new Vector3(0, 1, 0), new Vector3(0.5f, 1, 0));
+        Assert.Equal(1f, shampoo.Progress);
+        Assert.Equal(2, done);
+
         rinse.SetUsedBubbleTool(shampoo);
         Carry(shower, 0, new Vector3(-0.5f, 1, 0), new Vector3(0, 1, 0), new Vector3(0.5f, 1, 0));
         EngineRunner.RunSeconds(4f);
         Assert.False(shampoo.HasBubble());
-        Assert.Equal(3, back.childCount);
-        Assert.Equal(2, done);
+        Assert.Equal(0, bubbles.childCount);
+        Assert.Equal(3, done);
         Assert.Equal(1f, Alpha(wet));
         Assert.Equal(0f, Alpha(messy));
         AssertNoError();
@@ -116,11 +126,19 @@ public class Level1Tests : GameTest
         EngineRunner.RunFrames(1);
 
         // Held still over the hair: the first strand needs half a second, the second another.
-        Hold(dryerTool, new Vector3(0, 1, 0));
+        PointerEventData finger = Hold(dryerTool, new Vector3(0, 1, 0));
         EngineRunner.RunSeconds(0.4f);
         Assert.InRange(canvas._paintProgressBar.fillAmount, 0.3f, 0.5f);
         Assert.Equal(1f, Alpha(dryer._wetHair.GetChild(0)));
-        EngineRunner.RunSeconds(0.8f);
+        // A second away from the hair does not count.
+        finger.position = Screen(new Vector3(0, -3, 0));
+        dryerTool.Drag.OnDrag(finger);
+        EngineRunner.RunSeconds(1f);
+        finger.position = Screen(new Vector3(0, 1, 0));
+        dryerTool.Drag.OnDrag(finger);
+        EngineRunner.RunSeconds(0.1f);
+        Assert.InRange(canvas._paintProgressBar.fillAmount, 0.3f, 0.5f);
+        EngineRunner.RunSeconds(0.9f);
         Assert.Equal(1f, canvas._paintProgressBar.fillAmount);
         Assert.Equal(1, done);
         EngineRunner.RunSeconds(2f);
@@ -317,6 +335,19 @@ public class Level1Tests : GameTest
         Assert.Equal(new[] { "out", "Long", "out" }, events);
         Assert.False(target.enabled);
         Assert.Equal(home, tool.transform.position);
+
+        // A restricted tool pulled up past its area stops at the top, hidden from touch while it moves.
+        tool._isRestrict = true;
+        float top = 0;
+        bool touchable = false;
+        tool.Drag.OnDragAction += (drag, data) =>
+        {
+            top = System.Math.Max(top, drag.dragTargetWorldPos.y);
+            touchable |= tool.IsRaycastLocationValid(data.position, null);
+        };
+        Carry(tool, 0, new Vector3(2, 3, 0), new Vector3(2, 7, 0));
+        Assert.Equal(tool._dragArea.yMax, top);
+        Assert.False(touchable);
         AssertNoError();
     }
 

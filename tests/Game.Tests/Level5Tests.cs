@@ -184,6 +184,7 @@ public class Level5Tests : GameTest
         Assert.False(_cream._targetCream.gameObject.activeSelf);
 
         _paper.OnClickPaper(_paper._targetPaper);
+        Assert.False(_paper._targetPaper.GetComponent<Image>().raycastTarget);
         EngineRunner.RunSeconds(2f);
         Assert.False(_paper._targetPaper.gameObject.activeSelf);
         Assert.Equal(1, Missions);
@@ -225,8 +226,13 @@ public class Level5Tests : GameTest
         (type._nail1, type._nail2, type._nail3, type._nail4, type._nail5) = (designs[0], designs[1], designs[2], designs[3], designs[4]);
         type._arrayNail1Material = type._arrayNail2Material = type._arrayNail3Material = type._arrayNail4Material = shapes;
         type._arrayMaskTexture = new Texture[] { new Texture2D(8, 8), new Texture2D(8, 8) };
+        // Nail two painted all over: its paint goes with the old shape.
+        RenderTexturePainter painter = designs[1].Find("Color").GetComponent<RenderTexturePainter>();
+        painter.Init();
+        painter.ShowScribbleComplete();
 
         type.OnClickType(2);
+        Assert.Equal(0f, CanvasPixel(painter, 100, 100).a);
         for (int i = 0; i < 4; i++)
         {
             Assert.Same(shapes[1], designs[i].GetComponent<SpriteMask>().maskMaterials[0]);

@@ -29,6 +29,12 @@ public class PainterTests : GameTest
 
         tool.ResetPainterChecker();
         Assert.Equal(0f, checker.Progress);
+
+        // A target of the whole row finishes once every point is covered.
+        tool._checkerTargetPercentage = 1f;
+        EngineRunner.RunSeconds(0.5f);
+        Drag(drag.gameObject, Screen(new Vector2(-1f, -0.05f)), Screen(new Vector2(-1f, 0f)), Screen(new Vector2(1f, 0f)));
+        Assert.Equal(new[] { 0.6f, 1f }, finished.ToArray(), new FloatComparer());
         AssertNoError();
     }
 
