@@ -8,6 +8,9 @@ public class GameStoryCanvas : MonoBehaviour
 	{
 		if(null != _btnSkip)
 		{
+			// The skip button's set position and scale, which every show starts from again.
+			_btnSkipPos = _btnSkip.anchoredPosition;
+			_btnSkipScale = _btnSkip.localScale;
 			_btnSkip.gameObject.SetActive(false);
 		}
 	}
@@ -21,10 +24,12 @@ public class GameStoryCanvas : MonoBehaviour
 			_btnSkip.GetComponent<KTButton>().enabled = true;
 		}
 
+		_btnSkip.anchoredPosition = _btnSkipPos;
+		_btnSkip.localScale = _btnSkipScale;
 		float scale = _btnSkip.localScale.x;
 		float posX = _btnSkip.anchoredPosition.x;
-		// The button drops in from y=100 to its set position. It then pulses forever from the
-		// scale it had before this call up to 0.2 more (1 → 1.2 → 1).
+		// The button drops in from y=100 to its set position. It then pulses forever from its set
+		// scale up to 0.2 more (1 → 1.2 → 1).
 		_btnSkip.DOAnchorPos(new Vector2(posX, 100), 0.5f).From().SetEase(Ease.OutBack).OnComplete(() => _btnSkip.DOScale(scale + 0.2f, 1f).SetLoops(-1, LoopType.Yoyo));
 		
 		AudioManager.Instance.PlaySoundEffect(GameResPath.SFX_BUTTON_MOVE_IN, 1f);
@@ -50,6 +55,8 @@ public class GameStoryCanvas : MonoBehaviour
 	{
 		talk.DOKill();
 		Text t = talk.Find("Text").GetComponent<Text>();
+		// A line still being typed has its typing killed below, so its typing sound stops here.
+		AudioManager.Instance.StopMusicByGUID(_soundTypeID);
 		_soundTypeID = AudioManager.Instance.PlayMusic("CommonAudio/talk_type", 1f, true, false);
 		t.DOKill();
 		// The text is emptied first, then typed at 0.04 s per character (50 characters take 2 s).
@@ -107,6 +114,8 @@ public class GameStoryCanvas : MonoBehaviour
 	
 	public RectTransform _btnSkip;
 
+	private Vector2 _btnSkipPos;
+	private Vector3 _btnSkipScale;
 	private RectTransform _lastTalkTarget;
 	private string _soundTypeID;
 }

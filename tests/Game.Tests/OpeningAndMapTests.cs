@@ -143,6 +143,25 @@ public class OpeningAndMapTests : GameTest
     }
 
     [Fact]
+    public void ALineCutShortStopsItsTypingSoundAndSkipShownAgainComesBackToItsPlaceAndScale()
+    {
+        OpeningStoryController story = LoadScene<SceneOpeningManager>("SceneOpening")._storyController;
+        SetUpStory(story);
+        RaiseEvent(story._model.AnimationState, "speak_bengin");
+        RaiseEvent(story._model.AnimationState, "speak2_begin");
+        // Hidden mid-pulse, then shown again: it drops to its set place and pulses from its set scale.
+        EngineRunner.RunSeconds(1f);
+        story.gameObject.SendMessage("HideBtnSkip");
+        EngineRunner.RunSeconds(0.5f);
+        story.gameObject.SendMessage("ShowBtnSkip");
+        EngineRunner.RunSeconds(1.5f);
+        Assert.Equal(0f, story._btnSkip.anchoredPosition.y, 3);
+        Assert.Equal(1.2f, story._btnSkip.localScale.x, 1);
+        EngineRunner.RunSeconds(1f);
+        Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "CommonAudio/talk_type");
+    }
+
+    [Fact]
     public void SkipEndsTheStoryOnceAndLoadsTheMap()
     {
         LoadScene<SceneOpeningManager>("SceneOpening");
