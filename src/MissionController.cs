@@ -160,8 +160,9 @@ public class MissionController : MonoBehaviour
 		completeMarkStack.SetParent(parentTrans);
 		completeMarkStack.localPosition = Vector3.zero;
 		completeMarkStack.anchoredPosition = originCheckAnchors + markObjectRect.anchoredPosition;
-		// The mark starts at zero scale, so it stays invisible until something else scales it up.
+		// The mark pops from zero scale up to the prefab's scale.
 		completeMarkStack.localScale = Vector3.zero;
+		completeMarkStack.DOScale(originCheckScale, 0.5f).SetEase(Ease.OutBack);
 		if (!_listNotAutoPlayDoneEffect.Contains(markObject))
 		{
 			PlayMissionDoneEffect();

@@ -97,6 +97,7 @@ public class Level2Tests : GameTest
         Assert.Equal(1, canvas._missionController._currentMissionDone);
         Assert.NotNull(canvas._benchTool.Find("MissionDoneMark_Tool0"));
         EngineRunner.RunSeconds(1f);
+        Assert.Equal(Vector3.one, canvas._benchTool.Find("MissionDoneMark_Tool0").localScale);
         Assert.Equal(-2000f, canvas._slideBar.GetComponent<RectTransform>().anchoredPosition.x, 3);
 
         // The next sport pans to the other side, mirrors the edge and parks the last character.
