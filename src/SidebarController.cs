@@ -49,6 +49,9 @@ public class SidebarController : MonoBehaviour
 		if (_barInPos.x == _barOutPos.x && _barInPos.y == _barOutPos.y)
 		{
 			CallbackSetShowBar(isShow, item);
+			if (null != callback) {
+				callback (isShow);
+			}
 			return;
 		}
 
@@ -56,6 +59,8 @@ public class SidebarController : MonoBehaviour
 		AudioManager.Instance.PlaySoundEffect(isShow ? GameResPath.SFX_BENCHBAR_MOVE_IN : GameResPath.SFX_BENCHBAR_MOVE_OUT, 1f);
 		
 		Vector2 toPos = isShow ? _barInPos : _barOutPos;
+		// A slide still running is killed, so its end does not place or clear the item out of turn.
+		_bar.DOKill();
 		_bar.DOAnchorPos(toPos, moveTime).OnComplete(() => {
 			CallbackSetShowBar(isShow, item);
 			if (null != callback) {
@@ -162,9 +167,9 @@ public class SidebarController : MonoBehaviour
 		float barMoveRange = vieww;
 		float toPos = _barContent.anchoredPosition.x - barMoveRange;
 		// Clamped at the content's far edge: with a view of 400 and content of 1000, the lowest x
-		// is −600.
+		// is −600. Content narrower than the view goes no further right than x=0.
 		if(toPos < -(maxw - vieww)) {
-			toPos = -(maxw - vieww);
+			toPos = Mathf.Min(0, -(maxw - vieww));
 		}
 		_barContent.DOAnchorPosX(toPos, 0.3f);
 	}

@@ -225,6 +225,8 @@ namespace UnityEngine
 
         public static float Abs(float f) { return Math.Abs(f); }
 
+        public static float Min(float a, float b) { return Math.Min(a, b); }
+
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }

@@ -84,6 +84,17 @@ public class Level6And7Tests : GameTest
         AssertLevelPassedToMap(6, 7);
     }
 
+    [Fact]
+    public void WithTheBarInAndOutAtOnePlaceTheOutfitsStillTakeATap()
+    {
+        Level6CanvasController canvas = LoadLevel6();
+        canvas._sidebarController._barOutPos = Vector2.zero;
+        EngineRunner.RunSeconds(2.5f);
+        Tap(canvas._itemClothContainer.GetChild(1).gameObject, Vector2.zero);
+        EngineRunner.RunFrames(10);
+        Assert.True(canvas._bag.GetComponent<SpriteRenderer>().enabled);
+    }
+
     /// <summary>Level 7 as the map opens it, with the tap buttons' "Tip" layer, five free spots and the score reels.</summary>
     Level7CanvasController LoadLevel7(SceneLevel7Manager.START_STEP step)
     {
