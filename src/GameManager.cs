@@ -610,17 +610,22 @@ public class GameManager
 		int width = texture2d.width;
 		int height = texture2d.height;
 
-		// A non-positive saveSize keeps the source size. Otherwise each layer is resampled to
-		// saveSize, so all layers share one size for merging.
+		// A non-positive saveSize keeps the first layer's size, and later layers are resampled to
+		// it. Otherwise each layer is resampled to saveSize, so all layers share one size for
+		// merging.
 		bool valid = (saveSize.x > 0 && saveSize.y > 0);
 		if (valid)
 		{
 			width = (int)saveSize.x;
 			height = (int)saveSize.y;
 		}
+		else if (list.Count > 0)
+		{
+			width = list[0].width;
+			height = list[0].height;
+		}
 
-		// Blit scales the source into the temporary texture. The temporary is never handed back
-		// with ReleaseTemporary here.
+		// Blit scales the source into the temporary texture, which is handed back once read.
 		RenderTexture newTRenderTexture = RenderTexture.GetTemporary(width, height, 0 , RenderTextureFormat.Default, RenderTextureReadWrite.Linear); 
 		Graphics.Blit(texture2d, newTRenderTexture);  
 
@@ -630,6 +635,12 @@ public class GameManager
 		newTexture2d.ReadPixels(new Rect(0, 0, newTRenderTexture.width, newTRenderTexture.height), 0, 0);  
 		newTexture2d.Apply();  
 		RenderTexture.active = targetRTexture;
+		RenderTexture.ReleaseTemporary(newTRenderTexture);
+		// A painter's read-back texture was made here, so it is destroyed; a sprite's texture is not.
+		if (null == target.GetComponent<SpriteRenderer>())
+		{
+			Object.Destroy(texture2d);
+		}
 		list.Add(newTexture2d);
 	}
 
@@ -654,10 +665,10 @@ public class GameManager
 		{
 			Texture2D firstTexture = textureList[0];
 			Color[] firstColor = firstTexture.GetPixels();
-			// The merge starts from transparent black, and each layer is blended over it by its
-			// own alpha. Pixel arrays are indexed in step, so every layer must share the first
-			// layer's size.
-			Color[] finalColor = new Color[firstColor.Length];
+			// The merge starts from the first layer, and each layer is blended over it by its own
+			// alpha. Pixel arrays are indexed in step, so every layer must share the first layer's
+			// size.
+			Color[] finalColor = firstColor;
 
 			for (int texIndex = 0; texIndex < textureList.Count; ++texIndex)
 			{
@@ -675,6 +686,11 @@ public class GameManager
 		}
 
 		SaveTextureToLocal(finalTexture, saveName);
+		Object.Destroy(finalTexture);
+		foreach (Texture2D texture in textureList)
+		{
+			Object.Destroy(texture);
+		}
 	}
 
 	public void SaveTextureToLocal(Texture2D texture, string fileName)

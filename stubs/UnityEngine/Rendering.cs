@@ -150,6 +150,9 @@ namespace UnityEngine
         {
             return new RenderTexture(width, height, depthBuffer);
         }
+
+        /// <summary>Hands a temporary back; each GetTemporary makes a new one, so nothing is kept for reuse.</summary>
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class Graphics

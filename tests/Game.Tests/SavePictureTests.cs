@@ -1,15 +1,16 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class SavePictureTests : GameTest
 {
-    static Transform Layer(string name, Transform parent, Color color)
+    static Transform Layer(string name, Transform parent, Color color, int size = 2)
     {
-        var texture = new Texture2D(2, 2);
-        texture.SetPixels(new[] { color, color, color, color });
+        var texture = new Texture2D(size, size);
+        texture.SetPixels(Enumerable.Repeat(color, size * size).ToArray());
         SpriteRenderer layer = Make<SpriteRenderer>(name, parent, Vector3.zero);
-        layer.sprite = Sprite.Create(texture, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
+        layer.sprite = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f));
         return layer.transform;
     }
 
@@ -41,5 +42,10 @@ public class SavePictureTests : GameTest
             Assert.Equal(0.75f, c.a, 2);
         }
         Assert.Equal(sized.GetPixels()[0], unsized.GetPixels()[3]);
+
+        // Kept at the source size, a smaller layer is stretched over the first layer's size.
+        Layer("Dot", target, new Color(0f, 1f, 0f, 1f), 1);
+        GameManager.Instance.SaveTargetAsPNG(target, "dot", Vector2.zero);
+        Assert.All(Saved("dot").GetPixels(), c => Assert.Equal(new Color(0f, 1f, 0f, 1f), c));
     }
 }
