@@ -39,7 +39,6 @@ public class SpineSkinHandler : MonoBehaviour
 		{
 			if (null != obj.texture)
 			{
-				_skeleton.SetAttachment(slotName, attachmentName);
 				// Loading the same url again keeps the existing attachment and cache; a different
 				// url releases the old asset first.
 				if (_dicCachedAsset.ContainsKey(slotName))
@@ -54,6 +53,7 @@ public class SpineSkinHandler : MonoBehaviour
 					_dicCachedAsset.Remove(slotName);
 				}
 				_dicCachedAsset[slotName] = obj;
+				_skeleton.SetAttachment(slotName, attachmentName);
 				Material material = CreateAttachmentByTexture(_skeleton.FindSlot(slotName), obj.texture);
 				material.mainTexture = obj.texture;
 				// The asset is marked cached so it stays alive until replaced or a load fails.

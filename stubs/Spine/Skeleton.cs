@@ -19,12 +19,12 @@ namespace Spine
             return slot;
         }
 
-        /// <summary>A null name empties the slot; another name puts a blank attachment of that name in it.</summary>
+        /// <summary>A null name empties the slot; another name puts the skin's attachment of that name, a blank one, in place of what the slot held.</summary>
         public void SetAttachment(string slotName, string attachmentName)
         {
             Slot slot = FindSlot(slotName);
             if (attachmentName == null) slot.Attachment = null;
-            else if (slot.Attachment == null || slot.Attachment.Name != attachmentName) slot.Attachment = new RegionAttachment(attachmentName);
+            else slot.Attachment = new RegionAttachment(attachmentName);
         }
     }
 

@@ -43,6 +43,11 @@ public class ResourceTests : GameTest
         Assert.Equal(8, ((AtlasRegion)hair.RendererObject).page.width);
         Assert.Null(skeleton.FindSlot("xj3_hair_l").Attachment);
         Assert.Null(skeleton.FindSlot("ok/dress").Attachment);
+
+        // The same images again keep the loaded hair in its slot.
+        model.GetComponent<ModelClothHandler>().InitHome();
+        EngineRunner.RunFrames(2);
+        Assert.Equal(8, ((AtlasRegion)((RegionAttachment)skeleton.FindSlot("xj3_hair_b").Attachment).RendererObject).page.width);
         AssertNoError();
     }
 }
