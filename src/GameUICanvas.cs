@@ -45,10 +45,10 @@ public class GameUICanvas : MonoBehaviour
 		_btnNext.DOKill();
 		_btnNext.gameObject.SetActive(true);
 		_btnNext.localScale = Vector3.zero;
-		Sequence seq = DOTween.Sequence();
+		Sequence seq = DOTween.Sequence().SetTarget(_btnNext);
 		seq.Append(_btnNext.DOScale(Vector3.one, 0.5f));
 		// Pulses 1 ↔ 1.2 every 0.4 s forever, until HideBtnNext kills it.
-		seq.AppendCallback(() => _btnNext.DOScale(new Vector3(1.2f, 1.2f, 0f), 0.4f).SetLoops(-1, LoopType.Yoyo));
+		seq.AppendCallback(() => _btnNext.DOScale(new Vector3(1.2f, 1.2f, 1f), 0.4f).SetLoops(-1, LoopType.Yoyo));
     }
 
     public void HideBtnNext()

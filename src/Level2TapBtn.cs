@@ -144,7 +144,7 @@ public class Level2TapBtn : MonoBehaviour
 
         if (!isMute)
         {
-            AudioClip clip = Instantiate(Resources.Load<AudioClip>(string.Format("Level7/TapVO/{0}", tipName)));
+            AudioClip clip = Resources.Load<AudioClip>(string.Format("Level7/TapVO/{0}", tipName));
             AudioManager.Instance.PlaySoundEffect(clip, 1.0f, 0.0f);
         }
 

@@ -262,12 +262,12 @@ public class Level7CanvasController : GameUICanvas
     {
         Sequence mySequence = DOTween.Sequence();
         // Swings -15, +30, -15 degrees, returning to the start so the infinite loop has no jump.
-        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetEase(Ease.Linear));
-        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetEase(Ease.Linear));
-        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, 30), 10, RotateMode.FastBeyond360).SetEase(Ease.Linear));
-        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, 30), 10, RotateMode.FastBeyond360).SetEase(Ease.Linear));
-        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetEase(Ease.Linear));
-        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetEase(Ease.Linear));
+        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
+        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
+        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, 30), 10, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
+        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, 30), 10, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
+        mySequence.Append(_spotlightLeft.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
+        mySequence.Join(_spotlightRight.DOLocalRotate(new Vector3(0, 0, -15), 5, RotateMode.FastBeyond360).SetRelative().SetEase(Ease.Linear));
         mySequence.SetLoops(-1);
     }
 

@@ -203,10 +203,9 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
             toY = -510;
         }
 
-        // Both legs move at 300 units per second; time2 is taken before clamping, so it follows
-        // the unclamped distance.
+        // Both legs move at 300 units per second; time2 is taken after clamping, so it follows
+        // the distance moved.
         float time1 = Mathf.Abs(_bottomLimit - _topLimit) / 300f;
-        float time2 = Mathf.Abs(toY - _bottomLimit) / 300f;
         if (toY > _bottomLimit)
         { 
             toY = _bottomLimit;
@@ -216,6 +215,7 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         { 
             toY = _topLimit;
         }
+        float time2 = Mathf.Abs(toY - _bottomLimit) / 300f;
 
 
         Sequence seq = DOTween.Sequence();

@@ -29,7 +29,8 @@ public class SpineAnimProgressController : MonoBehaviour
 
     public void StartProgressAnimation(string animationName)
     {
-        _currentTrackEntry = _skeletonAnimation.AnimationState.SetAnimation(0, animationName, true);
+        // Not looped, so progress 1 holds the last pose instead of wrapping to the first.
+        _currentTrackEntry = _skeletonAnimation.AnimationState.SetAnimation(0, animationName, false);
         // Time scale 0 freezes playback so only SetAnimationProgress moves the pose.
         _currentTrackEntry.TimeScale = 0;
     }

@@ -377,6 +377,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>The object whose DOKill kills the tween.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             t.delay = delay;

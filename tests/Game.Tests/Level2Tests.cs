@@ -81,7 +81,7 @@ public class Level2Tests : GameTest
         // The view pans to the left side and the character drops in, offset by the view's move.
         Assert.Equal(7.68f, canvas._view.localPosition.x, 3);
         Assert.Equal(new Vector3(-7.68f, 0.65f, 0), canvas._animStrength.transform.localPosition);
-        Assert.Contains("[spine] _skeletonAnimation: wanju (loop)", Lines);
+        Assert.Contains("[spine] _skeletonAnimation: wanju", Lines);
         Spine.TrackEntry pose = Entry(canvas._animStrength);
         Assert.Equal(0f, pose.TimeScale);
 
