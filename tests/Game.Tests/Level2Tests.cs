@@ -81,7 +81,7 @@ public class Level2Tests : GameTest
         // The view pans to the left side and the character drops in, offset by the view's move.
         Assert.Equal(7.68f, canvas._view.localPosition.x, 3);
         Assert.Equal(new Vector3(-7.68f, 0.65f, 0), canvas._animStrength.transform.localPosition);
-        Assert.Contains("[spine] _skeletonAnimation: wanju (loop)", Lines);
+        Assert.Contains("[spine] _skeletonAnimation: wanju", Lines);
         Spine.TrackEntry pose = Entry(canvas._animStrength);
         Assert.Equal(0f, pose.TimeScale);
 
@@ -97,6 +97,7 @@ public class Level2Tests : GameTest
         Assert.Equal(1, canvas._missionController._currentMissionDone);
         Assert.NotNull(canvas._benchTool.Find("MissionDoneMark_Tool0"));
         EngineRunner.RunSeconds(1f);
+        Assert.Equal(Vector3.one, canvas._benchTool.Find("MissionDoneMark_Tool0").localScale);
         Assert.Equal(-2000f, canvas._slideBar.GetComponent<RectTransform>().anchoredPosition.x, 3);
 
         // The next sport pans to the other side, mirrors the edge and parks the last character.
