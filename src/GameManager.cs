@@ -686,7 +686,11 @@ public class GameManager
 		}
 
 		SaveTextureToLocal(finalTexture, saveName);
-		Object.Destroy(finalTexture);
+		// A single layer is saved as it is, and goes with the layers below.
+		if (textureList.Count > 1)
+		{
+			Object.Destroy(finalTexture);
+		}
 		foreach (Texture2D texture in textureList)
 		{
 			Object.Destroy(texture);
