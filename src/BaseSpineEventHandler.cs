@@ -157,20 +157,20 @@ public class BaseSpineEventHandler : MonoBehaviour
 	{
 		for (int i = 0; i < _arrayShowTalkEventName.Length; i++)
 		{
-			string text = _arrayShowTalkEventName[i];
-			if (string.IsNullOrEmpty(text))
+			string showEventName = _arrayShowTalkEventName[i];
+			if (string.IsNullOrEmpty(showEventName))
 			{
 				continue;
 			}
-			if (text != e.Data.Name)
+			if (showEventName != e.Data.Name)
 			{
 				// A hide event only ends a line that is still playing.
 				if (_arrayHideTalkEventName == null || i >= _arrayHideTalkEventName.Length)
 				{
 					continue;
 				}
-				string text2 = _arrayHideTalkEventName[i];
-				if (!string.IsNullOrEmpty(text2) && text2 == e.Data.Name && _hasTriggerBeforeEventVOFinishCallback)
+				string hideEventName = _arrayHideTalkEventName[i];
+				if (!string.IsNullOrEmpty(hideEventName) && hideEventName == e.Data.Name && _hasTriggerBeforeEventVOFinishCallback)
 				{
 					DoVOFinishAction();
 				}
