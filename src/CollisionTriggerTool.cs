@@ -52,9 +52,9 @@ public class CollisionTriggerTool : BaseTool
 		List<Collider2D>cols = new List<Collider2D> ();
 		if (null != _arrayCollidersContainer && _arrayCollidersContainer.Length > 0) {
 			for (int i = 0; i < _arrayCollidersContainer.Length; i++) {
-				Collider2D[] arr = _arrayCollidersContainer [i].GetComponentsInChildren<Collider2D> ();
-				for (int j = 0; j < arr.Length; j++) {
-					cols.Add (arr [j]);
+				Collider2D[] childColliders = _arrayCollidersContainer [i].GetComponentsInChildren<Collider2D> ();
+				for (int j = 0; j < childColliders.Length; j++) {
+					cols.Add (childColliders [j]);
 				}
 			}
 			_colliders = cols.ToArray ();
@@ -78,10 +78,10 @@ public class CollisionTriggerTool : BaseTool
 			// In trigger-all mode the event fires once for each hovered object that matches, and
 			// CurrentCollider is left on the last match.
 			if (_isTriggerAll) {
-				foreach (var a in hoverObjects) {
-					foreach (var b in _colliders) {
-						if (b == a) {
-							_currentCollider = a;
+				foreach (var hoverObject in hoverObjects) {
+					foreach (var target in _colliders) {
+						if (target == hoverObject) {
+							_currentCollider = hoverObject;
 							_onHoverCollisions.Invoke ();
 							isHover = true;
 							break;
@@ -91,13 +91,13 @@ public class CollisionTriggerTool : BaseTool
 			} else {
 				// Otherwise only the first match fires. The inner break on a mismatch after a hit
 				// skips the rest of the collider list for that object.
-				foreach (var a in hoverObjects) {
-					foreach (var b in _colliders) {
-						if (b == a) {
+				foreach (var hoverObject in hoverObjects) {
+					foreach (var target in _colliders) {
+						if (target == hoverObject) {
 							if (!isHover) {
-								_currentCollider = a;
+								_currentCollider = hoverObject;
 								_onHoverCollisions.Invoke ();
-								_currentCollider = a;
+								_currentCollider = hoverObject;
 							}
 							isHover = true;
 							break;
