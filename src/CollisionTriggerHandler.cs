@@ -65,12 +65,12 @@ public class CollisionTriggerHandler : MonoBehaviour
     /// </summary>
     private void ActionImmediatelyScale(CollisionTriggerTool tool)
     {
-        BoxCollider2D carCollider = tool.CurrentCollider.GetComponent<BoxCollider2D>();
-        if (!carCollider.enabled)
+        BoxCollider2D targetCollider = tool.CurrentCollider.GetComponent<BoxCollider2D>();
+        if (!targetCollider.enabled)
         {
             return;
         }
-        carCollider.enabled = false;
+        targetCollider.enabled = false;
         UGUIDrag drag = tool.GetComponent<UGUIDrag>();
         // Auto-return and dragging are held off while the pop tween runs; the saved values are
         // restored by the last callback in the sequence.
@@ -192,7 +192,7 @@ public class CollisionTriggerHandler : MonoBehaviour
         }
         // Kills any running bob tween first so that a second looping tween does not pile on top of
         // it.
-        var tweener = tip.transform.DOKill(false);
+        tip.transform.DOKill(false);
 
         tip.enabled = true;
         //只移动本地坐标中的y 且无限循环
@@ -205,7 +205,7 @@ public class CollisionTriggerHandler : MonoBehaviour
         {
             return;
         }
-        var tweener = tip.transform.DOKill(false);
+        tip.transform.DOKill(false);
         tip.enabled = false;
     }
 }
