@@ -108,10 +108,9 @@ public class BaseSpriteUpdateTool : CollisionTriggerHandler
 		ResManager.Instance.LoadAsset (new ResManager.Asset (url, ResManager.AssetType.Sprite),
 			(ResManager.Asset obj) => {
 					if (null != obj.sprite) {
-						// Casts to object so the comparison is by reference, not through an
-						// overloaded operator. The previous asset is released only when a
-						// different one arrives, so reloading the same asset keeps it cached.
-						if (null != (object)_lastAsset && (object)_lastAsset != (object)obj) {
+						// The previous asset is released only when a different one arrives, so
+						// reloading the same asset keeps it cached.
+						if (null != _lastAsset && _lastAsset != obj) {
 
 							_lastAsset.cached = false;
 							ResManager.Instance.DisposeAsset (_lastAsset);
