@@ -70,7 +70,7 @@ public class BubbleCleanTool : BaseTool {
             // 0.4) / 2 = 0.6. With no bubble tools this divides by zero and yields NaN.
             totalPercentage += (1 - item.PaintPercentage);
 		}
-        totalPercentage = totalPercentage / (float)_bubbleTools.Length;
+        totalPercentage = totalPercentage / _bubbleTools.Length;
 		// _isCleanDone stops progress and done events after completion within a drag; it is
 		// cleared at both drag begin and drag end.
 		if (!_isCleanDone) {
