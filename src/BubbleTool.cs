@@ -348,7 +348,6 @@ public class BubbleTool : BaseTool
     {
         foreach (Transform trans in _dicBubble.Values)
         {
-            float scale = trans.localScale.x;
             SpriteRenderer spriteRdr = trans.GetComponent<SpriteRenderer>();
             if (isTip)
             {
