@@ -159,7 +159,7 @@ public class BaseTexturePaintTool : MonoBehaviour
             return;
         }
         _canUpdateAndShow = false;
-        UpdateToolTexture(index, (int beforeIndex) =>
+        UpdateToolTexture(index, (int doneIndex) =>
             {
                 Tool.ResetPainter();
             });
@@ -170,7 +170,7 @@ public class BaseTexturePaintTool : MonoBehaviour
     /// </summary>
     protected virtual void SelectItem(int index)
     {
-        UpdateToolTexture(index, (int beforeIndex) =>
+        UpdateToolTexture(index, (int doneIndex) =>
             {
                 if (_isAutoPlayRandomVO)
                 {
@@ -185,7 +185,7 @@ public class BaseTexturePaintTool : MonoBehaviour
     }
     protected virtual void SelectReset()
     {
-        UpdateToolTexture(0,(int beforeIndex) =>
+        UpdateToolTexture(0,(int doneIndex) =>
             {
 
                 OnDoneSidebarItemChanged(0);
