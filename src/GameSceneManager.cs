@@ -56,7 +56,7 @@ public abstract class GameSceneManager : BaseSceneManager
 	protected void RemoveLoading()
 	{
 		GameManager.Instance.LastSceneType = _sceneType;
-		if ((bool)LaunchLogic._current)
+		if (LaunchLogic._current)
 		{
 			// The OnRemoved handler is attached before any Remove call so it fires even when
 			// removal happens right away.
@@ -76,7 +76,7 @@ public abstract class GameSceneManager : BaseSceneManager
 				LaunchLogic._current.Remove();
 			};
 		}
-		else if ((bool)Loading._current)
+		else if (Loading._current)
 		{
 			Loading._current.OnRemoved += delegate
 			{
