@@ -629,12 +629,12 @@ public class GameManager
 		RenderTexture newTRenderTexture = RenderTexture.GetTemporary(width, height, 0 , RenderTextureFormat.Default, RenderTextureReadWrite.Linear); 
 		Graphics.Blit(texture2d, newTRenderTexture);  
 
-		RenderTexture targetRTexture = RenderTexture.active;
+		RenderTexture previousRTexture = RenderTexture.active;
 		RenderTexture.active = newTRenderTexture;  
 		Texture2D newTexture2d = new Texture2D(width, height);  
 		newTexture2d.ReadPixels(new Rect(0, 0, newTRenderTexture.width, newTRenderTexture.height), 0, 0);  
 		newTexture2d.Apply();  
-		RenderTexture.active = targetRTexture;
+		RenderTexture.active = previousRTexture;
 		RenderTexture.ReleaseTemporary(newTRenderTexture);
 		// A painter's read-back texture was made here, so it is destroyed; a sprite's texture is not.
 		if (null == target.GetComponent<SpriteRenderer>())
