@@ -341,7 +341,7 @@ public class GameManager
 		UnlockLevelIndex = 0;
 		MapPlayerIndex = 0;
 		ResetCurrentIndex();
-		ResetPasssIndex();
+		ResetPassIndex();
 		ResetRoleData();
 		ResetHairData();
 
@@ -422,7 +422,7 @@ public class GameManager
 		}
 	}
 
-	void ResetPasssIndex()
+	void ResetPassIndex()
 	{
 		_passLevelIndex = 0;
 		PlayerPrefs.SetInt (KEY_PASS_LEVEL_INDEX, _passLevelIndex);
