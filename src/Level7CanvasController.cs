@@ -390,13 +390,13 @@ public class Level7CanvasController : GameUICanvas
                 randomIndex = UnityEngine.Random.Range(0, _listTargetPos.Count);
             }
         }
-        RectTransform targetNamePos = _listTargetPos[randomIndex];
-        _listTargetPos.Remove(targetNamePos);
+        RectTransform targetPos = _listTargetPos[randomIndex];
+        _listTargetPos.Remove(targetPos);
         if (_listTargetPos.Count == 0)
         {
-            _lastTargetPos = targetNamePos;
+            _lastTargetPos = targetPos;
         }
-        return targetNamePos;
+        return targetPos;
     }
 
     void NextTapBtn()
@@ -407,14 +407,14 @@ public class Level7CanvasController : GameUICanvas
         Level2TapBtn btn = Instantiate(Resources.Load<Level2TapBtn>(string.Format("Level7/TapButton/{0}", btnName)));
         // Scale is saved before SetParent and set again after it, so the prefab keeps its own
         // scale under the new parent.
-        Vector3 tempLocalS = btn.GetComponent<RectTransform>().localScale;
+        Vector3 btnScale = btn.GetComponent<RectTransform>().localScale;
         btn.GetComponent<RectTransform>().SetParent(_tapBtnParent);
 
         RectTransform tempTargetPos = GetTargetPos();
 
         btn.transform.localPosition = Vector3.zero;
         btn.GetComponent<RectTransform>().anchoredPosition = tempTargetPos.anchoredPosition;
-        btn.GetComponent<RectTransform>().localScale = tempLocalS;
+        btn.GetComponent<RectTransform>().localScale = btnScale;
 
         btn.IsDoneCallback = (isDone) =>
          {
@@ -435,10 +435,10 @@ public class Level7CanvasController : GameUICanvas
                      // Hides all remaining buttons only after the bar finishes filling.
                      for (int i = 0; i < _tapBtnParent.childCount; i++)
                      {
-                         Transform tempChile = _tapBtnParent.GetChild(i);
-                         if (null != tempChile)
+                         Transform child = _tapBtnParent.GetChild(i);
+                         if (null != child)
                          {
-                             tempChile.gameObject.SetActive(false);
+                             child.gameObject.SetActive(false);
                          }
                      }
 
