@@ -21,12 +21,12 @@ public class SpineSkinHandler : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		if ((bool)base.GetComponent<SkeletonGraphic>())
+		if (base.GetComponent<SkeletonGraphic>())
 		{
 			_skeleton = base.GetComponent<SkeletonGraphic>().Skeleton;
 			_shaderName = "UI/Default";
 		}
-		else if ((bool)base.GetComponent<SkeletonAnimation>())
+		else if (base.GetComponent<SkeletonAnimation>())
 		{
 			_skeleton = base.GetComponent<SkeletonAnimation>().Skeleton;
 			_shaderName = "Sprites/Default";
