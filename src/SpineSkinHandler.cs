@@ -35,9 +35,9 @@ public class SpineSkinHandler : MonoBehaviour
 
 	public void UpdateSlotImage(string slotName, string attachmentName, string resUrl)
 	{
-		ResManager.Instance.LoadAsset(new ResManager.Asset(resUrl, ResManager.AssetType.Texture), delegate(ResManager.Asset obj)
+		ResManager.Instance.LoadAsset(new ResManager.Asset(resUrl, ResManager.AssetType.Texture), delegate(ResManager.Asset loadedAsset)
 		{
-			if (null != obj.texture)
+			if (null != loadedAsset.texture)
 			{
 				// Loading the same url again keeps the existing attachment and cache; a different
 				// url releases the old asset first.
@@ -52,21 +52,21 @@ public class SpineSkinHandler : MonoBehaviour
 					ResManager.Instance.DisposeAsset(asset);
 					_dicCachedAsset.Remove(slotName);
 				}
-				_dicCachedAsset[slotName] = obj;
+				_dicCachedAsset[slotName] = loadedAsset;
 				_skeleton.SetAttachment(slotName, attachmentName);
-				Material material = CreateAttachmentByTexture(_skeleton.FindSlot(slotName), obj.texture);
-				material.mainTexture = obj.texture;
+				Material material = CreateAttachmentByTexture(_skeleton.FindSlot(slotName), loadedAsset.texture);
+				material.mainTexture = loadedAsset.texture;
 				// The asset is marked cached so it stays alive until replaced or a load fails.
-				obj.cached = true;
+				loadedAsset.cached = true;
 			}
 		}, delegate
 		{
 			_skeleton.SetAttachment(slotName, null);
 			if (_dicCachedAsset.ContainsKey(slotName))
 			{
-				ResManager.Asset asset2 = _dicCachedAsset[slotName];
-				asset2.cached = false;
-				ResManager.Instance.DisposeAsset(asset2);
+				ResManager.Asset asset = _dicCachedAsset[slotName];
+				asset.cached = false;
+				ResManager.Instance.DisposeAsset(asset);
 				_dicCachedAsset.Remove(slotName);
 			}
 		});
