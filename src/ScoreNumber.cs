@@ -96,27 +96,27 @@ public class ScoreNumber : MonoBehaviour
     private void UpdateFansNumber(int score)
     {
         //粉丝
-        int lSl1Last = _lastScore % 10;
+        int lastOnes = _lastScore % 10;
         // Digits of the previous score, e.g. 347 gives 7, 4 and 3, used to find the images to
         // slide out.
-        int lSl2Last= (_lastScore % 100 - lSl1Last) / 10;
-        int lSl3Last = (_lastScore % 1000 - lSl2Last * 10 - lSl1Last) / 100;
+        int lastTens= (_lastScore % 100 - lastOnes) / 10;
+        int lastHundreds = (_lastScore % 1000 - lastTens * 10 - lastOnes) / 100;
 
         _lastScore = score;
 
-        int lSl1 = score % 10;
-        int lSl2 = (score % 100 - lSl1) / 10;
+        int ones = score % 10;
+        int tens = (score % 100 - ones) / 10;
         // Only three digits are shown; for scores of 1000 or more, the digit above the hundreds is
         // dropped.
-        int lSl3 = (score % 1000 - lSl2 * 10 - lSl1) / 100;
+        int hundreds = (score % 1000 - tens * 10 - ones) / 100;
         // 更新UI-粉丝
-        RectTransform mRect1 = _fanN1.Find(string.Format("{0}", lSl1)).GetComponent<RectTransform>();
-        RectTransform mRect2 = _fanN2.Find(string.Format("{0}", lSl2)).GetComponent<RectTransform>();
-        RectTransform mRect3 = _fanN3.Find(string.Format("{0}", lSl3)).GetComponent<RectTransform>();
+        RectTransform mRect1 = _fanN1.Find(string.Format("{0}", ones)).GetComponent<RectTransform>();
+        RectTransform mRect2 = _fanN2.Find(string.Format("{0}", tens)).GetComponent<RectTransform>();
+        RectTransform mRect3 = _fanN3.Find(string.Format("{0}", hundreds)).GetComponent<RectTransform>();
 
-        RectTransform mRect1Last = _fanN1.Find(string.Format("{0}", lSl1Last)).GetComponent<RectTransform>();
-        RectTransform mRect2Last = _fanN2.Find(string.Format("{0}", lSl2Last)).GetComponent<RectTransform>();
-        RectTransform mRect3Last = _fanN3.Find(string.Format("{0}", lSl3Last)).GetComponent<RectTransform>();
+        RectTransform mRect1Last = _fanN1.Find(string.Format("{0}", lastOnes)).GetComponent<RectTransform>();
+        RectTransform mRect2Last = _fanN2.Find(string.Format("{0}", lastTens)).GetComponent<RectTransform>();
+        RectTransform mRect3Last = _fanN3.Find(string.Format("{0}", lastHundreds)).GetComponent<RectTransform>();
 
         // Stops running slides first so a quick follow-up tick starts from clean positions.
         mRect1.DOKill();
