@@ -59,7 +59,7 @@ public class SceneLevel6Manager : GameSceneManager
 		GameManager.Instance.PassLevelIndex = 6; 
 		GameManager.Instance.CurrentLevelIndex = 7;
 		
-		Loading resource = Instantiate(Resources.Load<Loading>("LoadingCustom"));
-		resource._nextSceneName = "SceneMap";
+		Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+		loading._nextSceneName = "SceneMap";
 	}
 }

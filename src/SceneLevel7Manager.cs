@@ -64,8 +64,8 @@ public class SceneLevel7Manager : GameSceneManager
         GameManager.Instance.PassLevelIndex = 7;
         GameManager.Instance.CurrentLevelIndex = 7;
 
-        Loading bl = Instantiate(Resources.Load<Loading>("LoadingCustom"));
-        bl._nextSceneName = "SceneMap";
+        Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+        loading._nextSceneName = "SceneMap";
     }
 
 }
