@@ -23,8 +23,8 @@ public class SceneHomeManager : GameSceneManager
         if (null == Loading._current && Input.GetKeyDown(KeyCode.Escape) && !_isShowingTipQuit)
         {
             _isShowingTipQuit = true;
-            var quitCanvasGo = Instantiate(Resources.Load<QuitGameController>("QuitGameCanvas"));
-            var quitCanvasController = quitCanvasGo.GetComponent<QuitGameController>();
+            var quitCanvas = Instantiate(Resources.Load<QuitGameController>("QuitGameCanvas"));
+            var quitCanvasController = quitCanvas.GetComponent<QuitGameController>();
             quitCanvasController.CloseCallback = (bool bArgu) =>
             {
                 _isShowingTipQuit = false;
