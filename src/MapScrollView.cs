@@ -383,12 +383,12 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
 
         // The tap point is moved into the spot's local space and tested against a box centred on
         // its pivot.
-        Vector3 adjustScreenPoint = tapArea.transform.InverseTransformPoint(touchPoint);
-        float adjustScreenPointX = adjustScreenPoint.x;
-        float adjustScreenPointY = adjustScreenPoint.y;
+        Vector3 localPoint = tapArea.transform.InverseTransformPoint(touchPoint);
+        float localX = localPoint.x;
+        float localY = localPoint.y;
         
-        if (adjustScreenPointX < -tapAreaHalfW || adjustScreenPointX > tapAreaHalfW ||
-            adjustScreenPointY < -tapAreaHalfH || adjustScreenPointY > tapAreaHalfH)
+        if (localX < -tapAreaHalfW || localX > tapAreaHalfW ||
+            localY < -tapAreaHalfH || localY > tapAreaHalfH)
         {
             return false;
         }
