@@ -141,8 +141,8 @@ public class MissionController : MonoBehaviour
 	{
 		Transform parentTrans = markObject.transform.parent;
 		string doneObjName = markObject.name;
-		string formerGameObjectName = "MissionDoneMark";
-		string doneMarkName = string.Format("{0}_{1}", formerGameObjectName, doneObjName);
+		string markPrefabName = "MissionDoneMark";
+		string doneMarkName = string.Format("{0}_{1}", markPrefabName, doneObjName);
 		// Returns false if the object is not done yet, or if its mark (named
 		// "MissionDoneMark_<name>") already exists under the same parent.
 		if (!_listDoneObj.Contains(doneObjName) || (null != parentTrans.GetComponent<RectTransform>().Find(doneMarkName)))
@@ -151,7 +151,7 @@ public class MissionController : MonoBehaviour
 		}
 	
 		RectTransform markObjectRect = markObject.GetComponent<RectTransform>();
-		RectTransform completeMarkStack = Instantiate(Resources.Load<RectTransform>(formerGameObjectName));
+		RectTransform completeMarkStack = Instantiate(Resources.Load<RectTransform>(markPrefabName));
 		completeMarkStack.gameObject.name = doneMarkName;
 		
 		Vector2 originCheckAnchors = completeMarkStack.anchoredPosition;
