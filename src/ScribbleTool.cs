@@ -288,8 +288,7 @@ public class ScribbleTool : BaseTool
         // Replace mode resets only the main painter; the temp painter is left as it is.
         if (ScribbleType.Replace == _scribbleType)
         {
-            var painter = _arrayPainter[0];
-            painter.ResetPainter();
+            _arrayPainter[0].ResetPainter();
             return;
         }
 
@@ -306,8 +305,7 @@ public class ScribbleTool : BaseTool
     {
         if (ScribbleType.Replace == _scribbleType)
         {
-            var painter = _arrayPainter[0];
-            painter.ShowScribbleComplete();
+            _arrayPainter[0].ShowScribbleComplete();
             return;
         }
 
