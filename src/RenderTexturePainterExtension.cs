@@ -15,11 +15,9 @@ public static class RenderTexturePainterExtension
         //  Setting the source texture
         if (null == painter.sourceTexture)
         {
-            Sprite sprite = sr.sprite; 
-
             // The renderer must already hold a sprite here, since a missing one fails on this
             // read.
-            painter.sourceTexture = sprite.texture;
+            painter.sourceTexture = sr.sprite.texture;
             //          Show the source if the renderer was visible
             if (sr.enabled)
             {
