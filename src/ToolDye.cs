@@ -27,9 +27,9 @@ public class ToolDye : MonoBehaviour
     /// These maps are keyed by length name and hold the asset last shown on each sprite of that
     /// part. The previous asset can then be released when a new colour loads.
     /// </summary>
-    Dictionary<string, ResManager.Asset> _lashtAssetBack = new Dictionary<string, ResManager.Asset>();
-    Dictionary<string, ResManager.Asset> _lashtAssetLeft = new Dictionary<string, ResManager.Asset>();
-    Dictionary<string, ResManager.Asset> _lashtAssetRight = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetBack = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetLeft = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetRight = new Dictionary<string, ResManager.Asset>();
 
     private CollisionTriggerTool _tool;
     private bool _isEnabled = false;
@@ -50,9 +50,9 @@ public class ToolDye : MonoBehaviour
         for (int i = 0; i < arrayName.Length; i++)
         {
             string name = arrayName[i];
-            _lashtAssetBack.Add(name, null);
-            _lashtAssetLeft.Add(name, null);
-            _lashtAssetRight.Add(name, null);
+            _lastAssetBack.Add(name, null);
+            _lastAssetLeft.Add(name, null);
+            _lastAssetRight.Add(name, null);
         }
     }
 
@@ -285,15 +285,15 @@ public class ToolDye : MonoBehaviour
     {
         if ("Back" == name)
         {
-            return _lashtAssetBack;
+            return _lastAssetBack;
         }
         if ("Left" == name)
         {
-            return _lashtAssetLeft;
+            return _lastAssetLeft;
         }
         if ("Right" == name)
         {
-            return _lashtAssetRight;
+            return _lastAssetRight;
         }
         // Any part name other than Back, Left or Right gets null, and the lookup in
         // UpdateTargetSpriteByUrl then fails.

@@ -10,8 +10,8 @@ using UnityEngine.Events;
 public class ToolForceps : CollisionTriggerHandler
 {
 	public Transform _messyParent;
-	private int _messsyTotal;
-	private int _messsyCount;
+	private int _messyTotal;
+	private int _messyCount;
 	public Image _stateOpen;
 	public Image _stateClose;
 	public AudioClip _soundClose;
@@ -30,12 +30,12 @@ public class ToolForceps : CollisionTriggerHandler
 	private void Awake ()
 	{
 		// The total is fixed at Awake. With no children, every percentage is 0/0, which is NaN.
-		_messsyTotal = _messyParent.childCount;
+		_messyTotal = _messyParent.childCount;
 	}
 
 	public void UpdatePercentage ()
 	{
-		OnCleanMessyPercentage.Invoke (_messsyCount * 1.0f / _messsyTotal);
+		OnCleanMessyPercentage.Invoke (_messyCount * 1.0f / _messyTotal);
 	}
 	//重写父类中的针对区别工具碰撞的方法
 	protected override void ActionImmediately(CollisionTriggerTool tool)
@@ -69,7 +69,7 @@ public class ToolForceps : CollisionTriggerHandler
 		seq.AppendInterval (0.3f);
 		// The count rises after the 0.7 s close/open, not after the 2 s fall.
 		seq.AppendCallback (() => {
-			_messsyCount++;
+			_messyCount++;
 			UpdatePercentage ();
 			CheckDone ();
 			_isAnimating = false;
@@ -85,7 +85,7 @@ public class ToolForceps : CollisionTriggerHandler
 	//检测是否完成
 	private void CheckDone ()
 	{
-		if (_messsyCount < _messsyTotal) {
+		if (_messyCount < _messyTotal) {
 			return;
 		}
 		if (null != _doneParticle) {

@@ -20,7 +20,7 @@ public class ToolHairStyle : BaseSpriteUpdateTool
     public AudioClip[] _arrayChangeVO;
     public AudioClip _steamSound;
     private int _currentChangeVOIndex = 0;
-    private bool _hasChangeOnece = false;
+    private bool _hasChangedOnce = false;
 
     void PlayChangeVO(int changeIndex)
     {
@@ -64,7 +64,7 @@ public class ToolHairStyle : BaseSpriteUpdateTool
     protected override void SelectItem(int index)
     {
         // This flag must be set before ShowStyleHair(true) will show anything.
-        _hasChangeOnece = true;
+        _hasChangedOnce = true;
         _hairHandler.SaveStyle(index);
         _onStartChangeHair.Invoke();
 
@@ -91,7 +91,7 @@ public class ToolHairStyle : BaseSpriteUpdateTool
     {
         if (isShow )
         {
-            if (!_hasChangeOnece)
+            if (!_hasChangedOnce)
             {
                 return;
             }
