@@ -216,19 +216,19 @@ public class ToolDye : MonoBehaviour
         }
         _isEnabled = isEnabled;
         // The disabled tool is parked 1000 units to the right, out of view.
-        Vector2 lashPos = new Vector2(180f, -186f);
+        Vector2 toolPos = new Vector2(180f, -186f);
         if (!isEnabled)
         {
-            lashPos.x += 1000;
+            toolPos.x += 1000;
         }
         RectTransform rect = _tool.GetComponent<RectTransform>();
-        rect.anchoredPosition = lashPos;
+        rect.anchoredPosition = toolPos;
 
         // Any bob tween is killed before a new one starts so two never stack on the same rect.
         rect.DOKill();
         if (isEnabled)
         {
-            rect.DOAnchorPosY(lashPos.y + 10, 0.6f).SetLoops(-1, LoopType.Yoyo);
+            rect.DOAnchorPosY(toolPos.y + 10, 0.6f).SetLoops(-1, LoopType.Yoyo);
         }
     }
 
