@@ -83,7 +83,7 @@ public class ToolDryer : MonoBehaviour
             // started.
             if (_countTime - _inAreaTime > _inAreaTargetTime)
             {
-                AnimMessyToWet(_cleanHairIndex);
+                AnimWetToClean(_cleanHairIndex);
                 _cleanHairIndex++;
 
                 if (_cleanHairIndex < _cleanHair.childCount)
@@ -125,7 +125,7 @@ public class ToolDryer : MonoBehaviour
         }
     }
 
-    void AnimMessyToWet(int hairIndex)
+    void AnimWetToClean(int hairIndex)
     {
         if (hairIndex < 0 || hairIndex >= _cleanHair.childCount || hairIndex >= _wetHair.childCount)
         {
