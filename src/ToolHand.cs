@@ -28,7 +28,7 @@ public class ToolHand : MonoBehaviour {
 		get { return this._onDone; }
 	}
 
-	int _randomeCount = 0;
+	int _skipVOCount = 0;
 
 	public void Init () {
 	}
@@ -116,16 +116,16 @@ public class ToolHand : MonoBehaviour {
 		int totalVO = 7;
 		// Random.Range with int bounds excludes the upper value, so the index is 0 to 5 out of 7
 		// clips.
-		int randomeIndex = Random.Range (0, totalVO - 1);
+		int randomIndex = Random.Range (0, totalVO - 1);
 
 		// After a clip plays, the next four calls stay silent, so a voice line plays at most every
 		// fifth call.
-		if (_randomeCount > 0) {
-			_randomeCount--;
+		if (_skipVOCount > 0) {
+			_skipVOCount--;
 			return;
 		}
 
-		_randomeCount = 4;
-		AudioManager.Instance.PlaySoundEffect (string.Format("SidebarSoundEffect/{0}", randomeIndex));
+		_skipVOCount = 4;
+		AudioManager.Instance.PlaySoundEffect (string.Format("SidebarSoundEffect/{0}", randomIndex));
 	}
 }

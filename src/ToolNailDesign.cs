@@ -444,24 +444,24 @@ public class ToolNailDesign : MonoBehaviour {
     });
   }
 
-  private int _randomeCount;
+  private int _skipVOCount;
 
   public void PlayRandomVO() {
 
     int maxRange = 7;
 
     // The upper bound is exclusive, so the clip index is 0 to 5.
-    int randomeIndex = Random.Range (0, maxRange - 1);
+    int randomIndex = Random.Range (0, maxRange - 1);
 
     // Plays on the first call, then skips the next three: calls 1, 5 and 9 play.
-    if (_randomeCount > 0) {
-      _randomeCount--;
+    if (_skipVOCount > 0) {
+      _skipVOCount--;
       return;
     }
 
-    _randomeCount = 3;
+    _skipVOCount = 3;
 
-    AudioManager.Instance.PlaySoundEffect ("SidebarSoundEffect/" + randomeIndex);
+    AudioManager.Instance.PlaySoundEffect ("SidebarSoundEffect/" + randomIndex);
   }
 
   public void OnClickApplyAll() {
