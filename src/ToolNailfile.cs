@@ -64,7 +64,7 @@ public class ToolNailfile : CollisionTriggerHandler {
 
         if (null == _tip) { return; }
 
-        var tar = false;
+        var found = false;
 
         _tip.transform.DOKill();
 
@@ -77,13 +77,13 @@ public class ToolNailfile : CollisionTriggerHandler {
 
             if (broken.gameObject.activeSelf) {
                 _tip.transform.localPosition = go.transform.localPosition + new Vector3(0, 0.2f, 0);
-                tar = true;
+                found = true;
                 break;
             }
         }
 
         // When no broken nail is left, the tip stays hidden after the earlier DOKill.
-        if (!tar) { return; }
+        if (!found) { return; }
 
         _tip.GetComponent<SpriteRenderer>().enabled = true;
 
@@ -103,9 +103,9 @@ public class ToolNailfile : CollisionTriggerHandler {
 
         collider.enabled = false;
 
-        var colliderNew = tool.CurrentCollider.transform;
+        var colliderTransform = tool.CurrentCollider.transform;
 
-        var nail = colliderNew.parent;
+        var nail = colliderTransform.parent;
 
         //显示删削效果
         _nailPieceParticle.transform.localPosition = nail.localPosition + new Vector3(0, -0.3f, 0);
@@ -113,7 +113,7 @@ public class ToolNailfile : CollisionTriggerHandler {
         var brokenSR = nail.Find("Broken").GetComponent<SpriteRenderer>();
         var design = nail.Find("Design");
         var piece = design.Find("Base").GetComponent<SpriteRenderer>();
-        var hl = design.Find("Highlight").GetComponent<SpriteRenderer>();
+        var highlight = design.Find("Highlight").GetComponent<SpriteRenderer>();
 
         // If the nail is not found in _arrayTarget, index stays 0 and the first position is used.
         int index = 0;
@@ -164,7 +164,7 @@ public class ToolNailfile : CollisionTriggerHandler {
                     //切换为修好的指甲
                     brokenSR.enabled = false;
                     piece.enabled = true;
-                    hl.enabled = true;
+                    highlight.enabled = true;
                 });
             }
 
@@ -182,9 +182,9 @@ public class ToolNailfile : CollisionTriggerHandler {
             //隐藏碰撞对象
             tool.CurrentCollider.gameObject.SetActive(false);
 
-            var efft = nail.Find("NailDone");
-            if (null != efft && null != efft.GetComponent<ParticleSystem>()) {
-                efft.GetComponent<ParticleSystem>().Play();
+            var doneEffect = nail.Find("NailDone");
+            if (null != doneEffect && null != doneEffect.GetComponent<ParticleSystem>()) {
+                doneEffect.GetComponent<ParticleSystem>().Play();
 
                 AudioManager.Instance.PlaySoundEffect(_doneOneSound, 1f, 0);
             }

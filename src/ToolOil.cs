@@ -53,25 +53,25 @@ public class ToolOil : CollisionTriggerHandler {
 
         if (null == _tip) { return; }
 
-        var tar = false;
+        var found = false;
 
         _tip.transform.DOKill();
 
         for (int i = 0; i < _arrayTarget.Length; ++i) {
             GameObject go = _arrayTarget[i];
 
-            var tip = go.transform.Find("Oil");
+            var oil = go.transform.Find("Oil");
 
             // The tip targets the first nail whose "Oil" child is still active, which is the same
             // object FadeOutEffect hides.
-            if (tip.gameObject.activeSelf) {
+            if (oil.gameObject.activeSelf) {
                 _tip.transform.localPosition = go.transform.localPosition + new Vector3(0, 0.2f, 0);
-                tar = true;
+                found = true;
                 break;
             }
         }
 
-        if (!tar) { return; }
+        if (!found) { return; }
 
         _tip.GetComponent<SpriteRenderer>().enabled = true;
 
@@ -111,9 +111,9 @@ public class ToolOil : CollisionTriggerHandler {
 
                     HideTip();
 
-                    var efft = spriteRenderer.transform.parent.Find("NailDone");
-                    if (null != efft && null != efft.GetComponent<ParticleSystem>()) {
-                        efft.GetComponent<ParticleSystem>().Play();
+                    var doneEffect = spriteRenderer.transform.parent.Find("NailDone");
+                    if (null != doneEffect && null != doneEffect.GetComponent<ParticleSystem>()) {
+                        doneEffect.GetComponent<ParticleSystem>().Play();
 
                         AudioManager.Instance.PlaySoundEffect(_doneOneSound, 1f, 0);
                     }
