@@ -49,8 +49,8 @@ public class ToolPaper : CollisionTriggerHandler {
         var scaleOld = target.localScale;
         // The paper's position is changed from its own parent space into the dragged object's
         // parent space, and z is set to 0 so it stays on the UI plane.
-        Vector3 temp = _targetPaper.transform.parent.transform.TransformPoint(_targetPaper.transform.localPosition);
-        Vector3 posEnd = target.transform.parent.transform.InverseTransformPoint(temp);
+        Vector3 worldPos = _targetPaper.transform.parent.transform.TransformPoint(_targetPaper.transform.localPosition);
+        Vector3 posEnd = target.transform.parent.transform.InverseTransformPoint(worldPos);
 
         posEnd.z = 0;
 

@@ -27,25 +27,25 @@ public class ToolRing : MonoBehaviour {
 
     private void UpdateRing(int index, ResManager.Asset obj) {
         SpriteRenderer sp = null;
-        ResManager.Asset temp = null;
+        ResManager.Asset lastAsset = null;
 
         // Sidebar index to finger: 2 and 8 go to ring 1; 3, 6 and 12 to ring 2; 4, 5, 9 and 11 to
         // ring 3; 1 and 7 to ring 4; 10 to ring 5. Other values do nothing.
         if (index == 2 || index == 8) {
             sp = _fingerRing1;
-            temp = _lastAsset1;
+            lastAsset = _lastAsset1;
         } else if (index == 3 || index == 6 || index == 12) {
             sp = _fingerRing2;
-            temp = _lastAsset2;
+            lastAsset = _lastAsset2;
         } else if (index == 4 || index == 5 || index == 9 || index == 11) {
             sp = _fingerRing3;
-            temp = _lastAsset3;
+            lastAsset = _lastAsset3;
         } else if (index == 1 || index == 7) {
             sp = _fingerRing4;
-            temp = _lastAsset4;
+            lastAsset = _lastAsset4;
         } else if (index == 10) {
             sp = _fingerRing5;
-            temp = _lastAsset5;
+            lastAsset = _lastAsset5;
         }
 
         if (null == sp) {
@@ -55,10 +55,10 @@ public class ToolRing : MonoBehaviour {
         if (null != obj.sprite) {
 
             //清理上一张Sprite
-            if (null != temp && temp != obj) {
-                temp.cached = false;
+            if (null != lastAsset && lastAsset != obj) {
+                lastAsset.cached = false;
 
-                ResManager.Instance.DisposeAsset(temp);
+                ResManager.Instance.DisposeAsset(lastAsset);
             }
 
             obj.cached = true;
