@@ -75,13 +75,13 @@ public class ToolSlider : MonoBehaviour
 		//固定x
 		pos.x = 0;
 		//边界判断
-		bool inBounds = _isForward;
+		bool wasForward = _isForward;
 		bool change = false;
 		if(pos.y <= _limitMoveMin)
 		{
 			pos.y = _limitMoveMin;
 			//用于判断是否滑到一段边界
-			if (inBounds) {
+			if (wasForward) {
 				change = true;
 				ChangeTipDirection (false);
 			}
@@ -90,7 +90,7 @@ public class ToolSlider : MonoBehaviour
 		{
 			pos.y = _limitMoveMax;
 			//用于判断是否滑到一段边界
-			if (!inBounds) {
+			if (!wasForward) {
 				change = true;
 				ChangeTipDirection (true);
 			}
@@ -100,7 +100,7 @@ public class ToolSlider : MonoBehaviour
 		// pass goes 0 to 0.5 and the upward pass goes 0.5 to 1.0, because the reversed term is
 		// added to _countPercentage.
 		var percent = (_halfLength - pos.y) / _fullLength;
-		percent = inBounds ? (percent * _slideBarRunAnimPercent) : ((1 - percent) * _slideBarRunAnimPercent);
+		percent = wasForward ? (percent * _slideBarRunAnimPercent) : ((1 - percent) * _slideBarRunAnimPercent);
 		percent = percent + _countPercentage;
 		//出发外部修改参数
 		_onSlideValueChange.Invoke (percent);
