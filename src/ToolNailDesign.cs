@@ -537,13 +537,13 @@ public class ToolNailDesign : MonoBehaviour {
   /// Renaming drops the "(Clone)" suffix.
   /// </summary>
   public void CloneDecoration(GameObject target, Transform parent, Material maskMaterial) {
-    GameObject obj = Instantiate (target, target.transform.position, Quaternion.identity);
-    obj.GetComponent<SpriteRenderer> ().material = maskMaterial;
+    GameObject clone = Instantiate (target, target.transform.position, Quaternion.identity);
+    clone.GetComponent<SpriteRenderer> ().material = maskMaterial;
 
-    obj.transform.SetParent (parent);
-    obj.name = target.name;
-    obj.transform.localPosition = target.transform.localPosition;
-    obj.transform.localScale = Vector3.one;
-    obj.transform.localRotation = Quaternion.identity;
+    clone.transform.SetParent (parent);
+    clone.name = target.name;
+    clone.transform.localPosition = target.transform.localPosition;
+    clone.transform.localScale = Vector3.one;
+    clone.transform.localRotation = Quaternion.identity;
   }
 }

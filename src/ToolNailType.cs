@@ -96,7 +96,7 @@ public class ToolNailType : MonoBehaviour {
     }, -1);
   }
 
-  private void UpdateNailType (Transform nail, Material _maskMaterial) {
+  private void UpdateNailType (Transform nail, Material maskMaterial) {
 
     SpriteMask mask = nail.GetComponent<SpriteMask> ();
     SpriteRenderer baseRenderer = nail.Find ("Base").GetComponent<SpriteRenderer> ();
@@ -104,11 +104,11 @@ public class ToolNailType : MonoBehaviour {
     SpriteRenderer patternRenderer = nail.Find ("Pattern").GetComponent<SpriteRenderer> ();
     SpriteRenderer highlightRenderer = nail.Find ("Highlight").GetComponent<SpriteRenderer> ();
 
-    mask.maskMaterials [0] = _maskMaterial;
-    baseRenderer.material = _maskMaterial;
-    tempColorRenderer.material = _maskMaterial;
-    patternRenderer.material = _maskMaterial;
-    highlightRenderer.material = _maskMaterial;
+    mask.maskMaterials [0] = maskMaterial;
+    baseRenderer.material = maskMaterial;
+    tempColorRenderer.material = maskMaterial;
+    patternRenderer.material = maskMaterial;
+    highlightRenderer.material = maskMaterial;
   }
 
   /// <summary>
