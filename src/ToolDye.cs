@@ -27,9 +27,9 @@ public class ToolDye : MonoBehaviour
     /// These maps are keyed by length name and hold the asset last shown on each sprite of that
     /// part. The previous asset can then be released when a new colour loads.
     /// </summary>
-    Dictionary<string, ResManager.Asset> _lashtAssetBack = new Dictionary<string, ResManager.Asset>();
-    Dictionary<string, ResManager.Asset> _lashtAssetLeft = new Dictionary<string, ResManager.Asset>();
-    Dictionary<string, ResManager.Asset> _lashtAssetRight = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetBack = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetLeft = new Dictionary<string, ResManager.Asset>();
+    Dictionary<string, ResManager.Asset> _lastAssetRight = new Dictionary<string, ResManager.Asset>();
 
     private CollisionTriggerTool _tool;
     private bool _isEnabled = false;
@@ -50,9 +50,9 @@ public class ToolDye : MonoBehaviour
         for (int i = 0; i < arrayName.Length; i++)
         {
             string name = arrayName[i];
-            _lashtAssetBack.Add(name, null);
-            _lashtAssetLeft.Add(name, null);
-            _lashtAssetRight.Add(name, null);
+            _lastAssetBack.Add(name, null);
+            _lastAssetLeft.Add(name, null);
+            _lastAssetRight.Add(name, null);
         }
     }
 
@@ -216,19 +216,19 @@ public class ToolDye : MonoBehaviour
         }
         _isEnabled = isEnabled;
         // The disabled tool is parked 1000 units to the right, out of view.
-        Vector2 lashPos = new Vector2(180f, -186f);
+        Vector2 toolPos = new Vector2(180f, -186f);
         if (!isEnabled)
         {
-            lashPos.x += 1000;
+            toolPos.x += 1000;
         }
         RectTransform rect = _tool.GetComponent<RectTransform>();
-        rect.anchoredPosition = lashPos;
+        rect.anchoredPosition = toolPos;
 
         // Any bob tween is killed before a new one starts so two never stack on the same rect.
         rect.DOKill();
         if (isEnabled)
         {
-            rect.DOAnchorPosY(lashPos.y + 10, 0.6f).SetLoops(-1, LoopType.Yoyo);
+            rect.DOAnchorPosY(toolPos.y + 10, 0.6f).SetLoops(-1, LoopType.Yoyo);
         }
     }
 
@@ -285,15 +285,15 @@ public class ToolDye : MonoBehaviour
     {
         if ("Back" == name)
         {
-            return _lashtAssetBack;
+            return _lastAssetBack;
         }
         if ("Left" == name)
         {
-            return _lashtAssetLeft;
+            return _lastAssetLeft;
         }
         if ("Right" == name)
         {
-            return _lashtAssetRight;
+            return _lastAssetRight;
         }
         // Any part name other than Back, Left or Right gets null, and the lookup in
         // UpdateTargetSpriteByUrl then fails.

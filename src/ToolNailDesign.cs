@@ -444,24 +444,24 @@ public class ToolNailDesign : MonoBehaviour {
     });
   }
 
-  private int _randomeCount;
+  private int _skipVOCount;
 
   public void PlayRandomVO() {
 
     int maxRange = 7;
 
     // The upper bound is exclusive, so the clip index is 0 to 5.
-    int randomeIndex = Random.Range (0, maxRange - 1);
+    int randomIndex = Random.Range (0, maxRange - 1);
 
     // Plays on the first call, then skips the next three: calls 1, 5 and 9 play.
-    if (_randomeCount > 0) {
-      _randomeCount--;
+    if (_skipVOCount > 0) {
+      _skipVOCount--;
       return;
     }
 
-    _randomeCount = 3;
+    _skipVOCount = 3;
 
-    AudioManager.Instance.PlaySoundEffect ("SidebarSoundEffect/" + randomeIndex);
+    AudioManager.Instance.PlaySoundEffect ("SidebarSoundEffect/" + randomIndex);
   }
 
   public void OnClickApplyAll() {
@@ -537,13 +537,13 @@ public class ToolNailDesign : MonoBehaviour {
   /// Renaming drops the "(Clone)" suffix.
   /// </summary>
   public void CloneDecoration(GameObject target, Transform parent, Material maskMaterial) {
-    GameObject obj = Instantiate (target, target.transform.position, Quaternion.identity);
-    obj.GetComponent<SpriteRenderer> ().material = maskMaterial;
+    GameObject clone = Instantiate (target, target.transform.position, Quaternion.identity);
+    clone.GetComponent<SpriteRenderer> ().material = maskMaterial;
 
-    obj.transform.SetParent (parent);
-    obj.name = target.name;
-    obj.transform.localPosition = target.transform.localPosition;
-    obj.transform.localScale = Vector3.one;
-    obj.transform.localRotation = Quaternion.identity;
+    clone.transform.SetParent (parent);
+    clone.name = target.name;
+    clone.transform.localPosition = target.transform.localPosition;
+    clone.transform.localScale = Vector3.one;
+    clone.transform.localRotation = Quaternion.identity;
   }
 }
