@@ -107,7 +107,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 	#region 私有变量
 	public bool _autoPlaySoundEffect = true;
 	protected Vector3 _cacheScale = Vector3.zero;
-	protected Vector3 _cacheDefaultPostion = Vector3.zero;
+	protected Vector3 _cacheDefaultPosition = Vector3.zero;
 	protected Vector3 _cacheDefaultRotation = Vector3.zero;
 	protected UGUIDrag _drag;
 	protected PageView _pageView;
@@ -154,7 +154,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 	{
 		if (_imageDefault)
 		{
-			_cacheDefaultPostion = _imageDefault.rectTransform.anchoredPosition;
+			_cacheDefaultPosition = _imageDefault.rectTransform.anchoredPosition;
 			_cacheScale = _imageDefault.transform.localScale;
 			_cacheDefaultRotation = _imageDefault.transform.localEulerAngles;
             _spriteDefault = _imageDefault.sprite;
@@ -515,7 +515,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 		// stack jumps. The complete callback turns them back on.
 		enabled = false;
 
-		float heightY = _cacheDefaultPostion.y;
+		float heightY = _cacheDefaultPosition.y;
 		var aniSeq = DOTween.Sequence();
 		// Bounces from the cached rest y to y + _jumpHeight, back, then half as high. With the
 		// default 25 the peaks are +25 and +12.5.
@@ -553,7 +553,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 
 		// Kills running tweens so the new move and rotation are not fighting older ones.
 		_imageDefault.rectTransform.DOKill();
-		_imageDefault.rectTransform.DOAnchorPosY(_cacheDefaultPostion.y + _jumpHeight, 0.5f);
+		_imageDefault.rectTransform.DOAnchorPosY(_cacheDefaultPosition.y + _jumpHeight, 0.5f);
 		_imageDefault.rectTransform.DOLocalRotate(new Vector3(0, 0, _rotateAngle), 0.25f).OnComplete(
 			() => {
 				// After tilting to +_rotateAngle, it swings linearly between +angle and -angle
@@ -577,7 +577,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,
 		}
 
 		_imageDefault.rectTransform.DOKill();
-		_imageDefault.rectTransform.DOAnchorPos(_cacheDefaultPostion, 0.5f);
+		_imageDefault.rectTransform.DOAnchorPos(_cacheDefaultPosition, 0.5f);
 		_imageDefault.rectTransform.DOLocalRotate(_cacheDefaultRotation, 0.25f);
         _imageDefault.rectTransform.DOScale(_cacheScale, 0.5f); // 新增changeType类型类工具，需要额外重置由该类型工具引起的缩放改变值
 

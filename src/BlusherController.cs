@@ -18,7 +18,7 @@ public class BlusherController : MonoBehaviour
     /// <summary>
     /// Never assigned here, so it stays 0 and Init unlocks only the first tool.
     /// </summary>
-    int _bencToolUnlockIndex;
+    int _benchToolUnlockIndex;
 
     [Space]
     public RectTransform _barItemColor;
@@ -80,7 +80,7 @@ public class BlusherController : MonoBehaviour
     public void Init()
     {
         LockBenchTool();
-        UnlockBenchTool(_bencToolUnlockIndex);
+        UnlockBenchTool(_benchToolUnlockIndex);
     }
 
     void LockBenchTool()

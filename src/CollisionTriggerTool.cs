@@ -21,10 +21,10 @@ public class CollisionTriggerTool : BaseTool
 	//触发callback
 	[SerializeField]
 	protected UnityEvent _onHoverCollisions = new UnityEvent ();
-	public UnityEvent OnHonverCollisions{ get { return this._onHoverCollisions; } }
+	public UnityEvent OnHoverCollisions{ get { return this._onHoverCollisions; } }
 	[SerializeField]
 	protected UnityEvent _onHoverOutCollisions = new UnityEvent ();
-	public UnityEvent OnHonverOutCollisions{ get { return this._onHoverOutCollisions; } }
+	public UnityEvent OnHoverOutCollisions{ get { return this._onHoverOutCollisions; } }
 	public Collider2D CurrentCollider{ get { return this._currentCollider; } }
 	protected override void Start ()
 	{

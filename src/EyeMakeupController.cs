@@ -18,7 +18,7 @@ public class EyeMakeupController : MonoBehaviour
     /// <summary>
     /// Never assigned here, so it stays 0 and Init unlocks only the first tool.
     /// </summary>
-    int _bencToolUnlockIndex;
+    int _benchToolUnlockIndex;
 
     [Space]
     public RectTransform _barItemColor;
@@ -89,7 +89,7 @@ public class EyeMakeupController : MonoBehaviour
         });
 
         LockBenchTool();
-        UnlockBenchTool(_bencToolUnlockIndex);
+        UnlockBenchTool(_benchToolUnlockIndex);
     }
 
     void LockBenchTool()

@@ -19,7 +19,7 @@ public class Level1CanvasController : GameUICanvas
     /// Index of the newest unlocked entry in _arrayMissionObj; it only ever grows, and an index
     /// past the end unlocks nothing.
     /// </summary>
-    int _bencToolUnlockIndex = 0;
+    int _benchToolUnlockIndex = 0;
 
     [Space]
     public BenchController _benchController;
@@ -68,7 +68,7 @@ public class Level1CanvasController : GameUICanvas
         InitTool();
 
         LockBenchTool();
-        UnlockBenchTool(_bencToolUnlockIndex); //unlock bubble
+        UnlockBenchTool(_benchToolUnlockIndex); //unlock bubble
     }
 
     private void InitTool()
@@ -142,7 +142,7 @@ public class Level1CanvasController : GameUICanvas
             if (isShowDoneMark && isUnlockNext)
             {
                 // unlock next item
-                UnlockBenchTool(++_bencToolUnlockIndex);
+                UnlockBenchTool(++_benchToolUnlockIndex);
             }
         }
 
@@ -331,7 +331,7 @@ public class Level1CanvasController : GameUICanvas
             {
                 _isConditionerCleanDone = false;
                 // unlock next item
-                UnlockBenchTool(++_bencToolUnlockIndex);
+                UnlockBenchTool(++_benchToolUnlockIndex);
                 CheckMissionAllDone();
 
                 if (!_hasDisableConditioner)

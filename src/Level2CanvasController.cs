@@ -10,7 +10,7 @@ public class Level2CanvasController : GameUICanvas
     /// <summary>
     /// Index of the last unlocked bench tool; it advances by one per newly finished mission.
     /// </summary>
-    private int _bencToolUnlockIndex = 0;
+    private int _benchToolUnlockIndex = 0;
 
     [Space]
     public BenchController _benchController;
@@ -63,7 +63,7 @@ public class Level2CanvasController : GameUICanvas
 
         // Every tool is locked first, then only the first one is unlocked.
         LockBenchTool();
-        UnlockBenchTool(_bencToolUnlockIndex);
+        UnlockBenchTool(_benchToolUnlockIndex);
     }
 
     private void InitTool()
@@ -150,7 +150,7 @@ public class Level2CanvasController : GameUICanvas
                 bool isFindNewDone = _missionController.CheckShowDoneMark(_arrayMissionObj[i]);
                 if (isFindNewDone)
                 {
-                    UnlockBenchTool(++_bencToolUnlockIndex);
+                    UnlockBenchTool(++_benchToolUnlockIndex);
                 }
             }
 

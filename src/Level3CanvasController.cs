@@ -19,7 +19,7 @@ public class Level3CanvasController : GameUICanvas
 	/// <summary>
 	/// Index of the last unlocked tool. It grows by one for each done mark reported.
 	/// </summary>
-	private int _bencToolUnlockIndex = 0;
+	private int _benchToolUnlockIndex = 0;
 
 	//backhole
 	[Space(30)]
@@ -59,7 +59,7 @@ public class Level3CanvasController : GameUICanvas
 		InitTool ();
 		LockBenchTool ();
 		//解锁第一项benchTool
-		UnlockBenchTool (_bencToolUnlockIndex);
+		UnlockBenchTool (_benchToolUnlockIndex);
 	}
 
 	//初始化小工具栏
@@ -152,7 +152,7 @@ public class Level3CanvasController : GameUICanvas
 				bool unlockMark = _missionController.CheckShowDoneMark (_arrayMissionObj [i]);
 				if (unlockMark) {
 					// Pre-increment: each done mark unlocks the tool after the current index.
-					UnlockBenchTool (_bencToolUnlockIndex += 1);
+					UnlockBenchTool (_benchToolUnlockIndex += 1);
 				}
 			}
 			//第四个工具使用完的时候开始推动画面

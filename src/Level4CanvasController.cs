@@ -18,7 +18,7 @@ public class Level4CanvasController : GameUICanvas
 	[Space(30)]
 	public MissionController _missionController;
 	public GameObject[] _arrayMissionObj;
-	private int _bencToolUnlockIndex = 0;
+	private int _benchToolUnlockIndex = 0;
 
 	//backhole
 	[Space(30)]
@@ -59,7 +59,7 @@ public class Level4CanvasController : GameUICanvas
 		InitTool ();
 		LockBenchTool ();
 		//解锁第一项benchTool
-		UnlockBenchTool (_bencToolUnlockIndex);
+		UnlockBenchTool (_benchToolUnlockIndex);
 	}
 
 	private void InitTool ()
@@ -102,7 +102,7 @@ public class Level4CanvasController : GameUICanvas
 				bool unlockMark = _missionController.CheckShowDoneMark (_arrayMissionObj [i]);
 				if (unlockMark) {
 					// Pre-increment: each done mark unlocks the tool after the current index.
-					UnlockBenchTool (_bencToolUnlockIndex += 1);
+					UnlockBenchTool (_benchToolUnlockIndex += 1);
 				}
 			}
 			//检查是否完成所有任务，完成则开启下一关按键

@@ -10,7 +10,7 @@ public class Level5CanvasController : GameUICanvas {
 	[Space]
 	public MissionController _missionController;
 	public GameObject[] _arrayMissionObj;
-	private int _bencToolUnlockIndex = 0;
+	private int _benchToolUnlockIndex = 0;
 
 	[Space]
 	public BenchController _benchController;
@@ -35,10 +35,10 @@ public class Level5CanvasController : GameUICanvas {
 	public override void Init () {
 		base.Init();
 
-		// Lock everything first, then open only the tool at _bencToolUnlockIndex, so the first
+		// Lock everything first, then open only the tool at _benchToolUnlockIndex, so the first
 		// tool starts out usable.
 		LockBenchTool ();
-		UnlockBenchTool (_bencToolUnlockIndex);
+		UnlockBenchTool (_benchToolUnlockIndex);
 
 		// Nails start broken and oily, so the design sprites stay hidden until they are turned on
 		// later.
@@ -101,7 +101,7 @@ public class Level5CanvasController : GameUICanvas {
 		for (int i = 0; i < _arrayMissionObj.Length; i++) {
 			bool isDone = _missionController.CheckShowDoneMark (_arrayMissionObj [i]);
 			if (isDone) {
-				UnlockBenchTool (++_bencToolUnlockIndex);
+				UnlockBenchTool (++_benchToolUnlockIndex);
 			}
 		}
 

@@ -17,7 +17,7 @@ public class LipController : MonoBehaviour
     /// <summary>
     /// Never assigned here, so it stays 0 and Init unlocks only the first tool.
     /// </summary>
-    int _bencToolUnlockIndex;
+    int _benchToolUnlockIndex;
 
     [Space]
     public RectTransform _barItemColor;
@@ -72,7 +72,7 @@ public class LipController : MonoBehaviour
     public void Init()
     {
         LockBenchTool();
-        UnlockBenchTool(_bencToolUnlockIndex);
+        UnlockBenchTool(_benchToolUnlockIndex);
     }
 
     void LockBenchTool()

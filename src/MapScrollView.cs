@@ -69,7 +69,7 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
     public RectTransform _player;
     public RectTransform _tip;
 
-    private Sequence _tipEntrySequnece;
+    private Sequence _tipEntrySequence;
     #endregion
 
     public enum LEVEL_STATE
@@ -377,9 +377,9 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
     /// <returns></returns>
     private bool CheckHitTapArea(RectTransform tapArea, Vector3 touchPoint)
     {
-        Vector2 sizeDetal = tapArea.sizeDelta;
-        float tapAreaHalfW = sizeDetal.x / 2f;
-        float tapAreaHalfH = sizeDetal.y / 2.0f;
+        Vector2 tapAreaSize = tapArea.sizeDelta;
+        float tapAreaHalfW = tapAreaSize.x / 2f;
+        float tapAreaHalfH = tapAreaSize.y / 2.0f;
 
         // The tap point is moved into the spot's local space and tested against a box centred on
         // its pivot.
@@ -565,9 +565,9 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
     /// </summary>
     private void PlayTipEntryParticle(RectTransform level, bool isPlay)
     {
-        if (null != _tipEntrySequnece)
+        if (null != _tipEntrySequence)
         {
-            _tipEntrySequnece.Kill();
+            _tipEntrySequence.Kill();
         }
 
         if (!isPlay)
@@ -578,15 +578,15 @@ public class MapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         RectTransform tapArea = level.Find("Spot").GetComponent<RectTransform>();
         _tipEntryParticle.GetComponent<RectTransform>().position = tapArea.position;
 
-        _tipEntrySequnece = DOTween.Sequence();
-        _tipEntrySequnece.AppendCallback(()=> 
+        _tipEntrySequence = DOTween.Sequence();
+        _tipEntrySequence.AppendCallback(()=> 
         { 
             _tipEntryParticle.Play();
             AudioManager.Instance.PlaySoundEffect(GameResPath.SFX_SHINY);
         });
-        _tipEntrySequnece.AppendInterval(4);
+        _tipEntrySequence.AppendInterval(4);
         // Plays the particle and sound every 4 seconds until killed.
-        _tipEntrySequnece.SetLoops(-1);
+        _tipEntrySequence.SetLoops(-1);
     }
 
     private void ShowTipEntry(RectTransform level)

@@ -49,9 +49,9 @@ public class ModelClothHandler : MonoBehaviour {
 	void SetStyleHair(int index)
 	{
         string hairStylePath = string.Format("Model/Fragment/gd_hair/{0}.png", index);
-        string hiarStyle0Path = string.Format("Model/Fragment/gd_hair_0/{0}.png", index);
+        string hairStyle0Path = string.Format("Model/Fragment/gd_hair_0/{0}.png", index);
 		_spineSkinHandler.UpdateSlotImage("ok/gd_hair/ok", "ok/gd_hair/ok", hairStylePath);
-		_spineSkinHandler.UpdateSlotImage("ok/gd_hair_0/ok", "ok/gd_hair_0/ok", hiarStyle0Path);
+		_spineSkinHandler.UpdateSlotImage("ok/gd_hair_0/ok", "ok/gd_hair_0/ok", hairStyle0Path);
 	}
 	
 	//hair default

@@ -14,9 +14,9 @@ public class SceneLevel1Manager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        // Enters the module as not the first time.
-        bool isFirst = false;
-        EnterModule(GameManager.ScreenName("core_hairdesign"), isFirst);
+        // Enters the module with no ad.
+        bool isShowAd = false;
+        EnterModule(GameManager.ScreenName("core_hairdesign"), isShowAd);
         ShowSimulateBanner();
 
         ShowIntroStory();

@@ -21,8 +21,8 @@ public class SceneLevel3Manager : GameSceneManager
 
 	protected override void OnLoadingRemoved ()
 	{
-		bool isLock = false;
-		EnterModule (GameManager.ScreenName ("core_spa"), isLock);
+		bool isShowAd = false;
+		EnterModule (GameManager.ScreenName ("core_spa"), isShowAd);
 		ShowSimulateBanner ();
 		ShowIntroStory ();
 	}

@@ -19,8 +19,8 @@ public class SceneLevel6Manager : GameSceneManager
 	}
     protected override void OnLoadingRemoved()
     {
-		bool isEnterHost = false;
-        EnterModule(GameManager.ScreenName("core_dressup"),isEnterHost);
+		bool isShowAd = false;
+        EnterModule(GameManager.ScreenName("core_dressup"),isShowAd);
 
 		ShowSimulateBanner();
 

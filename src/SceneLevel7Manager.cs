@@ -28,8 +28,8 @@ public class SceneLevel7Manager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        bool isLoopMusic = false;
-        EnterModule(GameManager.ScreenName("core_catwalkvoting"), isLoopMusic);
+        bool isShowAd = false;
+        EnterModule(GameManager.ScreenName("core_catwalkvoting"), isShowAd);
         ShowSimulateBanner();
         ShowIntroStory();
     }

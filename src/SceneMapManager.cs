@@ -29,15 +29,15 @@ public class SceneMapManager : GameSceneManager
     /// </summary>
     protected override void OnLoadingRemoved()
     {
-        bool layerMapAlpha = true;
-        // On the first map visit the layer is entered without alpha, and StartGame plays the entry
+        bool isShowAd = true;
+        // On the first map visit no ad is shown, and StartGame plays the entry
         // effect.
         if (GameManager.Instance._firstInMap)
         { 
-            layerMapAlpha = false;
+            isShowAd = false;
         }
 
-        EnterModule(GameManager.ScreenName("map"), layerMapAlpha);
+        EnterModule(GameManager.ScreenName("map"), isShowAd);
 
         ShowSimulateBanner();
         ShowIntroStory();

@@ -15,10 +15,10 @@ public class SceneOpeningManager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        // Always false here, so the story module is always entered as a first launch.
-        var isSecondLaunch = false;
+        // Always false here, so the story module never shows an ad.
+        var isShowAd = false;
 
-        EnterModule(GameManager.ScreenName("story"), isSecondLaunch);
+        EnterModule(GameManager.ScreenName("story"), isShowAd);
 		
 		ShowSimulateBanner();
         ShowIntroStory();

@@ -119,7 +119,7 @@ public class Level1Tests : GameTest
             Make<SpriteRenderer>("Wet" + i, dryer._wetHair, Vector3.zero);
             Make<SpriteRenderer>("Long", Make<Transform>("Clean" + i, dryer._cleanHair, Vector3.zero), Vector3.zero);
         }
-        dryerTool.OnHonverCollisions.AddListener(() => dryer.OnAreaTrigger(dryerTool));
+        dryerTool.OnHoverCollisions.AddListener(() => dryer.OnAreaTrigger(dryerTool));
         dryer.OnToolProgressUpdate.AddListener(canvas.SetPaintProgressBar);
         int done = 0;
         dryer.OnToolDone.AddListener(() => done++);
@@ -164,8 +164,8 @@ public class Level1Tests : GameTest
         dye._formatImage = "Hair/{0}_{1}_{2}.png";
         dye._hairCutToolView = Make<RectTransform>("DyeView", null, Vector3.zero);
         Make<RectTransform>("Back", dye._hairCutToolView, Vector3.zero);
-        brush.OnHonverCollisions.AddListener(() => dye.OnAreaTrigger(brush));
-        brush.OnHonverOutCollisions.AddListener(dye.OnAreaOutside);
+        brush.OnHoverCollisions.AddListener(() => dye.OnAreaTrigger(brush));
+        brush.OnHoverOutCollisions.AddListener(dye.OnAreaOutside);
         brush.OnToolEnd.AddListener(() => dye.CheckDyeHair(drag));
         foreach (string length in new[] { "Short", "Middle", "Long" })
         {
@@ -214,11 +214,11 @@ public class Level1Tests : GameTest
             Make<Image>("StateClose", tool.transform, tool.transform.position);
             cut._hairCutToolView = Make<RectTransform>("CutView", null, Vector3.zero);
             Make<RectTransform>("Back", cut._hairCutToolView, Vector3.zero);
-            tool.OnHonverCollisions.AddListener(() =>
+            tool.OnHoverCollisions.AddListener(() =>
             {
                 if (isCut) cut.OnCutAreaTrigger(tool); else cut.OnGrowAreaTrigger(tool);
             });
-            tool.OnHonverOutCollisions.AddListener(cut.OnAreaOutside);
+            tool.OnHoverOutCollisions.AddListener(cut.OnAreaOutside);
             tool.OnToolEnd.AddListener(() =>
             {
                 if (isCut) cut.CheckCutHair(drag); else cut.CheckGrowHair(drag);
@@ -321,8 +321,8 @@ public class Level1Tests : GameTest
         BoxCollider2D target = back.Find("Long").GetComponent<BoxCollider2D>();
         tool._colliders = new Collider2D[] { target };
         var events = new List<string>();
-        tool.OnHonverCollisions.AddListener(() => events.Add(tool.CurrentCollider.name));
-        tool.OnHonverOutCollisions.AddListener(() => events.Add("out"));
+        tool.OnHoverCollisions.AddListener(() => events.Add(tool.CurrentCollider.name));
+        tool.OnHoverOutCollisions.AddListener(() => events.Add("out"));
         EngineRunner.RunFrames(1);
         Vector3 home = tool.transform.position;
 
@@ -367,7 +367,7 @@ public class Level1Tests : GameTest
             handler._inAreaTargetTime = 0.5f;
             handler.OnAreaTriggerCallback.AddListener(() => counts[type]++);
         }
-        tool.OnHonverCollisions.AddListener(() => tool.CurrentCollider.GetComponent<CollisionTriggerHandler>().OnAreaTrigger(tool));
+        tool.OnHoverCollisions.AddListener(() => tool.CurrentCollider.GetComponent<CollisionTriggerHandler>().OnAreaTrigger(tool));
         EngineRunner.RunFrames(1);
         Vector3 home = tool.transform.position;
         UGUIDrag drag = tool.Drag;
@@ -406,7 +406,7 @@ public class Level1Tests : GameTest
         CollisionTriggerTool tool = Tool<CollisionTriggerTool>("Tool", new Vector3(0, -3, 0));
         tool._colliders = new Collider2D[] { Make<BoxCollider2D>("Area", null, new Vector3(0, 1, 0)) };
         tool._colliders[0].gameObject.AddComponent<CollisionTriggerHandler>();
-        tool.OnHonverCollisions.AddListener(() => tool.CurrentCollider.GetComponent<CollisionTriggerHandler>().OnAreaTrigger(tool));
+        tool.OnHoverCollisions.AddListener(() => tool.CurrentCollider.GetComponent<CollisionTriggerHandler>().OnAreaTrigger(tool));
         EngineRunner.RunFrames(1);
         Vector3 home = tool.transform.position;
 

@@ -244,7 +244,7 @@ public class Level3Tests : GameTest
         var tool = Make<UGUIDrag>(name, null, new Vector3(0, -3, 0)).gameObject.AddComponent<CollisionTriggerTool>();
         tool._arrayCollidersContainer = new[] { targets };
         tool._isAutoInitColliders = true;
-        tool.OnHonverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
+        tool.OnHoverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
         return tool;
     }
 }

@@ -151,7 +151,7 @@ public class Level5Tests : GameTest
         CollisionTriggerTool tool = image.gameObject.AddComponent<CollisionTriggerTool>();
         tool._colliders = targets;
         T handler = image.gameObject.AddComponent<T>();
-        tool.OnHonverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
+        tool.OnHoverCollisions.AddListener(() => handler.OnAreaTrigger(tool));
         return handler;
     }
 
